@@ -2689,7 +2689,7 @@ namespace JarvisCompanion
             // A recorded hit always counts. Outside passive mode, a monster also counts when it
             // targets the owner or the bot from within 12 m of it.
             if (_agressores.ContainsKey(c)) return true;
-            if (BotManager.ModoAgora == ModoLuta.Passivo) return false;
+            if (BotManager.ModoAgora == ModoLuta.Tranquilo) return false;
             MonsterAI ia = c.GetBaseAI() as MonsterAI;
             if (ia == null) return false;
             Character alvoDele = ia.m_targetCreature;

@@ -286,7 +286,7 @@ namespace JarvisCompanion
                 float segundos = Mathf.Clamp(3f + pedacos[i].Length / 13f, 4f, 20f);
                 // The bubble stays 0.5 s longer than the wait, so it is still showing when the
                 // next chunk replaces it.
-                corpo.Falar(pedacos[i], segundos + 0.5f, primeira: i == 0);
+                corpo.Falar(pedacos[i], segundos + 0.5f, resmungar: i == 0);
                 yield return new WaitForSeconds(segundos);
             }
         }

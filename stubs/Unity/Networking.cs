@@ -1,0 +1,153 @@
+// Stand-in for UnityEngine.Networking (UnityWebRequest and its handlers): really sends HTTP through HttpClient on a task, reads
+// file:// addresses from disk, and completes the returned AsyncOperation when the answer is in. Not Unity's code.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+    public class UploadHandler
+    {
+        internal byte[] dados;
+    }
+
+    public class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data) { dados = data; }
+    }
+
+    public class DownloadHandler
+    {
+        internal byte[] dados;
+        public string text => dados == null ? "" : Encoding.UTF8.GetString(dados);
+        internal virtual void Receber(byte[] data) => dados = data;
+    }
+
+    public class DownloadHandlerBuffer : DownloadHandler { }
+
+    public class DownloadHandlerAudioClip : DownloadHandler
+    {
+        readonly AudioType _tipo;
+        AudioClip _clip;
+        public bool compressed { get; set; }
+        public bool streamAudio { get; set; }
+
+        public DownloadHandlerAudioClip(string url, AudioType audioType) { _tipo = audioType; }
+
+        internal override void Receber(byte[] data)
+        {
+            base.Receber(data);
+            _clip = AudioClip.Decode(data, _tipo);
+        }
+
+        public static AudioClip GetContent(UnityWebRequest www) => (www?.downloadHandler as DownloadHandlerAudioClip)?._clip;
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
+
+    public static class UnityWebRequestMultimedia
+    {
+        public static UnityWebRequest GetAudioClip(string uri, AudioType audioType)
+            => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAudioClip(uri, audioType) };
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        // InProgress until the answer is in; ProtocolError: an HTTP answer of 400 or more.
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
+
+        static readonly HttpClient s_http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        readonly string _url, _metodo;
+        readonly Dictionary<string, string> _cabecalhos = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        readonly CancellationTokenSource _cancelar = new CancellationTokenSource();
+
+        public UploadHandler uploadHandler { get; set; }
+        public DownloadHandler downloadHandler { get; set; }
+        public int timeout { get; set; }   // seconds, 0 = none
+        public long responseCode { get; private set; }
+        public Result result { get; private set; }
+        public string error { get; private set; }
+
+        public UnityWebRequest(string url, string method)
+        {
+            _url = url;
+            _metodo = method;
+        }
+
+        public void SetRequestHeader(string name, string value) => _cabecalhos[name] = value;
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            var op = new UnityWebRequestAsyncOperation();
+            Task.Run(async () =>
+            {
+                try
+                {
+                    await Enviar();
+                }
+                catch (Exception e)
+                {
+                    Terminar(Result.ConnectionError, e is OperationCanceledException
+                        ? (_cancelar.IsCancellationRequested ? "Request aborted" : "Request timeout") : "Cannot connect to destination host");
+                }
+                op.isDone = true;
+            });
+            return op;
+        }
+
+        void Terminar(Result r, string erro)
+        {
+            result = r;
+            error = erro;
+        }
+
+        async Task Enviar()
+        {
+            string arquivo = Arquivo(_url);
+            if (arquivo != null)
+            {
+                if (!File.Exists(arquivo))
+                {
+                    Terminar(Result.ConnectionError, "Cannot connect to destination host");
+                    return;
+                }
+                downloadHandler?.Receber(File.ReadAllBytes(arquivo));
+                Terminar(Result.Success, null);
+                return;
+            }
+            using var pedido = new HttpRequestMessage(new HttpMethod(_metodo), _url);
+            if (uploadHandler?.dados != null) pedido.Content = new ByteArrayContent(uploadHandler.dados);
+            foreach (var c in _cabecalhos)
+            {
+                if (c.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
+                {
+                    if (pedido.Content != null) pedido.Content.Headers.TryAddWithoutValidation(c.Key, c.Value);
+                }
+                else pedido.Headers.TryAddWithoutValidation(c.Key, c.Value);
+            }
+            using var prazo = CancellationTokenSource.CreateLinkedTokenSource(_cancelar.Token);
+            if (timeout > 0) prazo.CancelAfter(TimeSpan.FromSeconds(timeout));
+            using HttpResponseMessage resposta = await s_http.SendAsync(pedido, prazo.Token);
+            byte[] corpo = await resposta.Content.ReadAsByteArrayAsync();
+            responseCode = (long)resposta.StatusCode;
+            downloadHandler?.Receber(corpo);
+            if (responseCode >= 400) Terminar(Result.ProtocolError, "HTTP/1.1 " + responseCode + " " + resposta.ReasonPhrase);
+            else Terminar(Result.Success, null);
+        }
+
+        // Local path of a file:// address (or of a plain rooted path); null for anything else.
+        static string Arquivo(string url)
+        {
+            if (string.IsNullOrEmpty(url)) return null;
+            if (!url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) return url.Contains("://") || !Path.IsPathRooted(url) ? null : url;
+            string p = url.Substring(5).TrimStart('/');
+            return p.Length > 1 && p[1] == ':' ? p : "/" + p;
+        }
+
+        public void Dispose() => _cancelar.Cancel();
+    }
+}

@@ -1,0 +1,426 @@
+// Stand-in for Valheim's network and world types (ZNet, ZNetView, ZDO, ZDOID, ZDOVars, ZPackage, ZRoutedRpc, ZNetScene, Game, World,
+// ZoneSystem, EnvMan, RandEventSystem, RandomEvent, Heightmap, AudioMan, GameCamera; global namespace): plain members the mod calls,
+// one machine only (RPCs run locally); not the game's code.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using UnityEngine;
+using UnityEngine.Audio;
+
+public class World
+{
+    public long m_uid;
+}
+
+public class ZRoutedRpc
+{
+    public static ZRoutedRpc instance;
+    public long m_id;   // this peer's id
+}
+
+public class ZNet : MonoBehaviour
+{
+    public static ZNet instance;
+    public static World m_world;
+    public double m_netTime = 1800.0;   // network clock in seconds (a fresh world: day 1, noon); advances each frame, the host may set it
+
+    // This machine's peer id (0 before ZNet woke).
+    internal static long LocalId => ZRoutedRpc.instance != null ? ZRoutedRpc.instance.m_id : 0L;
+
+    private void Awake()
+    {
+        instance = this;
+        ZRoutedRpc.instance ??= new ZRoutedRpc { m_id = new System.Random().Next(1, int.MaxValue) };
+    }
+
+    private void Update() => m_netTime += Time.deltaTime;
+
+    private void OnDestroy()
+    {
+        if (instance == this) instance = null;
+    }
+
+    public DateTime GetTime() => new DateTime((long)(m_netTime * TimeSpan.TicksPerSecond));
+}
+
+public struct ZDOID : IEquatable<ZDOID>
+{
+    public static readonly ZDOID None = default;
+    public long UserID;
+    public uint ID;
+
+    public ZDOID(long userID, uint id)
+    {
+        UserID = userID;
+        ID = id;
+    }
+
+    public bool Equals(ZDOID o) => UserID == o.UserID && ID == o.ID;
+    public override bool Equals(object o) => o is ZDOID z && Equals(z);
+    public override int GetHashCode() => UserID.GetHashCode() ^ (int)ID;
+    public static bool operator ==(ZDOID a, ZDOID b) => a.Equals(b);
+    public static bool operator !=(ZDOID a, ZDOID b) => !a.Equals(b);
+    public override string ToString() => UserID + ":" + ID;
+}
+
+// A networked object's data: values keyed by name hash, its position and its owner.
+public class ZDO
+{
+    private static uint s_nextId;
+    public ZDOID m_uid;
+    private long m_owner;
+    private Vector3 m_position;
+    private readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
+
+    public ZDO(Vector3 position)
+    {
+        m_uid = new ZDOID(ZNet.LocalId, ++s_nextId);
+        m_owner = ZNet.LocalId;
+        m_position = position;
+    }
+
+    private T Get<T>(int name, T defaultValue) => m_values.TryGetValue(name, out object v) && v is T t ? t : defaultValue;
+    public void Set(int name, int value) => m_values[name] = value;
+    public void Set(int name, long value) => m_values[name] = value;
+    public void Set(int name, float value) => m_values[name] = value;
+    public void Set(int name, bool value) => m_values[name] = value ? 1 : 0;
+    public void Set(int name, string value) => m_values[name] = value;
+    public void Set(int name, Vector3 value) => m_values[name] = value;
+    public int GetInt(int name, int defaultValue = 0) => Get(name, defaultValue);
+    public long GetLong(int name, long defaultValue = 0L) => Get(name, defaultValue);
+    public float GetFloat(int name, float defaultValue = 0f) => Get(name, defaultValue);
+    public bool GetBool(int name, bool defaultValue = false) => GetInt(name, defaultValue ? 1 : 0) != 0;
+    public string GetString(int name, string defaultValue = "") => Get(name, defaultValue);
+    public Vector3 GetVec3(int name, Vector3 defaultValue) => Get(name, defaultValue);
+
+    public Vector3 GetPosition() => m_position;
+    public void SetPosition(Vector3 pos) => m_position = pos;
+    public long GetOwner() => m_owner;
+    public void SetOwner(long uid) => m_owner = uid;   // another peer's id makes it someone else's object
+    public bool IsOwner() => m_owner == ZNet.LocalId;
+}
+
+public static class ZDOVars
+{
+    public static readonly int s_state = "state".GetStableHashCode();
+    public static readonly int s_emote = "emote".GetStableHashCode();
+    public static readonly int s_emoteID = "emoteID".GetStableHashCode();
+    public static readonly int s_emoteOneshot = "emote_oneshot".GetStableHashCode();
+    public static readonly int s_overrideHoverName = "override_hover_name".GetStableHashCode();
+    public static readonly int s_health = "health".GetStableHashCode();
+    public static readonly int s_tag = "tag".GetStableHashCode();
+}
+
+public class ZNetView : MonoBehaviour
+{
+    public const long Everybody = 0L;
+    public static bool m_forceDisableInit;   // objects created while set get no ZDO (previews)
+    public bool m_persistent;
+    public bool m_distant;
+    private ZDO m_zdo;
+    // Handlers per instance (not in a field, so a copied component never shares the original's).
+    private static readonly ConditionalWeakTable<ZNetView, Dictionary<string, Delegate>> s_rpcs = new ConditionalWeakTable<ZNetView, Dictionary<string, Delegate>>();
+
+    private void Awake()
+    {
+        m_zdo = m_forceDisableInit ? null : new ZDO(transform.position);
+    }
+
+    public ZDO GetZDO() => m_zdo;
+    public bool IsValid() => m_zdo != null;
+    public void ResetZDO() => m_zdo = null;
+    public bool IsOwner() => m_zdo != null && m_zdo.IsOwner();
+
+    public void ClaimOwnership()
+    {
+        if (m_zdo != null) m_zdo.SetOwner(ZNet.LocalId);
+    }
+
+    public void Register(string name, Action<long> f) => s_rpcs.GetOrCreateValue(this)[name] = f;
+    public void Register<T>(string name, Action<long, T> f) => s_rpcs.GetOrCreateValue(this)[name] = f;
+    public void Register<T, U, V>(string name, Action<long, T, U, V> f) => s_rpcs.GetOrCreateValue(this)[name] = f;
+
+    // To the owner: runs here when this machine owns it.
+    public void InvokeRPC(string method, params object[] parameters)
+    {
+        if (m_zdo != null) InvokeRPC(m_zdo.GetOwner(), method, parameters);
+    }
+
+    // Runs the handler here, with this machine as sender, when the target is everybody or this machine.
+    public void InvokeRPC(long targetID, string method, params object[] parameters)
+    {
+        if (m_zdo == null || (targetID != Everybody && targetID != ZNet.LocalId)) return;
+        if (!s_rpcs.TryGetValue(this, out var rpcs) || !rpcs.TryGetValue(method, out Delegate f)) return;
+        var args = new object[parameters.Length + 1];
+        args[0] = ZNet.LocalId;
+        parameters.CopyTo(args, 1);
+        try
+        {
+            f.DynamicInvoke(args);
+        }
+        catch (TargetInvocationException e) when (e.InnerException != null)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+    }
+}
+
+// Binary package: values written in order, read back in the same order.
+public class ZPackage
+{
+    private readonly MemoryStream m_stream = new MemoryStream();
+    private readonly BinaryWriter m_writer;
+    private readonly BinaryReader m_reader;
+
+    public ZPackage()
+    {
+        m_writer = new BinaryWriter(m_stream);
+        m_reader = new BinaryReader(m_stream);
+    }
+
+    public ZPackage(byte[] data) : this()
+    {
+        m_writer.Write(data);
+        m_writer.Flush();
+        m_stream.Position = 0;
+    }
+
+    public byte[] GetArray()
+    {
+        m_writer.Flush();
+        return m_stream.ToArray();
+    }
+
+    public int Size() => (int)m_stream.Length;
+    public int GetPos() => (int)m_stream.Position;
+    public void SetPos(int pos) => m_stream.Position = pos;
+
+    public void Write(int v) => m_writer.Write(v);
+    public void Write(uint v) => m_writer.Write(v);
+    public void Write(long v) => m_writer.Write(v);
+    public void Write(float v) => m_writer.Write(v);
+    public void Write(double v) => m_writer.Write(v);
+    public void Write(bool v) => m_writer.Write(v);
+    public void Write(byte v) => m_writer.Write(v);
+    public void Write(string v) => m_writer.Write(v ?? "");
+
+    public void Write(byte[] v)
+    {
+        m_writer.Write(v.Length);
+        m_writer.Write(v);
+    }
+
+    public void Write(ZPackage v) => Write(v.GetArray());
+
+    public void Write(Vector3 v)
+    {
+        Write(v.x);
+        Write(v.y);
+        Write(v.z);
+    }
+
+    public void Write(Quaternion v)
+    {
+        Write(v.x);
+        Write(v.y);
+        Write(v.z);
+        Write(v.w);
+    }
+
+    public void Write(ZDOID v)
+    {
+        Write(v.UserID);
+        Write(v.ID);
+    }
+
+    public int ReadInt() => m_reader.ReadInt32();
+    public uint ReadUInt() => m_reader.ReadUInt32();
+    public long ReadLong() => m_reader.ReadInt64();
+    public float ReadSingle() => m_reader.ReadSingle();
+    public double ReadDouble() => m_reader.ReadDouble();
+    public bool ReadBool() => m_reader.ReadBoolean();
+    public byte ReadByte() => m_reader.ReadByte();
+    public string ReadString() => m_reader.ReadString();
+    public byte[] ReadByteArray() => m_reader.ReadBytes(ReadInt());
+    public ZPackage ReadPackage() => new ZPackage(ReadByteArray());
+    public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
+    public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
+    public ZDOID ReadZDOID() => new ZDOID(ReadLong(), ReadUInt());
+}
+
+public class ZNetScene : MonoBehaviour
+{
+    public static ZNetScene instance;
+    public List<GameObject> m_prefabs = new List<GameObject>();
+    public Dictionary<int, GameObject> m_namedPrefabs = new Dictionary<int, GameObject>();
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Awake()
+    {
+        instance = this;
+        foreach (GameObject p in m_prefabs)
+            if (p) m_namedPrefabs[p.name.GetStableHashCode()] = p;
+    }
+
+    private void OnDestroy()
+    {
+        if (instance == this) instance = null;
+    }
+
+    public GameObject GetPrefab(string name) => GetPrefab(name.GetStableHashCode());
+
+    public GameObject GetPrefab(int hash)
+    {
+        if (m_namedPrefabs.TryGetValue(hash, out GameObject p) && p) return p;
+        // Prefabs added to the list after Awake.
+        foreach (GameObject q in m_prefabs)
+            if (q && q.name.GetStableHashCode() == hash) return m_namedPrefabs[hash] = q;
+        return null;
+    }
+
+    public void Destroy(GameObject go) => Sumir(go);
+
+    // Drops the object's ZDO (its ZNetView stops being valid at once) and destroys it.
+    internal static void Sumir(GameObject go)
+    {
+        if (!go) return;
+        ZNetView nview = go.GetComponent<ZNetView>();
+        if (nview) nview.ResetZDO();
+        UnityEngine.Object.Destroy(go);
+    }
+}
+
+public class Game : MonoBehaviour
+{
+    public static float m_skillGainRate = 1f;
+    public static float m_foodRate = 1f;
+    public static float m_staminaRate = 1f;
+    public static float m_staminaRegenRate = 1f;
+    public static float m_moveStaminaRate = 1f;
+    public static float m_carryWeightRate = 1f;
+    public static float m_durabilityRate = 1f;
+    public GameObject m_playerPrefab;
+}
+
+public class ZoneSystem : MonoBehaviour
+{
+    public static ZoneSystem instance;
+    public int m_activeArea = 2;                                  // zones loaded around the local player, each way
+    public HashSet<string> m_globalKeys = new HashSet<string>();   // e.g. "defeated_eikthyr"
+
+    private void Awake() => instance = this;
+
+    private void OnDestroy()
+    {
+        if (instance == this) instance = null;
+    }
+
+    public bool GetGlobalKey(string name) => m_globalKeys.Contains(name);
+
+    public bool IsZoneLoaded(Vector3 point)
+    {
+        Player p = Player.m_localPlayer;
+        if (p == null) return false;
+        Vector3 eu = p.transform.position;
+        return Math.Abs(Zona(point.x) - Zona(eu.x)) <= m_activeArea && Math.Abs(Zona(point.z) - Zona(eu.z)) <= m_activeArea;
+    }
+
+    private static int Zona(float v) => (int)Math.Floor((v + 32f) / 64f);   // 64 m zones
+}
+
+public class EnvMan : MonoBehaviour
+{
+    public static EnvMan instance;
+    public long m_dayLengthSec = 1200;
+    public bool m_debugTimeOfDay;    // when set, the day fraction is m_debugTime
+    public float m_debugTime = 0.5f;
+    public bool m_isWet;             // the current weather is wet (the host sets it)
+
+    private void Awake() => instance = this;
+
+    private void OnDestroy()
+    {
+        if (instance == this) instance = null;
+    }
+
+    private double Agora => ZNet.instance != null ? ZNet.instance.m_netTime : Time.time;
+
+    public int GetDay() => (int)(Agora / m_dayLengthSec);
+    public float GetDayFraction() => m_debugTimeOfDay ? m_debugTime : (float)(Agora % m_dayLengthSec / m_dayLengthSec);
+
+    public static bool IsNight()
+    {
+        if (instance == null) return false;
+        float f = instance.GetDayFraction();
+        return f < 0.25f || f > 0.75f;
+    }
+
+    public static bool IsWet() => instance != null && instance.m_isWet;
+}
+
+[Serializable]
+public class RandomEvent
+{
+    public string m_name = "";
+    public Vector3 m_pos;
+}
+
+public class RandEventSystem : MonoBehaviour
+{
+    public static RandEventSystem instance;
+    public RandomEvent m_activeEvent;   // the raid under way, null when none (the host sets it)
+
+    private void Awake() => instance = this;
+
+    private void OnDestroy()
+    {
+        if (instance == this) instance = null;
+    }
+
+    public RandomEvent GetActiveEvent() => m_activeEvent;
+}
+
+public class Heightmap : MonoBehaviour
+{
+    [Flags]
+    public enum Biome
+    {
+        None = 0,
+        Meadows = 1,
+        Swamp = 2,
+        Mountain = 4,
+        BlackForest = 8,
+        Plains = 16,
+        AshLands = 32,
+        DeepNorth = 64,
+        Ocean = 256,
+        Mistlands = 512,
+    }
+
+    public static Biome m_defaultBiome = Biome.Meadows;   // the whole stand-in world is this biome (the host sets it)
+
+    public static Biome FindBiome(Vector3 point) => m_defaultBiome;
+}
+
+public class AudioMan : MonoBehaviour
+{
+    public static AudioMan instance;
+    public AudioMixer m_masterMixer;
+
+    private void Awake() => instance = this;
+}
+
+public class GameCamera : MonoBehaviour
+{
+    public static GameCamera instance;
+    public Camera m_camera;
+
+    private void Awake()
+    {
+        instance = this;
+        m_camera = GetComponent<Camera>();
+    }
+}
