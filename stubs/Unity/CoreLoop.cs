@@ -59,13 +59,11 @@ namespace UnityEngine
             for (double end = s_unscaled + seconds - 1e-6; s_unscaled < end;) Step(deltaTime);
         }
 
-        // Destroys every object at once (OnDisable/OnDestroy run) and sets time, input, Random and PlayerPrefs back to the start.
+        // Destroys every object at once (OnDisable/OnDestroy run) and sets input, Random and PlayerPrefs back to the start.
+        // The clock goes on, as the game's does from one world to the next.
         public static void Reset()
         {
             CoreRuntime.ResetAll();
-            s_time = s_fixedTime = s_unscaled = 0;
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0f;
-            Time.frameCount = 0;
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
             Input.Clear();

@@ -288,8 +288,14 @@ public class Humanoid : Character
 
     private ItemDrop.ItemData.ItemType? LeftType => m_leftItem?.m_shared.m_itemType;
 
+    // Bare hands when nothing is held, as the game's unarmed weapon.
+    private static readonly ItemDrop.ItemData s_unarmed = new ItemDrop.ItemData
+    {
+        m_shared = { m_name = "Unarmed", m_itemType = ItemDrop.ItemData.ItemType.OneHandedWeapon, m_skillType = Skills.SkillType.Unarmed, m_useDurability = false },
+    };
+
     public ItemDrop.ItemData GetCurrentWeapon() =>
-        m_rightItem ?? (m_leftItem != null && LeftType != ItemDrop.ItemData.ItemType.Shield ? m_leftItem : null);
+        m_rightItem ?? (m_leftItem != null && LeftType != ItemDrop.ItemData.ItemType.Shield ? m_leftItem : s_unarmed);
 
     public ItemDrop.ItemData GetCurrentBlocker() => LeftType == ItemDrop.ItemData.ItemType.Shield ? m_leftItem : GetCurrentWeapon();
 

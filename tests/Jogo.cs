@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using JarvisCompanion.Exemplo;
+using UnityEngine;
+
+// The world tests share the game's statics (the plug-in, the scene, Tr's language): one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace JarvisCompanion.Tests
+{
+    /// <summary>A fresh world of the example per test, with what the game printed since it began.</summary>
+    public abstract class Jogo : IDisposable
+    {
+        private readonly TextWriter _antes = System.Console.Out;
+        private readonly StringWriter _saida = new StringWriter();
+        protected readonly string Pasta = Path.Combine(Path.GetTempPath(), "jarvis-testes", Guid.NewGuid().ToString("N"));
+        protected Mundo M;
+
+        protected Jogo(bool criar = true)
+        {
+            System.Console.SetOut(_saida);
+            if (criar) M = Mundo.Criar(Pasta);
+        }
+
+        /// <summary>Plays the lines (as the example reads them) and gives back what they printed.</summary>
+        protected string Rodar(params string[] linhas)
+        {
+            int inicio = _saida.GetStringBuilder().Length;
+            foreach (string l in linhas) M.Linha(l);
+            return _saida.ToString().Substring(inicio);
+        }
+
+        protected string Tudo => _saida.ToString();
+
+        protected static float Dist(Component a, Component b) => Vector3.Distance(a.transform.position, b.transform.position);
+
+        public void Dispose()
+        {
+            System.Console.SetOut(_antes);
+            StandInLoop.Reset();
+        }
+    }
+}
