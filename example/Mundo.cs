@@ -4,17 +4,19 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using BepInEx;
 using UnityEngine;
 
 namespace JarvisCompanion.Exemplo
 {
-    public sealed class Mundo
+    public sealed partial class Mundo
     {
         public const float Passo = 0.02f;
         public Player Jogador { get; private set; }
         public string Pasta { get; }
         private GameObject _guarda;
+        private ServidorGemini _gemini;
         private readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 
         private Mundo(string pasta) => Pasta = pasta;
@@ -42,12 +44,19 @@ namespace JarvisCompanion.Exemplo
             var db = new GameObject("ObjectDB").AddComponent<ObjectDB>();
             foreach (GameObject p in m._prefabs.Values)
                 if (p.GetComponent<ItemDrop>()) db.m_items.Add(p);
+            db.m_recipes.AddRange(m._receitas);
             var cena = new GameObject("_NetScene");
             cena.SetActive(false);
             cena.AddComponent<ZNetScene>().m_prefabs.AddRange(m._prefabs.Values);
             cena.SetActive(true);
             foreach (Type t in new[] { typeof(EnvMan), typeof(ZoneSystem), typeof(RandEventSystem), typeof(Pathfinding), typeof(MessageHud), typeof(Chat) })
                 new GameObject(t.Name).AddComponent(t);
+            // The screens on one canvas: the HUD (its radial menu), the inventory screen, the map, the enemy bars.
+            var tela = new GameObject("GUI", typeof(RectTransform), typeof(Canvas)).GetComponent<RectTransform>();
+            tela.sizeDelta = new Vector2(1920f, 1080f);
+            foreach (Type t in new[] { typeof(Hud), typeof(InventoryGui), typeof(Minimap), typeof(EnemyHud) })
+                new GameObject(t.Name, typeof(RectTransform), t).transform.SetParent(tela, false);
+            new GameObject("GameCamera", typeof(Camera), typeof(GameCamera));
 
             // The local player, spawned from the Player prefab with the character's saved data.
             Player jogador = UnityEngine.Object.Instantiate(m._prefabs["Player"], Vector3.zero, Quaternion.identity).GetComponent<Player>();
@@ -56,6 +65,7 @@ namespace JarvisCompanion.Exemplo
             jogador.Load();
             jogador.OnSpawned(false);
             m.Jogador = jogador;
+            GameCamera.instance.transform.SetParent(jogador.m_eye, false);   // the camera looks from the player's eye
             StandInLoop.Step(Passo);
             return m;
         }
@@ -83,8 +93,20 @@ namespace JarvisCompanion.Exemplo
                 case "spawn": Criar(p[1], new Vector3(Num(p, 2, 0f), 0f, Num(p, 3, 0f))); StandInLoop.Step(Passo); break;
                 case "give": Dar(p[1], (int)Num(p, 2, 1f)); break;
                 case "clip": GUIUtility.systemCopyBuffer = resto; break;
+                case "screen": case "choose": case "drag": case "select": case "other": Telas(p, resto); break;
+                case "gemini": Gemini(resto); break;
+                case "kill": Matar(resto); break;
                 default: System.Console.Out.WriteLine("? " + linha); break;
             }
+        }
+
+        /// <summary>"gemini <key>": the Gemini stand-in starts with that key on a free loopback port and GEMINI_HOST points at it;
+        /// "gemini off": it stops (GEMINI_HOST still points there, so requests find no server).</summary>
+        private void Gemini(string chave)
+        {
+            _gemini?.Dispose();
+            _gemini = chave == "off" ? null : new ServidorGemini(chave);
+            if (_gemini != null) Environment.SetEnvironmentVariable(ServidorGemini.Variavel, _gemini.Endereco);
         }
 
         /// <summary>End of input: the game saves the character.</summary>
@@ -98,8 +120,13 @@ namespace JarvisCompanion.Exemplo
             StandInLoop.Step(Passo);
         }
 
-        public GameObject Criar(string prefab, Vector3 pos) =>
-            UnityEngine.Object.Instantiate(_prefabs[prefab], pos, Quaternion.identity);
+        /// <summary>The prefab spawned there; a piece counts as built by the player.</summary>
+        public GameObject Criar(string prefab, Vector3 pos)
+        {
+            GameObject g = UnityEngine.Object.Instantiate(_prefabs[prefab], pos, Quaternion.identity);
+            g.GetComponent<Piece>()?.SetCreator(Jogador.GetPlayerID());
+            return g;
+        }
 
         public void Dar(string item, int n)
         {
@@ -109,19 +136,20 @@ namespace JarvisCompanion.Exemplo
             Jogador.GetInventory().AddItem(dado);
         }
 
-        /// <summary>The player turns to the nearest object of that name and hovers it ("nothing" looks away).</summary>
+        /// <summary>The player turns to the nearest object of that name (or a character's shown name) and hovers it ("nothing" looks away).</summary>
         private void Olhar(string nome)
         {
             GameObject alvo = null;
             float melhor = float.MaxValue;
             foreach (GameObject g in UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsSortMode.None))
             {
-                if (g.transform.parent != null || g == Jogador.gameObject || !g.name.StartsWith(nome, StringComparison.OrdinalIgnoreCase)) continue;
+                if (g.transform.parent != null || g == Jogador.gameObject || !(g.name + "|" + g.GetComponent<Character>()?.GetHoverName()).Split('|').Any(n => n.StartsWith(nome, StringComparison.OrdinalIgnoreCase))) continue;
                 float d = Vector3.Distance(g.transform.position, Jogador.transform.position);
                 if (d < melhor) { melhor = d; alvo = g; }
             }
             Jogador.m_hovering = alvo;
             if (alvo) Jogador.transform.rotation = Quaternion.LookRotation(Vector3.ProjectOnPlane(alvo.transform.position - Jogador.transform.position, Vector3.up) + Vector3.forward * 0.001f);
+            Mirar(alvo);
             StandInLoop.Step(Passo);
         }
 
@@ -168,6 +196,8 @@ namespace JarvisCompanion.Exemplo
             Item("Wood", "$item_wood", ItemDrop.ItemData.ItemType.Material, 2f, 50);
             Item("Stone", "$item_stone", ItemDrop.ItemData.ItemType.Material, 2f, 50);
             Item("Resin", "$item_resin", ItemDrop.ItemData.ItemType.Material, 0.3f, 100);
+            CriarCoisas();
+            Item("HelmetLeather", "$item_helmet_leather", ItemDrop.ItemData.ItemType.Helmet, 1f, 1).m_armor = 2f;
         }
 
         private ItemDrop.ItemData.SharedData Item(string nome, string nomeJogo, ItemDrop.ItemData.ItemType tipo, float peso, int pilha)

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Networking (UnityWebRequest and its handlers): really sends HTTP through HttpClient on a task, reads
-// file:// addresses from disk, and completes the returned AsyncOperation when the answer is in. Not Unity's code.
+// Stand-in for UnityEngine.Networking (UnityWebRequest and its handlers): really sends HTTP through HttpClient
+// (Google's Gemini host goes to GEMINI_HOST when set), reads file:// addresses from disk, and hands back an AsyncOperation
+// already done with the answer. Not Unity's code.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -82,6 +83,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
+            // Done before it returns: the host's frames don't follow the wall clock, so a request takes no game time.
             var op = new UnityWebRequestAsyncOperation();
             Task.Run(async () =>
             {
@@ -95,7 +97,7 @@ namespace UnityEngine.Networking
                         ? (_cancelar.IsCancellationRequested ? "Request aborted" : "Request timeout") : "Cannot connect to destination host");
                 }
                 op.isDone = true;
-            });
+            }).Wait();
             return op;
         }
 
@@ -119,7 +121,11 @@ namespace UnityEngine.Networking
                 Terminar(Result.Success, null);
                 return;
             }
-            using var pedido = new HttpRequestMessage(new HttpMethod(_metodo), _url);
+            // GEMINI_HOST set: Google's Gemini host is replaced by that address (the Gemini stand-in, stubs/Gemini).
+            const string google = "https://generativelanguage.googleapis.com";
+            string host = Environment.GetEnvironmentVariable(ServidorGemini.Variavel), url = _url;
+            if (!string.IsNullOrEmpty(host) && url.StartsWith(google + "/")) url = host.TrimEnd('/') + url.Substring(google.Length);
+            using var pedido = new HttpRequestMessage(new HttpMethod(_metodo), url);
             if (uploadHandler?.dados != null) pedido.Content = new ByteArrayContent(uploadHandler.dados);
             foreach (var c in _cabecalhos)
             {

@@ -71,7 +71,7 @@ public class ItemDrop : MonoBehaviour
         public bool m_equipped;
         public Vector2i m_gridPos;
         public SharedData m_shared = new SharedData();
-        public GameObject m_dropPrefab;
+        [NonSerialized] public GameObject m_dropPrefab;   // not copied with its prefab: Awake finds it
         public Dictionary<string, string> m_customData = new Dictionary<string, string>();
 
         public ItemData Clone()

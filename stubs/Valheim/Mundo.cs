@@ -152,10 +152,15 @@ public class ZNetView : MonoBehaviour
     // Runs the handler here, with this machine as sender, when the target is everybody or this machine.
     public void InvokeRPC(long targetID, string method, params object[] parameters)
     {
-        if (m_zdo == null || (targetID != Everybody && targetID != ZNet.LocalId)) return;
-        if (!s_rpcs.TryGetValue(this, out var rpcs) || !rpcs.TryGetValue(method, out Delegate f)) return;
+        if (targetID == Everybody || targetID == ZNet.LocalId) HandleRoutedRPC(ZNet.LocalId, method, parameters);
+    }
+
+    // Runs the handler with that sender (host hook: the host delivers another peer's RPC through it).
+    public void HandleRoutedRPC(long sender, string method, params object[] parameters)
+    {
+        if (m_zdo == null || !s_rpcs.TryGetValue(this, out var rpcs) || !rpcs.TryGetValue(method, out Delegate f)) return;
         var args = new object[parameters.Length + 1];
-        args[0] = ZNet.LocalId;
+        args[0] = sender;
         parameters.CopyTo(args, 1);
         try
         {

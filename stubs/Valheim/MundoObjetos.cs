@@ -365,6 +365,13 @@ public class TeleportWorld : MonoBehaviour
     private void OnEnable() => s_portais.Add(this);
     private void OnDisable() => s_portais.Remove(this);
 
+    // The local player stepping into it goes through.
+    private void Update()
+    {
+        Player p = Player.m_localPlayer;
+        if (p && !p.IsTeleporting() && Vector3.Distance(p.transform.position, transform.position) < 1f) Teleport(p);
+    }
+
     public string GetText() => m_nview && m_nview.IsValid() ? m_nview.GetZDO().GetString(ZDOVars.s_tag) : "";
 
     public void SetText(string text)

@@ -106,8 +106,13 @@ public class Character : MonoBehaviour, IDestructible
     public float GetRadius() => 0.5f;
     public Vector3 GetVelocity() => m_velocity;
 
+    // Its name, or the one its ZDO overrides it with.
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public string GetHoverName() => Localization.instance != null ? Localization.instance.Localize(m_name) : m_name;
+    public string GetHoverName()
+    {
+        string name = m_nview && m_nview.IsValid() ? m_nview.GetZDO().GetString(ZDOVars.s_overrideHoverName, m_name) : m_name;
+        return Localization.instance != null ? Localization.instance.Localize(name) : name;
+    }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public string GetHoverText() => GetHoverName();
@@ -389,7 +394,8 @@ public class Humanoid : Character
         return inventory.RemoveItem(item);
     }
 
-    // Swings the current weapon (bows use one ammo); a target within reach takes the hit at once.
+    // Swings the current weapon (bows use one ammo): the target, or with none the nearest thing in front that can be hit,
+    // takes the hit at once when within reach.
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool StartAttack(Character target, bool secondaryAttack)
     {
@@ -404,23 +410,48 @@ public class Humanoid : Character
         }
         m_currentAttack = weapon.m_shared.m_attack != null ? weapon.m_shared.m_attack.Clone() : new Attack();
         m_attackEnd = Time.time + 0.5f;
-        if (target && !target.IsDead()
-            && Vector3.Distance(GetCenterPoint(), target.GetCenterPoint()) <= m_currentAttack.m_attackRange + target.GetRadius() + GetRadius())
+        float reach = m_currentAttack.m_attackRange + GetRadius();
+        Collider col = null;
+        IDestructible victim = !target ? InFront(reach, out col)
+            : !target.IsDead() && Vector3.Distance(GetCenterPoint(), target.GetCenterPoint()) <= reach + target.GetRadius() ? target : null;
+        if (victim == null) return true;
+        Vector3 point = target ? target.GetCenterPoint() : col.ClosestPoint(GetCenterPoint());
+        var hit = new HitData
         {
-            var hit = new HitData
-            {
-                m_damage = weapon.GetDamage(),
-                m_point = target.GetCenterPoint(),
-                m_dir = (target.transform.position - transform.position).normalized,
-                m_skill = weapon.m_shared.m_skillType,
-                m_toolTier = (short)weapon.m_shared.m_toolTier,
-                m_blockable = true,
-            };
-            hit.m_damage.Modify(GetRandomSkillFactor(weapon.m_shared.m_skillType));
-            hit.SetAttacker(this);
-            target.Damage(hit);
-        }
+            m_damage = weapon.GetDamage(),
+            m_point = point,
+            m_dir = (point - transform.position).normalized,
+            m_skill = weapon.m_shared.m_skillType,
+            m_toolTier = (short)weapon.m_shared.m_toolTier,
+            m_blockable = true,
+            m_hitCollider = col,
+        };
+        hit.m_damage.Modify(GetRandomSkillFactor(weapon.m_shared.m_skillType));
+        hit.SetAttacker(this);
+        victim.Damage(hit);
         return true;
+    }
+
+    // The nearest collider within reach and 60 degrees of facing whose object takes damage, this one left out.
+    private IDestructible InFront(float reach, out Collider col)
+    {
+        IDestructible best = null;
+        col = null;
+        float bestDist = float.MaxValue;
+        Vector3 c = GetCenterPoint();
+        foreach (Collider k in Physics.OverlapSphere(c, reach, -1, QueryTriggerInteraction.Ignore))
+        {
+            IDestructible d = k.GetComponentInParent<IDestructible>();
+            Vector3 to = k.ClosestPoint(c) - c;
+            float dist = to.magnitude;
+            to.y = 0f;
+            if (d == null || d == (IDestructible)this || (d is Character ch && ch.IsDead()) || dist >= bestDist
+                || (to.sqrMagnitude > 0.01f && Vector3.Angle(to, transform.forward) > 60f)) continue;
+            best = d;
+            col = k;
+            bestDist = dist;
+        }
+        return best;
     }
 }
 
@@ -488,6 +519,14 @@ public class Player : Humanoid
             transform.rotation = m_teleportRot;
             m_teleporting = false;
         }
+    }
+
+    // The use key (E) on what the local player looks at: a press interacts, holding it keeps interacting (hold).
+    private void Update()
+    {
+        if (this != m_localPlayer || !m_hovering || !TakeInput()) return;
+        bool down = Input.GetKeyDown(KeyCode.E);
+        if (down || Input.GetKey(KeyCode.E)) m_hovering.GetComponentInParent<Interactable>()?.Interact(this, !down, false);
     }
 
     // Host hooks (the game's names): who this player is, and that it is the local one.

@@ -26,12 +26,14 @@ public class HitData
 
     public struct DamageTypes
     {
-        public float m_chop, m_pickaxe, m_fire;
+        public float m_blunt, m_slash, m_chop, m_pickaxe, m_fire;
 
-        public float GetTotalDamage() => m_chop + m_pickaxe + m_fire;
+        public float GetTotalDamage() => m_blunt + m_slash + m_chop + m_pickaxe + m_fire;
 
         public void Modify(float multiplier)
         {
+            m_blunt *= multiplier;
+            m_slash *= multiplier;
             m_chop *= multiplier;
             m_pickaxe *= multiplier;
             m_fire *= multiplier;
@@ -80,7 +82,7 @@ public class HitData
 
     public Character GetAttacker() => m_attacker ? m_attacker : null;
     public void SetAttacker(Character attacker) => m_attacker = attacker;
-    public float GetTotalPhysicalDamage() => m_damage.m_chop + m_damage.m_pickaxe;
+    public float GetTotalPhysicalDamage() => m_damage.m_blunt + m_damage.m_slash + m_damage.m_chop + m_damage.m_pickaxe;
     public float GetTotalElementalDamage() => m_damage.m_fire;
 }
 

@@ -89,9 +89,45 @@ public class BaseAI : MonoBehaviour
     public void StopMoving() => MoveTowards(Vector3.zero, false);
 }
 
+// Hunts the nearest enemy it sees within its view range and swings at it within reach, every two seconds at most.
 public class MonsterAI : BaseAI
 {
     public Character m_targetCreature;
+    private float m_nextAttack;
+
+    public override bool UpdateAI(float dt)
+    {
+        if (!base.UpdateAI(dt) || m_character.IsDead()) return false;
+        Character t = m_targetCreature;
+        if (!t || t.IsDead() || !IsEnemy(m_character, t) || Vector3.Distance(t.transform.position, transform.position) > m_viewRange)
+            m_targetCreature = t = FindEnemy();
+        if (!t)
+        {
+            StopMoving();
+            return true;
+        }
+        Humanoid h = m_character as Humanoid;
+        float reach = h?.GetCurrentWeapon()?.m_shared.m_attack?.m_attackRange ?? 1.5f;
+        if (!MoveTo(dt, t.transform.position, reach + 0.5f, false)) return true;
+        LookAt(t.GetCenterPoint());
+        if (h && Time.time >= m_nextAttack && h.StartAttack(t, false)) m_nextAttack = Time.time + 2f;
+        return true;
+    }
+
+    private Character FindEnemy()
+    {
+        Character best = null;
+        float bestDist = m_viewRange;
+        foreach (Character c in Character.GetAllCharacters())
+        {
+            float d = Vector3.Distance(c.transform.position, transform.position);
+            if (c.IsDead() || d >= bestDist || !IsEnemy(m_character, c)
+                || !CanSeeTarget(transform, m_character.m_eye.position, m_viewRange, m_viewAngle, true, false, c)) continue;
+            best = c;
+            bestDist = d;
+        }
+        return best;
+    }
 }
 
 public class AnimalAI : BaseAI { }

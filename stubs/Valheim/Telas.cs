@@ -142,6 +142,7 @@ public class InventoryGui : MonoBehaviour
     public Animator m_animator;
     public RectTransform m_container;
     public InventoryGrid m_containerGrid;
+    public InventoryGrid m_playerGrid;
     public TMP_Text m_containerName;
     public TMP_Text m_containerWeight;
     public TMP_Text m_armor;
@@ -159,14 +160,35 @@ public class InventoryGui : MonoBehaviour
         instance = this;
         if (!m_animator) m_animator = GetComponent<Animator>() ?? gameObject.AddComponent<Animator>();
         if (m_container) return;
-        // No screen given: a bare one (chest frame with its grid, name and weight; the player's armour and weight).
+        // No screen given: a bare one (chest frame with its grid, name and weight; the player's grid, armour and weight badges).
         m_container = Box("Container", transform);
         m_containerName = Text("Name", m_container);
         m_containerWeight = Text("Weight", m_container);
-        m_containerGrid = Box("Grid", m_container).gameObject.AddComponent<InventoryGrid>();
-        m_containerGrid.m_gridRoot = Box("Root", m_containerGrid.transform);
-        m_armor = Text("Armor", transform);
-        m_weight = Text("PlayerWeight", transform);
+        m_containerGrid = Grid("Grid", m_container);
+        m_playerGrid = Grid("PlayerGrid", transform);
+        m_armor = Badge("Armor");
+        m_weight = Badge("PlayerWeight");
+    }
+
+    // A grid whose cell clicks come here.
+    private InventoryGrid Grid(string name, Transform parent)
+    {
+        InventoryGrid g = Box(name, parent).gameObject.AddComponent<InventoryGrid>();
+        g.m_gridRoot = Box("Root", g.transform);
+        g.m_onSelected = OnSelectedItem;
+        g.m_onReleased = OnReleasedItem;
+        return g;
+    }
+
+    // An icon beside its number in a small frame.
+    private TMP_Text Badge(string name)
+    {
+        RectTransform b = Box(name, transform);
+        b.sizeDelta = new Vector2(90f, 40f);
+        Image icon = Box("Icon", b).gameObject.AddComponent<Image>();
+        icon.sprite = new Sprite();
+        icon.rectTransform.sizeDelta = new Vector2(32f, 32f);
+        return Text("Text", b);
     }
 
     private static RectTransform Box(string name, Transform parent)
@@ -183,11 +205,25 @@ public class InventoryGui : MonoBehaviour
         if (instance == this) instance = null;
     }
 
+    // Escape or Tab closes it; while shown, the player's grid, armour and weight, and the chest, are brought up to date.
     private void Update()
     {
         if (!m_visible) return;
-        UpdateContainer(Player.m_localPlayer);
-        UpdateContainerWeight(Player.m_localPlayer);
+        if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Tab))
+        {
+            Hide();
+            return;
+        }
+        Player player = Player.m_localPlayer;
+        if (player)
+        {
+            m_playerGrid.m_inventory = player.GetInventory();
+            m_playerGrid.UpdateGui(player, m_dragItem);
+            m_armor.text = Mathf.CeilToInt(player.GetBodyArmor()).ToString();
+            m_weight.text = Mathf.CeilToInt(player.GetInventory().GetTotalWeight()) + "/" + Mathf.CeilToInt(player.GetMaxCarryWeight());
+        }
+        UpdateContainer(player);
+        UpdateContainerWeight(player);
     }
 
     public static bool IsVisible() => instance && instance.m_visible;

@@ -74,7 +74,7 @@ public class Minimap : MonoBehaviour
     }
 
     public bool m_pinUpdateRequired;
-    private readonly List<PinData> m_pins = new List<PinData>();
+    public readonly List<PinData> m_pins = new List<PinData>();   // what the map shows (the host reads it)
 
     // The large map is never opened here.
     public static bool IsOpen() => false;
