@@ -36,6 +36,7 @@ namespace JarvisCompanion.Tests
             Bot.Status.Stamina.Usar(25f);
             Assert.Contains("Ragnar | 10/25", Rodar("wait 0.1", "screen"));
             Assert.Equal(0.5f, Hud.instance.GetComponentsInChildren<RectTransform>().Where(r => r.name == "Barra").ElementAt(1).anchorMax.x, 1);
+            Assert.Contains("[map] Ragnar (bot esperando) (0.7, -2)", Rodar("/bot ficar", "go 300 0", "wait 3", "screen"));
         }
 
         [Fact]

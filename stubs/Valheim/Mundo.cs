@@ -275,6 +275,14 @@ public class ZNetScene : MonoBehaviour
         if (instance == this) instance = null;
     }
 
+    // A non-persistent object left outside the zones loaded around the local player is gone, as the game removes it.
+    private void Update()
+    {
+        if (!Player.m_localPlayer || !ZoneSystem.instance) return;
+        foreach (ZNetView v in FindObjectsByType<ZNetView>(FindObjectsSortMode.None))
+            if (!v.m_persistent && v.IsValid() && !ZoneSystem.instance.IsZoneLoaded(v.transform.position)) Sumir(v.gameObject);
+    }
+
     public GameObject GetPrefab(string name) => GetPrefab(name.GetStableHashCode());
 
     public GameObject GetPrefab(int hash)
