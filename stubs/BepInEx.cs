@@ -19,12 +19,10 @@ namespace BepInEx
         {
             this.GUID = GUID;
             this.Name = Name;
-            this.Version = Version;
         }
 
         public string GUID { get; }
         public string Name { get; }
-        public string Version { get; }
     }
 
     public static class Paths
@@ -41,7 +39,7 @@ namespace BepInEx
         private BepInPlugin Info => (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin));
 
         // <ConfigPath>/<GUID>.cfg, made on first use.
-        public ConfigFile Config => _config ??= new ConfigFile(Path.Combine(Paths.ConfigPath, Info.GUID + ".cfg"), true);
+        public ConfigFile Config => _config ??= new ConfigFile(Path.Combine(Paths.ConfigPath, Info.GUID + ".cfg"));
         public ManualLogSource Logger => _logger ??= new ManualLogSource(Info.Name);
     }
 }
@@ -50,15 +48,15 @@ namespace BepInEx.Logging
 {
     public class ManualLogSource
     {
-        public ManualLogSource(string sourceName) { SourceName = sourceName; }
+        private readonly string _source;
 
-        public string SourceName { get; }
+        public ManualLogSource(string sourceName) { _source = sourceName; }
 
         public void LogInfo(object data) => Log("Info   ", data);
         public void LogWarning(object data) => Log("Warning", data);
         public void LogError(object data) => Log("Error  ", data);
 
-        private void Log(string level, object data) => System.Console.Out.WriteLine("[" + level + ":" + SourceName + "] " + data);
+        private void Log(string level, object data) => System.Console.Out.WriteLine("[" + level + ":" + _source + "] " + data);
     }
 }
 
@@ -68,11 +66,12 @@ namespace BepInEx.Configuration
     public class ConfigFile
     {
         private readonly Dictionary<(string, string), string> _read = new();
-        private readonly List<(string Section, string Key, string Description, object Entry, Func<string> Text)> _entries = new();
+        private readonly List<(string Section, string Key, string Description, Func<string> Text)> _entries = new();
+        private readonly string _path;
 
-        public ConfigFile(string configPath, bool saveOnInit)
+        public ConfigFile(string configPath)
         {
-            ConfigFilePath = configPath;
+            _path = configPath;
             if (!File.Exists(configPath)) return;
             string section = "";
             foreach (string raw in File.ReadAllLines(configPath))
@@ -84,12 +83,8 @@ namespace BepInEx.Configuration
             }
         }
 
-        public string ConfigFilePath { get; }
-
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
-            foreach (var e in _entries)
-                if (e.Section == section && e.Key == key) return (ConfigEntry<T>)e.Entry;
             T value = defaultValue;
             if (_read.TryGetValue((section, key), out string text))
             {
@@ -97,7 +92,7 @@ namespace BepInEx.Configuration
                 catch (Exception) { }   // unreadable: the default stays
             }
             var entry = new ConfigEntry<T>(this, value);
-            _entries.Add((section, key, description, entry, () => Write(entry.Value)));
+            _entries.Add((section, key, description, () => Write(entry.Value)));
             Save();
             return entry;
         }
@@ -111,9 +106,8 @@ namespace BepInEx.Configuration
                 foreach (var e in g)
                     sb.Append("## ").Append((e.Description ?? "").Replace('\n', ' ')).Append('\n').Append(e.Key).Append(" = ").Append(e.Text()).Append("\n\n");
             }
-            string dir = Path.GetDirectoryName(ConfigFilePath);
-            if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
-            File.WriteAllText(ConfigFilePath, sb.ToString());
+            Directory.CreateDirectory(Path.GetDirectoryName(_path));
+            File.WriteAllText(_path, sb.ToString());
         }
 
         private static object Parse(Type t, string s)
@@ -168,11 +162,11 @@ namespace BepInEx.Configuration
         }
 
         // The main key went down this frame while every modifier is held.
-        public bool IsDown() => _main != KeyCode.None && Input.GetKeyDown(_main) && (_modifiers ?? new KeyCode[0]).All(Input.GetKey);
+        public bool IsDown() => _main != KeyCode.None && Input.GetKeyDown(_main) && _modifiers.All(Input.GetKey);
 
         // "J", "J + LeftControl"; "Not set" for none.
         public override string ToString() =>
-            _main == KeyCode.None ? "Not set" : string.Join(" + ", new[] { _main }.Concat(_modifiers ?? new KeyCode[0]));
+            _main == KeyCode.None ? "Not set" : string.Join(" + ", new[] { _main }.Concat(_modifiers));
 
         public static KeyboardShortcut Deserialize(string text)
         {

@@ -43,7 +43,7 @@ public sealed class ServidorGemini : IDisposable
             var pedido = c.Request;
             string corpo = new System.IO.StreamReader(pedido.InputStream, Encoding.UTF8).ReadToEnd();
             Match m = Regex.Match(pedido.Url.AbsolutePath, "^/v1beta/models/([^/:]+):generateContent$");
-            string chave = pedido.Headers["x-goog-api-key"] ?? pedido.QueryString["key"];
+            string chave = pedido.Headers["x-goog-api-key"];
             string texto = m.Success && pedido.HttpMethod == "POST" ? Responder(corpo, m.Groups[1].Value) : null;
             (int codigo, string json) = !m.Success || pedido.HttpMethod != "POST" ? Erro(404, "Method not found.", "NOT_FOUND")
                 : chave != _chave ? Erro(403, "API key not valid. Please pass a valid API key.", "PERMISSION_DENIED")

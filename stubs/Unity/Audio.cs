@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's audio (AudioClip, AudioSource, AudioListener, UnityEngine.Audio mixer): clips know their length,
 // a playing source runs for the clip's length in game time; no sound is made. Not Unity's code.
 using System;
-using System.Collections.Generic;
 using System.Text;
 using UnityEngine.Audio;
 
@@ -16,14 +15,13 @@ namespace UnityEngine
 
     public static class AudioListener
     {
-        public static bool pause { get; set; }
+        public static bool pause { get; }
     }
 
     public sealed class AudioClip : Object
     {
         public int samples { get; private set; }
         public int frequency { get; private set; }
-        public int channels { get; private set; }
         public AudioDataLoadState loadState { get; private set; }
         public float length => frequency > 0 ? samples / (float)frequency : 0f;
 
@@ -36,7 +34,7 @@ namespace UnityEngine
         // Reads a file's bytes: WAV from its header (data bytes / block size); MP3 and Ogg estimated from the size at 128/160 kbit/s.
         internal static AudioClip Decode(byte[] b, AudioType type)
         {
-            var clip = new AudioClip { name = "", frequency = 44100, channels = 2, loadState = AudioDataLoadState.Failed };
+            var clip = new AudioClip { name = "", frequency = 44100, loadState = AudioDataLoadState.Failed };
             b ??= new byte[0];
             if (type == AudioType.WAV)
             {
@@ -49,7 +47,6 @@ namespace UnityEngine
                     long tam = BitConverter.ToUInt32(b, i + 4);
                     if (id == "fmt " && i + 24 <= b.Length)
                     {
-                        clip.channels = BitConverter.ToUInt16(b, i + 10);
                         clip.frequency = (int)BitConverter.ToUInt32(b, i + 12);
                         bloco = BitConverter.ToUInt16(b, i + 20);
                     }
@@ -101,7 +98,7 @@ namespace UnityEngine
 
         public bool isPlaying => _tocando && clip && enabled && gameObject && gameObject.activeInHierarchy && (loop || Posicao < clip.length);
 
-        // Position in the clip in seconds; setting it moves the playback point.
+        // Position in the clip in seconds.
         public float time
         {
             get
@@ -109,13 +106,12 @@ namespace UnityEngine
                 if (!_tocando || !clip || clip.length <= 0f) return 0f;
                 return loop ? Posicao % clip.length : Math.Min(Posicao, clip.length);
             }
-            set => _inicio = Time.time - value / Math.Max(Math.Abs(pitch), 0.0001f);
         }
 
+        // Setting it moves the playback point (the mod only sets it).
         public int timeSamples
         {
-            get => clip ? (int)(time * clip.frequency) : 0;
-            set { if (clip && clip.frequency > 0) time = value / (float)clip.frequency; }
+            set { if (clip && clip.frequency > 0) _inicio = Time.time - value / (float)clip.frequency / Math.Max(Math.Abs(pitch), 0.0001f); }
         }
     }
 }
@@ -124,12 +120,9 @@ namespace UnityEngine.Audio
 {
     public class AudioMixerGroup : Object { }
 
+    // A mixer without groups.
     public class AudioMixer : Object
     {
-        // Host-set: the mixer's groups, matched by name.
-        public readonly List<AudioMixerGroup> StandInGroups = new List<AudioMixerGroup>();
-
-        public AudioMixerGroup[] FindMatchingGroups(string subPath)
-            => StandInGroups.FindAll(g => g && (g.name ?? "").IndexOf(subPath ?? "", StringComparison.OrdinalIgnoreCase) >= 0).ToArray();
+        public AudioMixerGroup[] FindMatchingGroups(string subPath) => new AudioMixerGroup[0];
     }
 }

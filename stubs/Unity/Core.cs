@@ -42,7 +42,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => Alive(o);
 
         public static T Instantiate<T>(T original) where T : Object => (T)CoreRuntime.Clone(original, null, true, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)CoreRuntime.Clone(original, parent, false, null, null);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
             => (T)CoreRuntime.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -55,15 +54,10 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) { } // one scene only: nothing is unloaded
 
         public static T FindAnyObjectByType<T>() where T : Object => CoreRuntime.Find<T>(false).FirstOrDefault();
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object
-        {
-            T[] r = CoreRuntime.Find<T>(false).ToArray();
-            if (sortMode == FindObjectsSortMode.InstanceID) Array.Sort(r, (a, b) => a.si_id.CompareTo(b.si_id));
-            return r;
-        }
+        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => CoreRuntime.Find<T>(false).ToArray();
     }
 
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
@@ -99,10 +93,11 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            Type tt = components?.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform);
+            // A RectTransform among them takes the plain Transform's place.
+            Type tt = components.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform);
             Attach((Component)Activator.CreateInstance(tt, true));
             CoreRuntime.s_all.Add(this);
-            foreach (Type t in components ?? Type.EmptyTypes)
+            foreach (Type t in components)
                 if (t != tt) AddComponent(t);
         }
 
@@ -135,13 +130,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-            {
-                Debug.LogError("AddComponent: " + componentType + " is not a component type that can be added.");
-                return null;
-            }
-            if (typeof(Transform).IsAssignableFrom(componentType))
-                return componentType.IsInstanceOfType(si_transform) ? si_transform : CoreRuntime.ReplaceTransform(this, componentType);
             Component c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);
             if (c is MonoBehaviour mb && activeInHierarchy) CoreRuntime.Wake(mb);
@@ -155,7 +143,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type) => si_components.FirstOrDefault(type.IsInstanceOfType);
         public Component GetComponent(string type) => si_components.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type);
         public T[] GetComponents<T>() => si_components.OfType<T>().ToArray();
 
@@ -164,12 +151,12 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Tree(includeInactive).SelectMany(g => g.si_components).OfType<T>().ToArray();
 
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive)
+        // Active objects only, from this one up.
+        public T GetComponentInParent<T>()
         {
             for (Transform t = si_transform; t is not null; t = t.si_parent)
             {
-                if (!includeInactive && !t.si_go.activeInHierarchy) continue;
+                if (!t.si_go.activeInHierarchy) continue;
                 foreach (Component c in t.si_go.si_components)
                     if (c is T r) return r;
             }
@@ -196,7 +183,7 @@ namespace UnityEngine
         public T GetComponent<T>() => si_go.GetComponent<T>();
         public T GetComponentInChildren<T>() => si_go.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => si_go.GetComponentInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => si_go.GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>() => si_go.GetComponentInParent<T>();
         public T[] GetComponentsInChildren<T>() => si_go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => si_go.GetComponentsInChildren<T>(includeInactive);
     }
@@ -219,17 +206,13 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => si_enabled && si_go is not null && si_go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal bool si_awoken, si_started, si_onEnabled; // si_onEnabled: OnEnable ran and OnDisable has not: the loop updates it
-        internal CoreRuntime.Messages si_msgs;
 
         public Coroutine StartCoroutine(IEnumerator routine) => CoreRuntime.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_owner == this) routine.m_done = true; }
         public void StopAllCoroutines() => CoreRuntime.StopCoroutines(this);
     }
 }

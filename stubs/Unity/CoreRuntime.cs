@@ -20,8 +20,6 @@ namespace UnityEngine
         internal bool m_done;
         internal int m_frame;
         internal double m_until = -1;
-        internal Coroutine m_waitCo;
-        internal AsyncOperation m_waitOp;
         internal Coroutine() { }
     }
 
@@ -31,12 +29,8 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    // Finishes when isDone turns true (set by whoever runs the operation, from any thread).
-    public class AsyncOperation : YieldInstruction
-    {
-        volatile bool si_done;
-        public bool isDone { get => si_done; internal set => si_done = value; }
-    }
+    // Handed back already done (the stand-in's web requests finish before they return).
+    public class AsyncOperation : YieldInstruction { }
 
     internal static class CoreRuntime
     {
@@ -46,41 +40,20 @@ namespace UnityEngine
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<(Object obj, double at)> s_pending = new List<(Object, double)>();
 
-        // ---- messages, found by reflection on each type (cached) ----
-        internal sealed class Messages
-        {
-            public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy;
-        }
+        // ---- messages: a parameterless method of that name, found by reflection on each type (cached) ----
+        static readonly Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
 
-        static readonly Dictionary<Type, Messages> s_msgCache = new Dictionary<Type, Messages>();
-
-        static Messages MessagesOf(Type type)
+        // Runs one message; an exception is logged and the loop goes on, as in Unity. A message that returns an IEnumerator runs as a coroutine.
+        static void Call(Object target, string message)
         {
-            if (s_msgCache.TryGetValue(type, out Messages m)) return m;
-            MethodInfo F(string n)
+            Type type = target.GetType();
+            if (!s_messages.TryGetValue((type, message), out MethodInfo mi))
             {
-                for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
-                {
-                    MethodInfo mi = t.GetMethod(n, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
-                        null, Type.EmptyTypes, null);
-                    if (mi != null && !mi.IsAbstract) return mi;
-                }
-                return null;
+                // Private ones too, so each class of the chain below MonoBehaviour/ScriptableObject is asked in turn.
+                for (Type t = type; mi == null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+                    mi = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                s_messages[(type, message)] = mi;
             }
-            m = new Messages
-            {
-                Awake = F("Awake"), OnEnable = F("OnEnable"), Start = F("Start"), Update = F("Update"), FixedUpdate = F("FixedUpdate"),
-                LateUpdate = F("LateUpdate"), OnDisable = F("OnDisable"), OnDestroy = F("OnDestroy"),
-            };
-            s_msgCache[type] = m;
-            return m;
-        }
-
-        static Messages Msgs(MonoBehaviour mb) => mb.si_msgs ??= MessagesOf(mb.GetType());
-
-        // Runs one message; an exception is logged and the loop goes on, as in Unity.
-        static void Call(Object target, MethodInfo mi)
-        {
             if (mi == null) return;
             try
             {
@@ -93,9 +66,8 @@ namespace UnityEngine
 
         internal static void AssetAwake(ScriptableObject so)
         {
-            Messages m = MessagesOf(so.GetType());
-            Call(so, m.Awake);
-            Call(so, m.OnEnable);
+            Call(so, "Awake");
+            Call(so, "OnEnable");
         }
 
         // ---- active state ----
@@ -104,7 +76,7 @@ namespace UnityEngine
             if (!mb.si_awoken)
             {
                 mb.si_awoken = true;
-                Call(mb, Msgs(mb).Awake);
+                Call(mb, "Awake");
             }
             if (mb.si_enabled && Object.Alive(mb) && mb.si_go.activeInHierarchy) Enable(mb);
         }
@@ -113,14 +85,14 @@ namespace UnityEngine
         {
             if (mb.si_onEnabled) return;
             mb.si_onEnabled = true;
-            Call(mb, Msgs(mb).OnEnable);
+            Call(mb, "OnEnable");
         }
 
         internal static void Disable(MonoBehaviour mb)
         {
             if (!mb.si_onEnabled) return;
             mb.si_onEnabled = false;
-            Call(mb, Msgs(mb).OnDisable);
+            Call(mb, "OnDisable");
         }
 
         // go's activeInHierarchy just turned to 'now': wake/enable or disable it and its active descendants.
@@ -144,23 +116,6 @@ namespace UnityEngine
                 if (t.si_go.si_active && !t.si_go.si_destroyed && t.si_go.activeInHierarchy == now) ActiveChanged(t.si_go, now);
         }
 
-        // AddComponent of a Transform subtype (e.g. RectTransform): it takes the plain Transform's place.
-        internal static Transform ReplaceTransform(GameObject go, Type type)
-        {
-            Transform old = go.si_transform, t = (Transform)Activator.CreateInstance(type, true);
-            t.si_pos = old.si_pos;
-            t.si_rot = old.si_rot;
-            t.si_scale = old.si_scale;
-            t.si_parent = old.si_parent;
-            if (old.si_parent is not null) old.si_parent.si_children[old.si_parent.si_children.IndexOf(old)] = t;
-            t.si_children.AddRange(old.si_children);
-            foreach (Transform c in t.si_children) c.si_parent = t;
-            go.si_components.Remove(old);
-            old.si_destroyed = true;
-            go.Attach(t);
-            return t;
-        }
-
         // ---- finding ----
         internal static IEnumerable<T> Find<T>(bool includeInactive) where T : Object
         {
@@ -180,11 +135,12 @@ namespace UnityEngine
             s_pending.Add((obj, StandInLoop.s_time + Math.Max(0f, t)));
         }
 
-        internal static void RunPendingDestroys(bool all)
+        // Destroys due now; one may ask for more (from OnDestroy), so it goes round again.
+        internal static void RunPendingDestroys()
         {
             for (int guard = 0; guard < 100 && s_pending.Count > 0; guard++)
             {
-                var due = s_pending.Where(p => all || p.at <= StandInLoop.s_time + 1e-6).ToList();
+                var due = s_pending.Where(p => p.at <= StandInLoop.s_time + 1e-6).ToList();
                 if (due.Count == 0) return;
                 s_pending.RemoveAll(due.Contains);
                 foreach (var p in due) DestroyNow(p.obj);
@@ -194,60 +150,44 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj is null || obj.si_destroyed || obj.si_dying) return;
+            obj.si_dying = true;
             switch (obj)
             {
                 case GameObject go:
                     List<GameObject> tree = go.Tree(true).ToList();
                     foreach (GameObject g in tree) g.si_dying = true;
-                    foreach (GameObject g in tree)
-                        foreach (MonoBehaviour mb in g.si_components.OfType<MonoBehaviour>().ToArray())
-                        {
-                            Disable(mb);
-                            StopCoroutines(mb);
-                        }
-                    foreach (GameObject g in tree)
-                        foreach (MonoBehaviour mb in g.si_components.OfType<MonoBehaviour>().ToArray())
-                            if (mb.si_awoken) Call(mb, Msgs(mb).OnDestroy);
+                    Gone(tree.SelectMany(g => g.si_components).ToList());
                     go.si_transform.si_parent?.si_children.Remove(go.si_transform);
                     foreach (GameObject g in tree)
                     {
                         g.si_destroyed = true;
-                        foreach (Component c in g.si_components) Gone(c);
                         s_all.Remove(g);
                     }
                     break;
-                case Transform t:
-                    Debug.LogError("Can't destroy Transform component of '" + t.name + "'. Destroy the game object instead.");
-                    break;
                 case Component c:
-                    c.si_dying = true;
-                    if (c is MonoBehaviour m)
-                    {
-                        Disable(m);
-                        StopCoroutines(m);
-                        if (m.si_awoken) Call(m, Msgs(m).OnDestroy);
-                    }
+                    Gone(new List<Component> { c });
                     c.si_go.si_components.Remove(c);
-                    Gone(c);
                     break;
                 case ScriptableObject so:
-                    so.si_dying = true;
-                    Messages ms = MessagesOf(so.GetType());
-                    Call(so, ms.OnDisable);
-                    Call(so, ms.OnDestroy);
-                    so.si_destroyed = true;
+                    Call(so, "OnDisable");
+                    Call(so, "OnDestroy");
                     s_assets.Remove(so);
-                    break;
+                    goto default;
                 default:
                     obj.si_destroyed = true;
                     break;
             }
         }
 
-        static void Gone(Component c)
+        // Components being destroyed: OnDisable for each behaviour, then OnDestroy for those that woke; then they are gone.
+        static void Gone(List<Component> cs)
         {
-            c.si_destroyed = true;
-            if (c is MonoBehaviour mb)
+            List<MonoBehaviour> mbs = cs.OfType<MonoBehaviour>().ToList();
+            foreach (MonoBehaviour mb in mbs) Disable(mb);
+            foreach (MonoBehaviour mb in mbs)
+                if (mb.si_awoken) Call(mb, "OnDestroy");
+            foreach (Component c in cs) c.si_destroyed = true;
+            foreach (MonoBehaviour mb in mbs)
             {
                 mb.si_onEnabled = false;
                 StopCoroutines(mb);
@@ -257,11 +197,6 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
-            if (routine == null)
-            {
-                Debug.LogError("StartCoroutine: routine is null.");
-                return null;
-            }
             if (!Object.Alive(mb) || !mb.si_go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
@@ -281,13 +216,10 @@ namespace UnityEngine
         }
 
         // Runs the coroutine until its next wait: null (next frame), WaitForSeconds (game time),
-        // AsyncOperation (isDone), Coroutine (its end) or a nested IEnumerator (run in place).
+        // AsyncOperation (done: the next coroutine step) or a nested IEnumerator (run in place).
         static void Advance(Coroutine co)
         {
-            co.m_frame = 0;
             co.m_until = -1;
-            co.m_waitCo = null;
-            co.m_waitOp = null;
             while (!co.m_done)
             {
                 IEnumerator top = co.m_stack.Peek();
@@ -309,8 +241,7 @@ namespace UnityEngine
                 switch (top.Current)
                 {
                     case WaitForSeconds w: co.m_until = StandInLoop.s_time + w.m_Seconds; return;
-                    case Coroutine c: co.m_waitCo = c; return;
-                    case AsyncOperation op: co.m_waitOp = op; return;
+                    case AsyncOperation: co.m_frame = Time.frameCount; return;
                     case IEnumerator e: co.m_stack.Push(e); continue;
                     default: co.m_frame = Time.frameCount + 1; return;
                 }
@@ -323,17 +254,15 @@ namespace UnityEngine
             {
                 if (co.m_done) continue;
                 if (!Object.Alive(co.m_owner) || !co.m_owner.si_go.activeInHierarchy) { co.m_done = true; continue; }
-                bool ready = co.m_waitCo != null ? co.m_waitCo.m_done
-                    : co.m_waitOp != null ? co.m_waitOp.isDone
-                    : co.m_until >= 0 ? StandInLoop.s_time >= co.m_until - 1e-5
-                    : Time.frameCount >= co.m_frame;
+                bool ready = co.m_until >= 0 ? StandInLoop.s_time >= co.m_until - 1e-5 : Time.frameCount >= co.m_frame;
                 if (ready) Advance(co);
             }
             s_coroutines.RemoveAll(c => c.m_done);
         }
 
         // ---- the frame's message phases ----
-        internal static void RunPhase(Func<Messages, MethodInfo> pick)
+        // Start for behaviours that are enabled and have not started, then the message (if any) for every started one.
+        internal static void RunPhase(string message)
         {
             MonoBehaviour[] all = s_behaviours.ToArray();
             foreach (MonoBehaviour mb in all)
@@ -341,12 +270,12 @@ namespace UnityEngine
                 if (mb.si_onEnabled && !mb.si_started && !mb.si_destroyed)
                 {
                     mb.si_started = true;
-                    Call(mb, Msgs(mb).Start);
+                    Call(mb, "Start");
                 }
             }
-            if (pick == null) return;
+            if (message == null) return;
             foreach (MonoBehaviour mb in all)
-                if (mb.si_onEnabled && mb.si_started && !mb.si_destroyed) Call(mb, pick(Msgs(mb)));
+                if (mb.si_onEnabled && mb.si_started && !mb.si_destroyed) Call(mb, message);
         }
 
         internal static void Compact() => s_behaviours.RemoveAll(b => b.si_destroyed);
@@ -444,7 +373,7 @@ namespace UnityEngine
         }
 
         // Copies fields the way Unity's serializer would: public or [SerializeField] fields of serializable types,
-        // deep (arrays, List<T>, [Serializable] classes); references to objects of the copied hierarchy point at the copies.
+        // deep (arrays, List<T>, [Serializable] classes; structs as they are); references to objects of the copied hierarchy point at the copies.
         // Stand-in types (this assembly) copy all their fields. Other fields keep the values a new instance starts with.
         internal sealed class Copier
         {
@@ -489,76 +418,49 @@ namespace UnityEngine
                 return t.IsSerializable && !(t.Namespace ?? "").StartsWith("System");
             }
 
+            // The fields of 'to's type and its bases, up to Unity's own classes (or object).
             public void Fields(object from, object to)
             {
                 for (Type t = to.GetType(); !Core(t); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (Serialized(f)) f.SetValue(to, Copy(f.GetValue(from), 0));
+                        if (Serialized(f)) f.SetValue(to, Copy(f.GetValue(from)));
             }
 
-            object Copy(object v, int depth)
+            object Copy(object v)
             {
                 if (v is null) return null;
                 if (v is Object o) return m_map.TryGetValue(o, out Object c) ? c : o;
                 Type t = v.GetType();
-                if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate || v is MemberInfo || depth > 10) return v;
-                if (t.IsValueType)
-                {
-                    if ((t.Namespace ?? "").StartsWith("System") || !HasRefs(t) || t.Assembly != Stubs && !t.IsSerializable) return v;
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                        if (!f.FieldType.IsPrimitive && !f.FieldType.IsEnum) f.SetValue(v, Copy(f.GetValue(v), depth + 1));
-                    return v;
-                }
+                if (t.IsValueType || v is string) return v;
                 if (m_done.TryGetValue(v, out object prev)) return prev;
                 if (v is Array a)
                 {
                     Type et = t.GetElementType();
-                    if (a.Rank != 1 || et.IsPrimitive) return m_done[v] = a.Clone();
-                    Array b = Array.CreateInstance(et, IsDelegate(et) ? 0 : a.Length);
+                    if (et.IsPrimitive) return m_done[v] = a.Clone();
+                    Array b = Array.CreateInstance(et, a.Length);
                     m_done[v] = b;
-                    for (int i = 0; i < b.Length; i++) b.SetValue(Copy(a.GetValue(i), depth + 1), i);
+                    for (int i = 0; i < b.Length; i++) b.SetValue(Copy(a.GetValue(i)), i);
                     return b;
                 }
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     IList n = (IList)Activator.CreateInstance(t);
                     m_done[v] = n;
-                    if (!IsDelegate(t.GetGenericArguments()[0]))
-                        foreach (object e in (IList)v) n.Add(Copy(e, depth + 1));
-                    return n;
-                }
-                object cmp = t.GetProperty("Comparer")?.GetValue(v);
-                if (v is IDictionary d)
-                {
-                    IDictionary n = (IDictionary)(cmp != null ? Activator.CreateInstance(t, cmp) : Fresh(t));
-                    m_done[v] = n;
-                    foreach (DictionaryEntry e in d) n[Copy(e.Key, depth + 1)] = Copy(e.Value, depth + 1);
+                    foreach (object e in (IList)v) n.Add(Copy(e));
                     return n;
                 }
                 if ((t.Namespace ?? "").StartsWith("System"))
                 {
-                    // Other collections (HashSet, Queue...) get a copy of their own; other system objects are shared.
+                    // Other collections (Dictionary, HashSet...) get a copy of their own, with the same comparer; other system objects are shared.
                     if (v is not IEnumerable) return v;
-                    try { return m_done[v] = cmp != null ? Activator.CreateInstance(t, v, cmp) : Activator.CreateInstance(t, v); }
-                    catch (Exception) { return v; }
+                    object cmp = t.GetProperty("Comparer")?.GetValue(v);
+                    return m_done[v] = cmp != null ? Activator.CreateInstance(t, v, cmp) : Activator.CreateInstance(t, v);
                 }
                 if (t.Assembly != Stubs && !t.IsSerializable) return v;
                 object copy = Fresh(t);
                 m_done[v] = copy;
-                for (Type k = t; k != null && k != typeof(object); k = k.BaseType)
-                    foreach (FieldInfo f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (Serialized(f)) f.SetValue(copy, Copy(f.GetValue(v), depth + 1));
+                Fields(v, copy);
                 return copy;
-            }
-
-            static readonly Dictionary<Type, bool> s_refs = new Dictionary<Type, bool>();
-
-            static bool HasRefs(Type t)
-            {
-                if (!s_refs.TryGetValue(t, out bool r))
-                    s_refs[t] = r = t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                        .Any(f => !f.FieldType.IsPrimitive && !f.FieldType.IsEnum);
-                return r;
             }
         }
     }

@@ -16,7 +16,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => si_pos; set => si_pos = value; }
         public Quaternion localRotation { get => si_rot; set => si_rot = value.normalized; }
         public Vector3 localScale { get => si_scale; set => si_scale = value; }
-        public Vector3 localEulerAngles { get => si_rot.eulerAngles; set => si_rot = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -30,13 +29,11 @@ namespace UnityEngine
             set => si_rot = (si_parent is null ? value : Quaternion.Inverse(si_parent.rotation) * value).normalized;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => si_parent is null ? si_scale : Vector3.Scale(si_parent.lossyScale, si_scale);
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
-        public Transform parent { get => si_parent; set => SetParent(value, true); }
+        public Transform parent => si_parent;
         public Transform root { get { Transform t = this; while (t.si_parent is not null) t = t.si_parent; return t; } }
         public int childCount => si_children.Count;
         public Transform GetChild(int index) => si_children[index];
@@ -55,21 +52,11 @@ namespace UnityEngine
             return new Vector3(Div(p.x, si_scale.x), Div(p.y, si_scale.y), Div(p.z, si_scale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent is not null && parent.si_destroyed) parent = null;
-            if (parent is not null && parent.IsChildOf(this))
-            {
-                Debug.LogError("SetParent: '" + parent.name + "' is a child of '" + name + "'.");
-                return;
-            }
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             bool was = si_go.activeInHierarchy;
@@ -116,6 +103,5 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 }

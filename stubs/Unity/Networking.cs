@@ -37,7 +37,7 @@ namespace UnityEngine.Networking
         public bool compressed { get; set; }
         public bool streamAudio { get; set; }
 
-        public DownloadHandlerAudioClip(string url, AudioType audioType) { _tipo = audioType; }
+        public DownloadHandlerAudioClip(AudioType audioType) { _tipo = audioType; }
 
         internal override void Receber(byte[] data)
         {
@@ -53,18 +53,17 @@ namespace UnityEngine.Networking
     public static class UnityWebRequestMultimedia
     {
         public static UnityWebRequest GetAudioClip(string uri, AudioType audioType)
-            => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAudioClip(uri, audioType) };
+            => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAudioClip(audioType) };
     }
 
     public class UnityWebRequest : IDisposable
     {
-        // InProgress until the answer is in; ProtocolError: an HTTP answer of 400 or more.
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
+        // ProtocolError: an HTTP answer of 400 or more.
+        public enum Result { Success = 1, ConnectionError, ProtocolError }
 
         static readonly HttpClient s_http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         readonly string _url, _metodo;
         readonly Dictionary<string, string> _cabecalhos = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        readonly CancellationTokenSource _cancelar = new CancellationTokenSource();
 
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
@@ -84,21 +83,12 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             // Done before it returns: the host's frames don't follow the wall clock, so a request takes no game time.
-            var op = new UnityWebRequestAsyncOperation();
-            Task.Run(async () =>
+            try { Task.Run(Enviar).Wait(); }
+            catch (AggregateException e)
             {
-                try
-                {
-                    await Enviar();
-                }
-                catch (Exception e)
-                {
-                    Terminar(Result.ConnectionError, e is OperationCanceledException
-                        ? (_cancelar.IsCancellationRequested ? "Request aborted" : "Request timeout") : "Cannot connect to destination host");
-                }
-                op.isDone = true;
-            }).Wait();
-            return op;
+                Terminar(Result.ConnectionError, e.InnerException is OperationCanceledException ? "Request timeout" : "Cannot connect to destination host");
+            }
+            return new UnityWebRequestAsyncOperation();
         }
 
         void Terminar(Result r, string erro)
@@ -135,7 +125,7 @@ namespace UnityEngine.Networking
                 }
                 else pedido.Headers.TryAddWithoutValidation(c.Key, c.Value);
             }
-            using var prazo = CancellationTokenSource.CreateLinkedTokenSource(_cancelar.Token);
+            using var prazo = new CancellationTokenSource();
             if (timeout > 0) prazo.CancelAfter(TimeSpan.FromSeconds(timeout));
             using HttpResponseMessage resposta = await s_http.SendAsync(pedido, prazo.Token);
             byte[] corpo = await resposta.Content.ReadAsByteArrayAsync();
@@ -145,15 +135,14 @@ namespace UnityEngine.Networking
             else Terminar(Result.Success, null);
         }
 
-        // Local path of a file:// address (or of a plain rooted path); null for anything else.
+        // Local path of a file:// address ("C:/..." on Windows); null for anything else.
         static string Arquivo(string url)
         {
-            if (string.IsNullOrEmpty(url)) return null;
-            if (!url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) return url.Contains("://") || !Path.IsPathRooted(url) ? null : url;
+            if (!url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) return null;
             string p = url.Substring(5).TrimStart('/');
             return p.Length > 1 && p[1] == ':' ? p : "/" + p;
         }
 
-        public void Dispose() => _cancelar.Cancel();
+        public void Dispose() { }
     }
 }

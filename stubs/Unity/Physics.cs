@@ -41,12 +41,12 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
 
+    // point: where the ray (a sphere cast's centre) is when it touches.
     public struct RaycastHit
     {
-        public Vector3 point, normal;
+        public Vector3 point;
         public float distance;
         public Collider collider { get; set; }
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public struct Bounds
@@ -66,7 +66,7 @@ namespace UnityEngine
     // Base shape: a box of local size 1 at the transform (what a MeshCollider without a mesh stands for).
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
+        public bool enabled { get; } = true;
         public bool isTrigger { get; set; }
         internal virtual Vector3 Centro => Vector3.zero;
         internal virtual Vector3 Tamanho => Vector3.one;
@@ -96,18 +96,15 @@ namespace UnityEngine
 
         // Distance t along the unit direction d at which a sphere of radius r from o first touches the shape
         // (r = 0: a ray). Shapes that already hold the start are not hit, as in Unity.
-        internal virtual bool Cast(Vector3 o, Vector3 d, float r, out float t, out Vector3 n)
+        internal virtual bool Cast(Vector3 o, Vector3 d, float r, out float t)
         {
             t = 0f;
-            n = Vector3.zero;
             // Ray in the box's local space: o + d*t maps to lo + ld*t, so t stays in world units.
             Vector3 lo = transform.InverseTransformPoint(o), ld = transform.InverseTransformPoint(o + d) - lo;
             Vector3 s = transform.lossyScale, c = Centro, h = Tamanho * 0.5f;
             float[] po = { lo.x, lo.y, lo.z }, pd = { ld.x, ld.y, ld.z };
             float[] mn = { c.x - h.x, c.y - h.y, c.z - h.z }, mx = { c.x + h.x, c.y + h.y, c.z + h.z }, sc = { s.x, s.y, s.z };
             float t0 = float.MinValue, t1 = float.MaxValue;
-            int eixo = -1;
-            float lado = 0f;
             bool dentro = true;
             for (int i = 0; i < 3; i++)
             {
@@ -120,31 +117,65 @@ namespace UnityEngine
                     continue;
                 }
                 float ta = (a - po[i]) / pd[i], tb = (b - po[i]) / pd[i];
-                float sinal = -1f;
-                if (ta > tb) { (ta, tb) = (tb, ta); sinal = 1f; }
-                if (ta > t0) { t0 = ta; eixo = i; lado = sinal; }
+                if (ta > tb) (ta, tb) = (tb, ta);
+                t0 = Math.Max(t0, ta);
                 t1 = Math.Min(t1, tb);
             }
-            if (dentro || eixo < 0 || t0 > t1 || t0 < 0f) return false;
+            if (dentro || t0 > t1 || t0 < 0f) return false;
             t = t0;
-            Vector3 ln = new Vector3(eixo == 0 ? lado : 0f, eixo == 1 ? lado : 0f, eixo == 2 ? lado : 0f);
-            n = (transform.TransformPoint(c + ln) - transform.TransformPoint(c)).normalized;
             return true;
         }
 
         internal float Escala { get { Vector3 s = transform.lossyScale; return Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
 
-        internal static bool CastEsfera(Vector3 o, Vector3 d, Vector3 c, float raio, out float t, out Vector3 n)
+        // Sphere and capsule: the points within r of the segment a-b (a sphere's segment is its centre).
+        internal static Vector3 NoSegmento(Vector3 a, Vector3 b, Vector3 p)
+        {
+            Vector3 ab = b - a;
+            float l = ab.sqrMagnitude;
+            return l < 1e-9f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / l);
+        }
+
+        internal static Bounds CaixaRedonda(Vector3 a, Vector3 b, float r)
+        {
+            Vector3 lo = new Vector3(Math.Min(a.x, b.x) - r, Math.Min(a.y, b.y) - r, Math.Min(a.z, b.z) - r);
+            Vector3 hi = new Vector3(Math.Max(a.x, b.x) + r, Math.Max(a.y, b.y) + r, Math.Max(a.z, b.z) + r);
+            return new Bounds((lo + hi) * 0.5f, hi - lo);
+        }
+
+        internal static Vector3 PertoRedondo(Vector3 a, Vector3 b, float r, Vector3 p)
+        {
+            Vector3 q = NoSegmento(a, b, p), v = p - q;
+            return v.magnitude <= r ? p : q + v.normalized * r;
+        }
+
+        // Swept as a row of spheres along the segment, half a radius apart.
+        internal static bool CastRedondo(Vector3 o, Vector3 d, Vector3 a, Vector3 b, float raio, out float t)
         {
             t = 0f;
-            n = Vector3.zero;
+            if ((o - NoSegmento(a, b, o)).magnitude <= raio) return false;
+            int passos = Math.Max(1, (int)Math.Ceiling((b - a).magnitude / Math.Max(0.01f, raio * 0.5f)));
+            bool achou = false;
+            for (int i = 0; i <= passos; i++)
+            {
+                if (CastEsfera(o, d, a + (b - a) * (i / (float)passos), raio, out float ti) && (!achou || ti < t))
+                {
+                    achou = true;
+                    t = ti;
+                }
+            }
+            return achou;
+        }
+
+        internal static bool CastEsfera(Vector3 o, Vector3 d, Vector3 c, float raio, out float t)
+        {
+            t = 0f;
             Vector3 oc = o - c;
             float b = Vector3.Dot(oc, d), q = oc.sqrMagnitude - raio * raio;
             if (q <= 0f) return false;
             float disc = b * b - q;
             if (disc < 0f || b > 0f) return false;
             t = -b - (float)Math.Sqrt(disc);
-            n = (o + d * t - c).normalized;
             return true;
         }
     }
@@ -167,16 +198,9 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
         Vector3 Meio => transform.TransformPoint(center);
-        public override Bounds bounds => new Bounds(Meio, Vector3.one * (2f * radius * Escala));
-
-        public override Vector3 ClosestPoint(Vector3 position)
-        {
-            Vector3 c = Meio, v = position - c;
-            float r = radius * Escala;
-            return v.magnitude <= r ? position : c + v.normalized * r;
-        }
-
-        internal override bool Cast(Vector3 o, Vector3 d, float r, out float t, out Vector3 n) => CastEsfera(o, d, Meio, radius * Escala + r, out t, out n);
+        public override Bounds bounds => CaixaRedonda(Meio, Meio, radius * Escala);
+        public override Vector3 ClosestPoint(Vector3 position) => PertoRedondo(Meio, Meio, radius * Escala, position);
+        internal override bool Cast(Vector3 o, Vector3 d, float r, out float t) => CastRedondo(o, d, Meio, Meio, radius * Escala + r, out t);
     }
 
     public class CapsuleCollider : Collider
@@ -185,62 +209,15 @@ namespace UnityEngine
         public float radius = 0.5f, height = 2f;
         public int direction = 1;   // axis: 0 x, 1 y, 2 z
 
-        void Eixo(out Vector3 a, out Vector3 b)
+        Vector3 Ponta(float lado)
         {
-            float meio = Math.Max(0f, height * 0.5f - radius);
-            Vector3 e = new Vector3(direction == 0 ? meio : 0f, direction == 1 ? meio : 0f, direction == 2 ? meio : 0f);
-            a = transform.TransformPoint(center - e);
-            b = transform.TransformPoint(center + e);
+            float meio = Math.Max(0f, height * 0.5f - radius) * lado;
+            return transform.TransformPoint(center + new Vector3(direction == 0 ? meio : 0f, direction == 1 ? meio : 0f, direction == 2 ? meio : 0f));
         }
 
-        static Vector3 NoSegmento(Vector3 a, Vector3 b, Vector3 p)
-        {
-            Vector3 ab = b - a;
-            float l = ab.sqrMagnitude;
-            return l < 1e-9f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / l);
-        }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                Eixo(out Vector3 a, out Vector3 b);
-                float r = radius * Escala;
-                Vector3 lo = new Vector3(Math.Min(a.x, b.x) - r, Math.Min(a.y, b.y) - r, Math.Min(a.z, b.z) - r);
-                Vector3 hi = new Vector3(Math.Max(a.x, b.x) + r, Math.Max(a.y, b.y) + r, Math.Max(a.z, b.z) + r);
-                return new Bounds((lo + hi) * 0.5f, hi - lo);
-            }
-        }
-
-        public override Vector3 ClosestPoint(Vector3 position)
-        {
-            Eixo(out Vector3 a, out Vector3 b);
-            Vector3 q = NoSegmento(a, b, position), v = position - q;
-            float r = radius * Escala;
-            return v.magnitude <= r ? position : q + v.normalized * r;
-        }
-
-        // Swept as a row of spheres along its axis, half a radius apart.
-        internal override bool Cast(Vector3 o, Vector3 d, float r, out float t, out Vector3 n)
-        {
-            t = 0f;
-            n = Vector3.zero;
-            Eixo(out Vector3 a, out Vector3 b);
-            float raio = radius * Escala + r;
-            if ((o - NoSegmento(a, b, o)).magnitude <= raio) return false;
-            int passos = Math.Max(1, (int)Math.Ceiling((b - a).magnitude / Math.Max(0.01f, raio * 0.5f)));
-            bool achou = false;
-            for (int i = 0; i <= passos; i++)
-            {
-                if (CastEsfera(o, d, a + (b - a) * (i / (float)passos), raio, out float ti, out Vector3 ni) && (!achou || ti < t))
-                {
-                    achou = true;
-                    t = ti;
-                    n = ni;
-                }
-            }
-            return achou;
-        }
+        public override Bounds bounds => CaixaRedonda(Ponta(-1f), Ponta(1f), radius * Escala);
+        public override Vector3 ClosestPoint(Vector3 position) => PertoRedondo(Ponta(-1f), Ponta(1f), radius * Escala, position);
+        internal override bool Cast(Vector3 o, Vector3 d, float r, out float t) => CastRedondo(o, d, Ponta(-1f), Ponta(1f), radius * Escala + r, out t);
     }
 
     public class Rigidbody : Component
@@ -249,7 +226,7 @@ namespace UnityEngine
         public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Vector3 position { set => transform.position = value; }
     }
 
     public static class Physics
@@ -273,8 +250,8 @@ namespace UnityEngine
             if (d.sqrMagnitude < 0.5f) return hits;
             foreach (Collider c in Colisores(mask, q))
             {
-                if (c.Cast(o, d, raio, out float t, out Vector3 n) && t <= maxDistance)
-                    hits.Add(new RaycastHit { point = o + d * t - n * raio, normal = n, distance = t, collider = c });
+                if (c.Cast(o, d, raio, out float t) && t <= maxDistance)
+                    hits.Add(new RaycastHit { point = o + d * t, distance = t, collider = c });
             }
             return hits;
         }

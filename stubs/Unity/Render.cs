@@ -2,7 +2,6 @@
 // the mod calls, with the rect maths of UI layout and a pinhole camera; nothing is drawn or animated. Not Unity's code.
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -12,10 +11,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        // Host-set view: vertical field of view in degrees and the screen in pixels.
-        public float fieldOfView = 60f;
-        public int pixelWidth = 1920, pixelHeight = 1080;
-
         // The first enabled camera of a live active object.
         public static Camera main
         {
@@ -30,13 +25,14 @@ namespace UnityEngine
             }
         }
 
-        // x, y in pixels from the bottom left; z = depth in front of the camera (negative behind).
+        // A 1920x1080 screen seen through a 60° vertical field of view: x, y in pixels from the bottom left;
+        // z = depth in front of the camera (negative behind).
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 l = transform.InverseTransformPoint(position);
             float z = Math.Abs(l.z) < 1e-6f ? 1e-6f : l.z;
-            float f = pixelHeight * 0.5f / (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            return new Vector3(pixelWidth * 0.5f + l.x * f / z, pixelHeight * 0.5f + l.y * f / z, l.z);
+            float f = 540f / (float)Math.Tan(30f * Mathf.Deg2Rad);
+            return new Vector3(960f + l.x * f / z, 540f + l.y * f / z, l.z);
         }
     }
 
@@ -142,14 +138,13 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        // Parameters kept per instance (a copied animator starts with its defaults, as in Unity).
-        static readonly ConditionalWeakTable<Animator, Dictionary<string, bool>> s_params = new ConditionalWeakTable<Animator, Dictionary<string, bool>>();
-        Dictionary<string, bool> Params => s_params.GetValue(this, _ => new Dictionary<string, bool>());
+        // Parameters kept per instance; not copied by Instantiate (a copied animator starts with its defaults, as in Unity).
+        [NonSerialized] readonly Dictionary<string, bool> _params = new Dictionary<string, bool>();
 
         public AnimatorUpdateMode updateMode { get; set; }
-        public bool GetBool(string name) => Params.TryGetValue(name, out bool v) && v;
-        public void SetBool(string name, bool value) => Params[name] = value;
-        public void SetTrigger(string name) => Params[name] = true;
-        public void ResetTrigger(string name) => Params[name] = false;
+        public bool GetBool(string name) => _params.TryGetValue(name, out bool v) && v;
+        public void SetBool(string name, bool value) => _params[name] = value;
+        public void SetTrigger(string name) => _params[name] = true;
+        public void ResetTrigger(string name) => _params[name] = false;
     }
 }

@@ -15,8 +15,6 @@ public struct Vector2i
         this.x = x;
         this.y = y;
     }
-
-    public override string ToString() => "(" + x + ", " + y + ")";
 }
 
 public class ItemDrop : MonoBehaviour
@@ -26,17 +24,11 @@ public class ItemDrop : MonoBehaviour
     public ItemData m_itemData = new ItemData();
     public ZNetView m_nview;
 
+    // A drop copied from its prefab finds the prefab again by name (m_dropPrefab is not copied).
     private void Awake()
     {
         m_nview = GetComponent<ZNetView>();
-        // Each live drop gets its own data (a copied prefab would otherwise share the prefab's); shared data stays shared.
-        m_itemData = m_itemData != null ? m_itemData.Clone() : new ItemData();
-        if (m_itemData.m_dropPrefab == null)
-        {
-            string prefab = name != null && name.EndsWith("(Clone)") ? name.Substring(0, name.Length - 7) : name;
-            GameObject p = ObjectDB.instance ? ObjectDB.instance.GetItemPrefab(prefab) : null;
-            m_itemData.m_dropPrefab = p ? p : (prefab == name ? gameObject : null);
-        }
+        if (!m_itemData.m_dropPrefab && ObjectDB.instance) m_itemData.m_dropPrefab = ObjectDB.instance.GetItemPrefab(Utils.GetPrefabName(gameObject));
         s_instances.Add(this);
     }
 
@@ -59,10 +51,11 @@ public class ItemDrop : MonoBehaviour
     [Serializable]
     public class ItemData
     {
+        // Material first: an item's default.
         public enum ItemType
         {
-            None, Material, Consumable, OneHandedWeapon, Bow, Shield, Helmet, Chest, Ammo, Legs, Hands, Trophy,
-            TwoHandedWeapon, Torch, Misc, Shoulder, Utility, Tool, TwoHandedWeaponLeft, AmmoNonEquipable, Trinket
+            Material, Consumable, OneHandedWeapon, Shield, Helmet, Chest, Ammo, Legs, TwoHandedWeapon, Torch, Shoulder, Utility,
+            TwoHandedWeaponLeft, AmmoNonEquipable, Trinket
         }
 
         public int m_stack = 1;
@@ -83,22 +76,21 @@ public class ItemDrop : MonoBehaviour
 
         public float GetWeight() => m_shared.m_weight * m_stack;
         public float GetMaxDurability() => m_shared.m_maxDurability + Math.Max(0, m_quality - 1) * m_shared.m_durabilityPerLevel;
-        public float GetArmor() => m_shared.m_armor + Math.Max(0, m_quality - 1) * m_shared.m_armorPerLevel;
-        public float GetBaseBlockPower() => m_shared.m_blockPower + Math.Max(0, m_quality - 1) * m_shared.m_blockPowerPerLevel;
+        public float GetArmor() => m_shared.m_armor;
+        public float GetBaseBlockPower() => m_shared.m_blockPower;
         public HitData.DamageTypes GetDamage() => m_shared.m_damages;
         public Sprite GetIcon() => m_shared.m_icons != null && m_shared.m_icons.Length > 0 ? m_shared.m_icons[0] : null;
-        public bool HaveSecondaryAttack() => m_shared.m_secondaryAttack != null;
+        public bool HaveSecondaryAttack() => false;   // no item here has one
 
         [Serializable]
         public class SharedData
         {
             public string m_name = "";
-            public ItemType m_itemType = ItemType.Material;
+            public ItemType m_itemType;
             public Sprite[] m_icons = new Sprite[0];
             public int m_maxStackSize = 1;
             public int m_maxQuality = 1;
             public float m_weight = 1f;
-            public bool m_teleportable = true;
             public bool m_questItem;
             public bool m_useDurability;
             public float m_useDurabilityDrain = 1f;
@@ -107,15 +99,12 @@ public class ItemDrop : MonoBehaviour
             public bool m_canBeReparied = true;
             public int m_toolTier;
             public float m_armor;
-            public float m_armorPerLevel;
             public float m_blockPower;
-            public float m_blockPowerPerLevel;
             public HitData.DamageTypes m_damages;
             public List<HitData.DamageModPair> m_damageModifiers = new List<HitData.DamageModPair>();
             public Skills.SkillType m_skillType;
             public string m_ammoType = "";
             public Attack m_attack = new Attack();
-            public Attack m_secondaryAttack;   // null: the item has no secondary attack
             public EffectList m_blockEffect = new EffectList();
             public StatusEffect m_equipStatusEffect;
             public StatusEffect m_consumeStatusEffect;
@@ -133,16 +122,14 @@ public class ItemDrop : MonoBehaviour
 public class Inventory
 {
     public string m_name;
-    public Sprite m_bkg;
     public int m_width;
     public int m_height;
     public List<ItemDrop.ItemData> m_inventory = new List<ItemDrop.ItemData>();
     public Action m_onChanged;
 
-    public Inventory(string name, Sprite bkg, int w, int h)
+    public Inventory(string name, int w, int h)
     {
         m_name = name;
-        m_bkg = bkg;
         m_width = w;
         m_height = h;
     }
@@ -155,7 +142,7 @@ public class Inventory
     public bool ContainsItemByName(string name) => m_inventory.Exists(i => i.m_shared.m_name == name);
     public bool HaveEmptySlot() => m_inventory.Count < m_width * m_height;
     public List<ItemDrop.ItemData> GetEquippedItems() => m_inventory.FindAll(i => i.m_equipped);
-    public bool IsTeleportable(bool ignore = false) => m_inventory.TrueForAll(i => i.m_shared.m_teleportable);
+    public bool IsTeleportable(bool ignore = false) => true;   // no ores here: everything goes through portals
 
     public float GetTotalWeight()
     {
@@ -166,8 +153,8 @@ public class Inventory
 
     public ItemDrop.ItemData GetItemAt(int x, int y) => m_inventory.Find(i => i.m_gridPos.x == x && i.m_gridPos.y == y);
 
-    public ItemDrop.ItemData GetAmmoItem(string ammoName, string matchPrefabName = null) => m_inventory.Find(i =>
-        i.m_shared.m_ammoType == ammoName && (matchPrefabName == null || (i.m_dropPrefab && i.m_dropPrefab.name == matchPrefabName))
+    // The mod asks by ammo type only (matchPrefabName null).
+    public ItemDrop.ItemData GetAmmoItem(string ammoName, string matchPrefabName = null) => m_inventory.Find(i => i.m_shared.m_ammoType == ammoName
         && i.m_shared.m_itemType is ItemDrop.ItemData.ItemType.Ammo or ItemDrop.ItemData.ItemType.AmmoNonEquipable or ItemDrop.ItemData.ItemType.Consumable);
 
     // Both of the game's flags only mean "something changed" here.
@@ -181,7 +168,7 @@ public class Inventory
         return new Vector2i(-1, -1);
     }
 
-    private static bool Stacks(ItemDrop.ItemData a, ItemDrop.ItemData b) =>
+    internal static bool Stacks(ItemDrop.ItemData a, ItemDrop.ItemData b) =>
         a != b && a.m_shared.m_maxStackSize > 1 && a.m_shared.m_name == b.m_shared.m_name && a.m_quality == b.m_quality;
 
     // How many units of this item still fit: room on matching stacks plus empty cells.
@@ -313,7 +300,6 @@ public class Inventory
     // Each item by its prefab name (to find it again in ObjectDB) and its own values.
     public void Save(ZPackage pkg)
     {
-        pkg.Write(1);
         pkg.Write(m_inventory.Count);
         foreach (ItemDrop.ItemData i in m_inventory)
         {
@@ -336,7 +322,6 @@ public class Inventory
     // Replaces the contents; items whose prefab ObjectDB does not know are skipped.
     public void Load(ZPackage pkg)
     {
-        pkg.ReadInt();
         int n = pkg.ReadInt();
         m_inventory.Clear();
         for (int k = 0; k < n; k++)

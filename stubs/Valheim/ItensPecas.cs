@@ -36,7 +36,7 @@ public class Container : MonoBehaviour, Interactable
     {
         m_nview = m_rootObjectOverride ? m_rootObjectOverride : GetComponent<ZNetView>();
         m_piece = GetComponent<Piece>();
-        m_inventory = new Inventory(m_name, m_bkg, m_width, m_height);
+        m_inventory = new Inventory(m_name, m_width, m_height);
         m_inventory.m_onChanged += OnContainerChanged;
         Load();
     }
@@ -144,14 +144,7 @@ public class ObjectDB : MonoBehaviour
         if (instance == this) instance = null;
     }
 
-    // The prefab's item data learns its own prefab (what a saved item is found by).
-    public GameObject GetItemPrefab(string name)
-    {
-        GameObject g = m_items.Find(i => i && i.name == name);
-        ItemDrop d = g ? g.GetComponent<ItemDrop>() : null;
-        if (d && d.m_itemData != null && !d.m_itemData.m_dropPrefab) d.m_itemData.m_dropPrefab = g;
-        return g;
-    }
+    public GameObject GetItemPrefab(string name) => m_items.Find(i => i && i.name == name);
 
     public Recipe GetRecipe(ItemDrop.ItemData item) =>
         m_recipes.Find(r => r && r.m_item && r.m_item.m_itemData.m_shared.m_name == item.m_shared.m_name);
@@ -201,10 +194,7 @@ public class Smelter : MonoBehaviour
 
 public class Fireplace : MonoBehaviour
 {
-    public float m_startFuel = 3f;
-
-    // Fuel never burns down here: a fire keeps the fuel it was given.
-    public bool IsBurning() => m_startFuel > 0f;
+    public bool IsBurning() => true;   // fuel never burns down here
 }
 
 public class TombStone : MonoBehaviour

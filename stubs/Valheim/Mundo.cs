@@ -4,9 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Runtime.ExceptionServices;
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -25,7 +23,7 @@ public class ZNet : MonoBehaviour
 {
     public static ZNet instance;
     public static World m_world;
-    public double m_netTime = 1800.0;   // network clock in seconds (a fresh world: day 1, noon); advances each frame, the host may set it
+    public double m_netTime = 1800.0;   // network clock in seconds (a fresh world: day 1, noon); advances each frame
 
     // This machine's peer id (0 before ZNet woke).
     internal static long LocalId => ZRoutedRpc.instance != null ? ZRoutedRpc.instance.m_id : 0L;
@@ -46,9 +44,8 @@ public class ZNet : MonoBehaviour
     public DateTime GetTime() => new DateTime((long)(m_netTime * TimeSpan.TicksPerSecond));
 }
 
-public struct ZDOID : IEquatable<ZDOID>
+public struct ZDOID
 {
-    public static readonly ZDOID None = default;
     public long UserID;
     public uint ID;
 
@@ -58,11 +55,6 @@ public struct ZDOID : IEquatable<ZDOID>
         ID = id;
     }
 
-    public bool Equals(ZDOID o) => UserID == o.UserID && ID == o.ID;
-    public override bool Equals(object o) => o is ZDOID z && Equals(z);
-    public override int GetHashCode() => UserID.GetHashCode() ^ (int)ID;
-    public static bool operator ==(ZDOID a, ZDOID b) => a.Equals(b);
-    public static bool operator !=(ZDOID a, ZDOID b) => !a.Equals(b);
     public override string ToString() => UserID + ":" + ID;
 }
 
@@ -72,14 +64,12 @@ public class ZDO
     private static uint s_nextId;
     public ZDOID m_uid;
     private long m_owner;
-    private Vector3 m_position;
     private readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
 
-    public ZDO(Vector3 position)
+    public ZDO()
     {
         m_uid = new ZDOID(ZNet.LocalId, ++s_nextId);
         m_owner = ZNet.LocalId;
-        m_position = position;
     }
 
     private T Get<T>(int name, T defaultValue) => m_values.TryGetValue(name, out object v) && v is T t ? t : defaultValue;
@@ -88,16 +78,13 @@ public class ZDO
     public void Set(int name, float value) => m_values[name] = value;
     public void Set(int name, bool value) => m_values[name] = value ? 1 : 0;
     public void Set(int name, string value) => m_values[name] = value;
-    public void Set(int name, Vector3 value) => m_values[name] = value;
     public int GetInt(int name, int defaultValue = 0) => Get(name, defaultValue);
     public long GetLong(int name, long defaultValue = 0L) => Get(name, defaultValue);
     public float GetFloat(int name, float defaultValue = 0f) => Get(name, defaultValue);
     public bool GetBool(int name, bool defaultValue = false) => GetInt(name, defaultValue ? 1 : 0) != 0;
     public string GetString(int name, string defaultValue = "") => Get(name, defaultValue);
-    public Vector3 GetVec3(int name, Vector3 defaultValue) => Get(name, defaultValue);
 
-    public Vector3 GetPosition() => m_position;
-    public void SetPosition(Vector3 pos) => m_position = pos;
+    public void SetPosition(Vector3 pos) { }   // the object's transform holds its position here
     public long GetOwner() => m_owner;
     public void SetOwner(long uid) => m_owner = uid;   // another peer's id makes it someone else's object
     public bool IsOwner() => m_owner == ZNet.LocalId;
@@ -121,12 +108,11 @@ public class ZNetView : MonoBehaviour
     public bool m_persistent;
     public bool m_distant;
     private ZDO m_zdo;
-    // Handlers per instance (not in a field, so a copied component never shares the original's).
-    private static readonly ConditionalWeakTable<ZNetView, Dictionary<string, Delegate>> s_rpcs = new ConditionalWeakTable<ZNetView, Dictionary<string, Delegate>>();
+    [NonSerialized] private Dictionary<string, Delegate> m_rpcs = new Dictionary<string, Delegate>();   // not copied with the object
 
     private void Awake()
     {
-        m_zdo = m_forceDisableInit ? null : new ZDO(transform.position);
+        m_zdo = m_forceDisableInit ? null : new ZDO();
     }
 
     public ZDO GetZDO() => m_zdo;
@@ -139,9 +125,9 @@ public class ZNetView : MonoBehaviour
         if (m_zdo != null) m_zdo.SetOwner(ZNet.LocalId);
     }
 
-    public void Register(string name, Action<long> f) => s_rpcs.GetOrCreateValue(this)[name] = f;
-    public void Register<T>(string name, Action<long, T> f) => s_rpcs.GetOrCreateValue(this)[name] = f;
-    public void Register<T, U, V>(string name, Action<long, T, U, V> f) => s_rpcs.GetOrCreateValue(this)[name] = f;
+    public void Register(string name, Action<long> f) => m_rpcs[name] = f;
+    public void Register<T>(string name, Action<long, T> f) => m_rpcs[name] = f;
+    public void Register<T, U, V>(string name, Action<long, T, U, V> f) => m_rpcs[name] = f;
 
     // To the owner: runs here when this machine owns it.
     public void InvokeRPC(string method, params object[] parameters)
@@ -158,18 +144,11 @@ public class ZNetView : MonoBehaviour
     // Runs the handler with that sender (host hook: the host delivers another peer's RPC through it).
     public void HandleRoutedRPC(long sender, string method, params object[] parameters)
     {
-        if (m_zdo == null || !s_rpcs.TryGetValue(this, out var rpcs) || !rpcs.TryGetValue(method, out Delegate f)) return;
+        if (m_zdo == null || !m_rpcs.TryGetValue(method, out Delegate f)) return;
         var args = new object[parameters.Length + 1];
         args[0] = sender;
         parameters.CopyTo(args, 1);
-        try
-        {
-            f.DynamicInvoke(args);
-        }
-        catch (TargetInvocationException e) when (e.InnerException != null)
-        {
-            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-        }
+        f.DynamicInvoke(args);
     }
 }
 
@@ -189,86 +168,29 @@ public class ZPackage
     public ZPackage(byte[] data) : this()
     {
         m_writer.Write(data);
-        m_writer.Flush();
         m_stream.Position = 0;
     }
 
-    public byte[] GetArray()
-    {
-        m_writer.Flush();
-        return m_stream.ToArray();
-    }
-
-    public int Size() => (int)m_stream.Length;
-    public int GetPos() => (int)m_stream.Position;
-    public void SetPos(int pos) => m_stream.Position = pos;
+    public byte[] GetArray() => m_stream.ToArray();
 
     public void Write(int v) => m_writer.Write(v);
-    public void Write(uint v) => m_writer.Write(v);
-    public void Write(long v) => m_writer.Write(v);
     public void Write(float v) => m_writer.Write(v);
-    public void Write(double v) => m_writer.Write(v);
     public void Write(bool v) => m_writer.Write(v);
-    public void Write(byte v) => m_writer.Write(v);
     public void Write(string v) => m_writer.Write(v ?? "");
 
-    public void Write(byte[] v)
-    {
-        m_writer.Write(v.Length);
-        m_writer.Write(v);
-    }
-
-    public void Write(ZPackage v) => Write(v.GetArray());
-
-    public void Write(Vector3 v)
-    {
-        Write(v.x);
-        Write(v.y);
-        Write(v.z);
-    }
-
-    public void Write(Quaternion v)
-    {
-        Write(v.x);
-        Write(v.y);
-        Write(v.z);
-        Write(v.w);
-    }
-
-    public void Write(ZDOID v)
-    {
-        Write(v.UserID);
-        Write(v.ID);
-    }
-
     public int ReadInt() => m_reader.ReadInt32();
-    public uint ReadUInt() => m_reader.ReadUInt32();
-    public long ReadLong() => m_reader.ReadInt64();
     public float ReadSingle() => m_reader.ReadSingle();
-    public double ReadDouble() => m_reader.ReadDouble();
     public bool ReadBool() => m_reader.ReadBoolean();
-    public byte ReadByte() => m_reader.ReadByte();
     public string ReadString() => m_reader.ReadString();
-    public byte[] ReadByteArray() => m_reader.ReadBytes(ReadInt());
-    public ZPackage ReadPackage() => new ZPackage(ReadByteArray());
-    public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
-    public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
-    public ZDOID ReadZDOID() => new ZDOID(ReadLong(), ReadUInt());
 }
 
 public class ZNetScene : MonoBehaviour
 {
     public static ZNetScene instance;
     public List<GameObject> m_prefabs = new List<GameObject>();
-    public Dictionary<int, GameObject> m_namedPrefabs = new Dictionary<int, GameObject>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void Awake()
-    {
-        instance = this;
-        foreach (GameObject p in m_prefabs)
-            if (p) m_namedPrefabs[p.name.GetStableHashCode()] = p;
-    }
+    public void Awake() => instance = this;
 
     private void OnDestroy()
     {
@@ -285,14 +207,7 @@ public class ZNetScene : MonoBehaviour
 
     public GameObject GetPrefab(string name) => GetPrefab(name.GetStableHashCode());
 
-    public GameObject GetPrefab(int hash)
-    {
-        if (m_namedPrefabs.TryGetValue(hash, out GameObject p) && p) return p;
-        // Prefabs added to the list after Awake.
-        foreach (GameObject q in m_prefabs)
-            if (q && q.name.GetStableHashCode() == hash) return m_namedPrefabs[hash] = q;
-        return null;
-    }
+    public GameObject GetPrefab(int hash) => m_prefabs.Find(p => p && p.name.GetStableHashCode() == hash);
 
     public void Destroy(GameObject go) => Sumir(go);
 
@@ -321,8 +236,7 @@ public class Game : MonoBehaviour
 public class ZoneSystem : MonoBehaviour
 {
     public static ZoneSystem instance;
-    public int m_activeArea = 2;                                  // zones loaded around the local player, each way
-    public HashSet<string> m_globalKeys = new HashSet<string>();   // e.g. "defeated_eikthyr"
+    public int m_activeArea = 2;   // zones loaded around the local player, each way
 
     private void Awake() => instance = this;
 
@@ -331,7 +245,7 @@ public class ZoneSystem : MonoBehaviour
         if (instance == this) instance = null;
     }
 
-    public bool GetGlobalKey(string name) => m_globalKeys.Contains(name);
+    public bool GetGlobalKey(string name) => false;   // no boss is beaten in the stand-in world
 
     public bool IsZoneLoaded(Vector3 point)
     {
@@ -348,9 +262,6 @@ public class EnvMan : MonoBehaviour
 {
     public static EnvMan instance;
     public long m_dayLengthSec = 1200;
-    public bool m_debugTimeOfDay;    // when set, the day fraction is m_debugTime
-    public float m_debugTime = 0.5f;
-    public bool m_isWet;             // the current weather is wet (the host sets it)
 
     private void Awake() => instance = this;
 
@@ -362,16 +273,15 @@ public class EnvMan : MonoBehaviour
     private double Agora => ZNet.instance != null ? ZNet.instance.m_netTime : Time.time;
 
     public int GetDay() => (int)(Agora / m_dayLengthSec);
-    public float GetDayFraction() => m_debugTimeOfDay ? m_debugTime : (float)(Agora % m_dayLengthSec / m_dayLengthSec);
 
     public static bool IsNight()
     {
         if (instance == null) return false;
-        float f = instance.GetDayFraction();
+        float f = (float)(instance.Agora % instance.m_dayLengthSec / instance.m_dayLengthSec);
         return f < 0.25f || f > 0.75f;
     }
 
-    public static bool IsWet() => instance != null && instance.m_isWet;
+    public static bool IsWet() => false;   // the weather is always dry here
 }
 
 [Serializable]
@@ -384,7 +294,6 @@ public class RandomEvent
 public class RandEventSystem : MonoBehaviour
 {
     public static RandEventSystem instance;
-    public RandomEvent m_activeEvent;   // the raid under way, null when none (the host sets it)
 
     private void Awake() => instance = this;
 
@@ -393,37 +302,18 @@ public class RandEventSystem : MonoBehaviour
         if (instance == this) instance = null;
     }
 
-    public RandomEvent GetActiveEvent() => m_activeEvent;
+    public RandomEvent GetActiveEvent() => null;   // no raids here
 }
 
 public class Heightmap : MonoBehaviour
 {
-    [Flags]
-    public enum Biome
-    {
-        None = 0,
-        Meadows = 1,
-        Swamp = 2,
-        Mountain = 4,
-        BlackForest = 8,
-        Plains = 16,
-        AshLands = 32,
-        DeepNorth = 64,
-        Ocean = 256,
-        Mistlands = 512,
-    }
-
-    public static Biome m_defaultBiome = Biome.Meadows;   // the whole stand-in world is this biome (the host sets it)
-
-    public static Biome FindBiome(Vector3 point) => m_defaultBiome;
+    public enum Biome { None, Meadows }   // the whole stand-in world is meadows
 }
 
 public class AudioMan : MonoBehaviour
 {
     public static AudioMan instance;
     public AudioMixer m_masterMixer;
-
-    private void Awake() => instance = this;
 }
 
 public class GameCamera : MonoBehaviour

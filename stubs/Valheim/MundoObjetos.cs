@@ -31,28 +31,18 @@ public class DropTable
     }
 }
 
-// What the breakable objects share: damage after tool tier and modifiers, health kept in the ZDO, breaking.
+// What the breakable objects share: a hit's chop and pickaxe damage (after tool tier and modifiers) lowers the health kept
+// in the owner's ZDO; at 0 the object breaks.
 internal static class Obra
 {
-    public static float Dano(HitData hit, HitData.DamageModifiers mods, int minToolTier)
+    // True when this hit takes the health to 0.
+    public static bool Ferir(ZNetView nview, float maxHealth, HitData hit, HitData.DamageModifiers mods, int minToolTier)
     {
-        if (hit == null || hit.m_toolTier < minToolTier) return 0f;
-        return Mod(hit.m_damage.m_chop, mods.m_chop) + Mod(hit.m_damage.m_pickaxe, mods.m_pickaxe);
-    }
-
-    private static float Mod(float v, HitData.DamageModifier m) =>
-        m == HitData.DamageModifier.Immune || m == HitData.DamageModifier.Ignore ? 0f
-        : m == HitData.DamageModifier.Resistant ? v * 0.5f
-        : m == HitData.DamageModifier.VeryResistant ? v * 0.25f : v;
-
-    // Lowers the health in the owner's ZDO; true when this hit takes it to 0.
-    public static bool Ferir(Component obj, ref ZNetView nview, float maxHealth, float dano)
-    {
-        if (!nview) nview = obj.GetComponent<ZNetView>();
-        if (dano <= 0f || !nview || !nview.IsOwner()) return false;
+        if (hit == null || hit.m_toolTier < minToolTier || !nview || !nview.IsOwner()) return false;
+        float dano = hit.m_damage.m_chop * HitData.DamageModifiers.Factor(mods.m_chop) + hit.m_damage.m_pickaxe * HitData.DamageModifiers.Factor(mods.m_pickaxe);
         ZDO zdo = nview.GetZDO();
         float vida = zdo.GetFloat(ZDOVars.s_health, maxHealth);
-        if (vida <= 0f) return false;
+        if (dano <= 0f || vida <= 0f) return false;
         zdo.Set(ZDOVars.s_health, vida - dano);
         return vida - dano <= 0f;
     }
@@ -86,7 +76,7 @@ public class TreeBase : MonoBehaviour, IDestructible
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RPC_Damage(long sender, HitData hit)
     {
-        if (Obra.Ferir(this, ref m_nview, m_health, Obra.Dano(hit, m_damageModifiers, m_minToolTier)))
+        if (Obra.Ferir(m_nview, m_health, hit, m_damageModifiers, m_minToolTier))
             Obra.Quebrar(this, m_dropWhenDestroyed, m_logPrefab);
     }
 }
@@ -96,7 +86,6 @@ public class TreeLog : MonoBehaviour, IDestructible
     public float m_health = 60f;
     public HitData.DamageModifiers m_damages = new HitData.DamageModifiers();
     public int m_minToolTier;
-    public GameObject m_subLogPrefab;
     public DropTable m_dropWhenDestroyed = new DropTable();
     public ZNetView m_nview;
 
@@ -105,8 +94,8 @@ public class TreeLog : MonoBehaviour, IDestructible
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Damage(HitData hit)
     {
-        if (Obra.Ferir(this, ref m_nview, m_health, Obra.Dano(hit, m_damages, m_minToolTier)))
-            Obra.Quebrar(this, m_dropWhenDestroyed, m_subLogPrefab);
+        if (Obra.Ferir(m_nview, m_health, hit, m_damages, m_minToolTier))
+            Obra.Quebrar(this, m_dropWhenDestroyed);
     }
 }
 
@@ -127,7 +116,7 @@ public class MineRock : MonoBehaviour, IDestructible
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RPC_Hit(long sender, HitData hit, int hitAreaIndex)
     {
-        if (Obra.Ferir(this, ref m_nview, m_health, Obra.Dano(hit, m_damageModifiers, m_minToolTier)))
+        if (Obra.Ferir(m_nview, m_health, hit, m_damageModifiers, m_minToolTier))
             Obra.Quebrar(this, m_dropItems);
     }
 }
@@ -149,7 +138,7 @@ public class MineRock5 : MonoBehaviour, IDestructible
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool DamageArea(int hitAreaIndex, HitData hit)
     {
-        if (!Obra.Ferir(this, ref m_nview, m_health, Obra.Dano(hit, m_damageModifiers, m_minToolTier))) return false;
+        if (!Obra.Ferir(m_nview, m_health, hit, m_damageModifiers, m_minToolTier)) return false;
         Obra.Quebrar(this, m_dropItems);
         return true;
     }
@@ -161,25 +150,6 @@ public class Destructible : MonoBehaviour, IDestructible
     public HitData.DamageModifiers m_damages = new HitData.DamageModifiers();
     public DestructibleType m_destructibleType;
     public int m_minToolTier;
-    public GameObject m_spawnWhenDestroyed;
-    public ZNetView m_nview;
-
-    private void Awake() => m_nview = GetComponent<ZNetView>();
-
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    public void Damage(HitData hit) => RPC_Damage(ZNet.LocalId, hit);
-
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RPC_Damage(long sender, HitData hit)
-    {
-        if (Obra.Ferir(this, ref m_nview, m_health, Obra.Dano(hit, m_damages, m_minToolTier)))
-            Obra.Quebrar(this, null, m_spawnWhenDestroyed);
-    }
-}
-
-public class WearNTear : MonoBehaviour
-{
-    public float m_health = 100f;
     public ZNetView m_nview;
 
     private void Awake() => m_nview = GetComponent<ZNetView>();
@@ -187,30 +157,31 @@ public class WearNTear : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Damage(HitData hit)
     {
-        if (hit != null && Obra.Ferir(this, ref m_nview, m_health, hit.m_damage.GetTotalDamage())) Obra.Quebrar(this, null);
+        if (Obra.Ferir(m_nview, m_health, hit, m_damages, m_minToolTier)) Obra.Quebrar(this, null);
     }
+}
+
+// No building piece here takes damage (none is an IDestructible): only the method the mod patches.
+public class WearNTear : MonoBehaviour
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Damage(HitData hit) { }
 }
 
 public class Ship : MonoBehaviour, IMonoUpdater
 {
     public static readonly List<IMonoUpdater> Instances = new List<IMonoUpdater>();
     public ZNetView m_nview;
-    public List<Player> m_players = new List<Player>();   // players on board (the host may add them)
 
-    private void Awake()
-    {
-        m_nview = GetComponent<ZNetView>();
-        m_players = new List<Player>();
-    }
+    private void Awake() => m_nview = GetComponent<ZNetView>();
 
     private void OnEnable() => Instances.Add(this);
     private void OnDisable() => Instances.Remove(this);
 
-    // On board: listed, or standing inside one of the ship's trigger volumes.
+    // On board: standing inside one of the ship's trigger volumes.
     public bool IsPlayerInBoat(Player player)
     {
         if (player == null) return false;
-        if (m_players.Contains(player)) return true;
         Vector3 p = player.transform.position;
         foreach (Collider c in GetComponentsInChildren<Collider>())
             if (c.isTrigger && (c.bounds.ClosestPoint(p) - p).sqrMagnitude < 1e-4f) return true;
@@ -236,11 +207,7 @@ public class Vagon : MonoBehaviour
     public ZNetView m_nview;
     private GameObject m_attached;
 
-    private void Awake()
-    {
-        m_nview = GetComponent<ZNetView>();
-        m_attached = null;
-    }
+    private void Awake() => m_nview = GetComponent<ZNetView>();
 
     private void OnEnable() => m_instances.Add(this);
     private void OnDisable() => m_instances.Remove(this);
@@ -325,19 +292,7 @@ public class Door : MonoBehaviour, Interactable
     public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
 }
 
-// Through a teleport: a player teleports (Player.TeleportTo), anyone else is moved at once.
-internal static class Passagem
-{
-    public static bool Mover(Character c, Vector3 pos, Quaternion rot, bool distant)
-    {
-        if (c is Player p) return p.TeleportTo(pos, rot, distant);
-        c.transform.position = pos;
-        c.transform.rotation = rot;
-        return true;
-    }
-}
-
-// A dungeon entrance/exit: takes the user to m_targetPoint.
+// A dungeon entrance/exit: takes the user to m_targetPoint (a player teleports, anyone else is moved at once).
 public class Teleport : MonoBehaviour, Interactable
 {
     public Teleport m_targetPoint;
@@ -347,7 +302,10 @@ public class Teleport : MonoBehaviour, Interactable
     {
         if (hold || !m_targetPoint || !character) return false;
         Transform t = m_targetPoint.transform;
-        return Passagem.Mover(character, t.position + t.forward, t.rotation, false);
+        if (character is Player p) return p.TeleportTo(t.position + t.forward, t.rotation, false);
+        character.transform.position = t.position + t.forward;
+        character.transform.rotation = t.rotation;
+        return true;
     }
 
     public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
@@ -372,72 +330,34 @@ public class TeleportWorld : MonoBehaviour
         if (p && !p.IsTeleporting() && Vector3.Distance(p.transform.position, transform.position) < 1f) Teleport(p);
     }
 
-    public string GetText() => m_nview && m_nview.IsValid() ? m_nview.GetZDO().GetString(ZDOVars.s_tag) : "";
-
-    public void SetText(string text)
-    {
-        if (m_nview && m_nview.IsValid()) m_nview.GetZDO().Set(ZDOVars.s_tag, text ?? "");
-    }
+    private string GetText() => m_nview && m_nview.IsValid() ? m_nview.GetZDO().GetString(ZDOVars.s_tag) : "";
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Teleport(Player player)
     {
-        // Ores and the like stay behind unless the portal lets everything through.
-        if (!player || (!m_allowAllItems && player.GetInventory() != null && !player.GetInventory().IsTeleportable(false))) return;
+        if (!player) return;
         string tag = GetText();
         TeleportWorld alvo = s_portais.Find(p => p != this && p && p.GetText() == tag);
         if (!alvo) return;
         Transform t = alvo.transform;
-        Passagem.Mover(player, t.position + t.forward * m_exitDistance + Vector3.up, t.rotation, true);
+        player.TeleportTo(t.position + t.forward * m_exitDistance + Vector3.up, t.rotation, true);
     }
 }
 
 public static class Cover
 {
-    // underRoof: something overhead; coverPercentage: share of upward rays (straight up and 8 slanted) that meet something.
+    // underRoof: something (not a character) within 30 m straight up; the cover is all or nothing.
     public static void GetCoverForPoint(Vector3 startPos, out float coverPercentage, out bool underRoof, float minCoverDistance = 0.5f)
     {
-        underRoof = Bate(startPos, Vector3.up, minCoverDistance);
-        int batidas = underRoof ? 1 : 0;
-        for (int i = 0; i < 8; i++)
-        {
-            float a = i * MathF.PI / 4f;
-            if (Bate(startPos, new Vector3(MathF.Cos(a), 1f, MathF.Sin(a)) * 0.7071f, minCoverDistance)) batidas++;
-        }
-        coverPercentage = batidas / 9f;
-    }
-
-    // A ray meeting anything but a character within 30 m.
-    private static bool Bate(Vector3 from, Vector3 dir, float minDistance)
-    {
-        foreach (RaycastHit h in Physics.RaycastAll(from, dir, 30f, -1, QueryTriggerInteraction.Ignore))
-            if (h.distance >= minDistance && h.collider && !h.collider.GetComponentInParent<Character>()) return true;
-        return false;
+        underRoof = false;
+        foreach (RaycastHit h in Physics.RaycastAll(startPos, Vector3.up, 30f, -1, QueryTriggerInteraction.Ignore))
+            if (h.distance >= minCoverDistance && h.collider && !h.collider.GetComponentInParent<Character>()) underRoof = true;
+        coverPercentage = underRoof ? 1f : 0f;
     }
 }
 
-// A ward: inside an enabled one, only its creator and the permitted have access.
+// No wards here: every point is open to the local player.
 public class PrivateArea : MonoBehaviour
 {
-    public static readonly List<PrivateArea> m_allAreas = new List<PrivateArea>();
-    public float m_radius = 10f;
-    public bool m_wardEnabled;   // switched on
-    public long m_creator;                                // player id
-    public List<long> m_permitted = new List<long>();
-
-    private void OnEnable() => m_allAreas.Add(this);
-    private void OnDisable() => m_allAreas.Remove(this);
-
-    public static bool CheckAccess(Vector3 point, float radius = 0f, bool flash = true, bool wardCheck = false)
-    {
-        long eu = Player.m_localPlayer ? Player.m_localPlayer.GetPlayerID() : 0L;
-        foreach (PrivateArea a in m_allAreas)
-        {
-            if (!a || !a.m_wardEnabled || a.m_creator == eu || a.m_permitted.Contains(eu)) continue;
-            Vector3 d = a.transform.position - point;
-            d.y = 0f;
-            if (d.magnitude < a.m_radius + radius) return false;
-        }
-        return true;
-    }
+    public static bool CheckAccess(Vector3 point, float radius = 0f, bool flash = true, bool wardCheck = false) => true;
 }

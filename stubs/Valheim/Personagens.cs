@@ -34,7 +34,6 @@ public class Character : MonoBehaviour, IDestructible
     private BaseAI m_baseAI;
     private float m_health = 100f, m_maxHealth = 100f;
     private bool m_dead, m_tamed;
-    private int m_level = 1;
     private Vector3 m_velocity;
     private readonly Dictionary<Skills.SkillType, float> m_skillLevels = new Dictionary<Skills.SkillType, float>();
 
@@ -45,7 +44,7 @@ public class Character : MonoBehaviour, IDestructible
         m_body = GetComponent<Rigidbody>();
         m_zanim = GetComponent<ZSyncAnimation>();
         m_baseAI = GetComponent<BaseAI>();
-        m_seman = new SEMan(this, m_nview);
+        m_seman = new SEMan(this);
         if (!m_eye) m_eye = transform;
     }
 
@@ -61,14 +60,13 @@ public class Character : MonoBehaviour, IDestructible
 
     public static List<Character> GetAllCharacters() => s_characters;
 
-    // Host hooks (the game's names): a tamed creature, a starred one.
+    // Host hook (the game's name): a tamed creature.
     public void SetTamed(bool tamed) => m_tamed = tamed;
-    public void SetLevel(int level) => m_level = level;
 
     public BaseAI GetBaseAI() => m_baseAI;
     public SEMan GetSEMan() => m_seman;
     public ZDOID GetZDOID() => m_nview && m_nview.IsValid() ? m_nview.GetZDO().m_uid : default;
-    public int GetLevel() => m_level;
+    public int GetLevel() => 1;   // no starred creatures here
     public bool IsBoss() => m_boss;
     public bool IsTamed() => m_tamed;
     public bool IsDead() => m_dead;
@@ -111,7 +109,7 @@ public class Character : MonoBehaviour, IDestructible
     public string GetHoverName()
     {
         string name = m_nview && m_nview.IsValid() ? m_nview.GetZDO().GetString(ZDOVars.s_overrideHoverName, m_name) : m_name;
-        return Localization.instance != null ? Localization.instance.Localize(name) : name;
+        return Localization.instance.Localize(name);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -174,8 +172,7 @@ public class Character : MonoBehaviour, IDestructible
     public virtual void OnDeath()
     {
         m_dead = true;
-        if (ZNetScene.instance) ZNetScene.instance.Destroy(gameObject);
-        else Destroy(gameObject);
+        ZNetScene.Sumir(gameObject);
     }
 
     internal void MarkDead() => m_dead = true;
@@ -271,21 +268,19 @@ public class Humanoid : Character
     public bool m_blocking;
 
     private float m_attackEnd;
-    private string m_hair = "", m_beard = "";
 
     protected override void Awake()
     {
         base.Awake();
-        m_inventory = new Inventory("Inventory", null, 8, 4);
-        m_equipmentStatusEffects = new HashSet<StatusEffect>();
+        m_inventory = new Inventory("Inventory", 8, 4);
         m_visEquipment = GetComponent<VisEquipment>();
     }
 
     public Inventory GetInventory() => m_inventory;
     public override bool IsBlocking() => m_blocking;
     public override bool InAttack() => m_currentAttack != null && Time.time < m_attackEnd;
-    public void SetHair(string hair) => m_hair = hair;
-    public void SetBeard(string beard) => m_beard = beard;
+    public void SetHair(string hair) { }   // looks are not kept: nothing is drawn
+    public void SetBeard(string beard) { }
     public void SetupEquipment() => UpdateEquipmentStatusEffects();
 
     // Drawing a bow takes a second.
@@ -306,8 +301,11 @@ public class Humanoid : Character
 
     public bool BlockAttack(HitData hit, Character attacker) => IsBlocking() && GetCurrentBlocker() != null;
 
-    private IEnumerable<ItemDrop.ItemData> Worn() =>
-        new[] { m_rightItem, m_leftItem, m_helmetItem, m_chestItem, m_legItem, m_shoulderItem, m_utilityItem, m_trinketItem, m_ammoItem }.Where(i => i != null);
+    // The worn slots: the item fields m_...Item.
+    private static readonly System.Reflection.FieldInfo[] s_slots = typeof(Humanoid).GetFields()
+        .Where(f => f.FieldType == typeof(ItemDrop.ItemData) && f.Name.EndsWith("Item")).ToArray();
+
+    private IEnumerable<ItemDrop.ItemData> Worn() => s_slots.Select(f => (ItemDrop.ItemData)f.GetValue(this)).Where(i => i != null);
 
     public bool IsItemEquiped(ItemDrop.ItemData item) => item != null && Worn().Contains(item);
 
@@ -364,9 +362,6 @@ public class Humanoid : Character
         item.m_equipped = false;
         UpdateEquipmentStatusEffects();
     }
-
-    private static readonly System.Reflection.FieldInfo[] s_slots = typeof(Humanoid).GetFields()
-        .Where(f => f.FieldType == typeof(ItemDrop.ItemData) && f.Name.EndsWith("Item")).ToArray();
 
     public void UnequipAllItems()
     {
@@ -492,7 +487,6 @@ public class Player : Humanoid
     {
         base.Awake();
         s_players.Add(this);
-        m_customData = new Dictionary<string, string>(m_customData);
         m_skills = GetComponent<Skills>();
         SetMaxHealth(m_baseHP);
         SetHealth(m_baseHP);
@@ -557,7 +551,7 @@ public class Player : Humanoid
     public Skills GetSkills() => m_skills;
     public List<Food> GetFoods() => m_foods;
     public GameObject GetHoverObject() => m_hovering;
-    public Heightmap.Biome GetCurrentBiome() => Heightmap.FindBiome(transform.position);
+    public Heightmap.Biome GetCurrentBiome() => Heightmap.Biome.Meadows;
     public bool InIntro() => false;
     public bool InBed() => false;
     public override bool IsPlayer() => true;
@@ -599,26 +593,16 @@ public class Player : Humanoid
 
     public void Message(MessageHud.MessageType type, string msg, int amount, Sprite icon, bool priority) => Message(type, msg, amount, icon);
 
-    public void SetPlayerModel(int index)
-    {
-        if (m_visEquipment) m_visEquipment.SetModel(index);
-    }
-
-    public void SetHairColor(Vector3 color)
-    {
-        if (m_visEquipment) m_visEquipment.SetHairColor(color);
-    }
-
-    public void SetSkinColor(Vector3 color)
-    {
-        if (m_visEquipment) m_visEquipment.SetSkinColor(color);
-    }
+    // Looks are not kept: nothing is drawn.
+    public void SetPlayerModel(int index) { }
+    public void SetHairColor(Vector3 color) { }
+    public void SetSkinColor(Vector3 color) { }
 
     // Game.SpawnPlayer calls it once the player is in the world.
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnSpawned(bool spawnValkyrie) { }
 
-    // The player stays down; the host respawns it.
+    // The player stays down (no respawn here).
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void OnDeath() => MarkDead();
 

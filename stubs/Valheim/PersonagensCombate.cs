@@ -159,7 +159,7 @@ public class SEMan
     public Character m_character;
     private readonly List<StatusEffect> m_statusEffects = new List<StatusEffect>();
 
-    public SEMan(Character character, ZNetView nview) { m_character = character; }
+    public SEMan(Character character) => m_character = character;
 
     internal void Update(float dt)
     {

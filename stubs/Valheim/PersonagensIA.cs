@@ -163,12 +163,6 @@ public class Pathfinding : MonoBehaviour
 public class ZSyncAnimation : MonoBehaviour
 {
     public Animator m_animator;
-    private float m_speed = 1f;
-
-    private void Awake()
-    {
-        if (!m_animator) m_animator = GetComponentInChildren<Animator>();
-    }
 
     public void SetBool(string name, bool value)
     {
@@ -180,7 +174,7 @@ public class ZSyncAnimation : MonoBehaviour
         if (m_animator) m_animator.SetTrigger(name);
     }
 
-    public void SetSpeed(float speed) => m_speed = speed;
+    public void SetSpeed(float speed) { }   // no animation plays here
 }
 
 public class CharacterAnimEvent : MonoBehaviour
@@ -190,18 +184,16 @@ public class CharacterAnimEvent : MonoBehaviour
     public void FreezeFrame(float delay) => m_pauseTimer = delay;
 }
 
-// What the character wears and looks like, as numbers; nothing is drawn.
+// What the character wears and looks like; nothing is drawn, so the looks are not kept.
 public class VisEquipment : MonoBehaviour
 {
     public GameObject m_leftItemInstance, m_rightItemInstance;
-    private int m_modelIndex, m_hairItem, m_beardItem;
-    private Vector3 m_hairColor, m_skinColor;
 
-    public void SetModel(int index) => m_modelIndex = index;
-    public void SetHairItem(int hash) => m_hairItem = hash;
-    public void SetBeardItem(int hash) => m_beardItem = hash;
-    public void SetHairColor(Vector3 color) => m_hairColor = color;
-    public void SetSkinColor(Vector3 color) => m_skinColor = color;
+    public void SetModel(int index) { }
+    public void SetHairItem(int hash) { }
+    public void SetBeardItem(int hash) { }
+    public void SetHairColor(Vector3 color) { }
+    public void SetSkinColor(Vector3 color) { }
 }
 
 public static class Utils

@@ -11,13 +11,11 @@ public class UITooltip : MonoBehaviour
 {
     public string m_topic = "";
     public string m_text = "";
-    private RectTransform m_anchor;
 
     public void Set(string topic, string text, RectTransform anchor = null)
     {
         m_topic = topic;
         m_text = text;
-        if (anchor) m_anchor = anchor;
     }
 }
 
@@ -64,8 +62,7 @@ public class InventoryGrid : MonoBehaviour
         if (m_inventory == null || fromInventory == null || item == null) return false;
         ItemDrop.ItemData there = m_inventory.GetItemAt(pos.x, pos.y);
         if (there == item) return true;
-        bool stacks = there != null && there.m_shared.m_maxStackSize > 1 && there.m_shared.m_name == item.m_shared.m_name && there.m_quality == item.m_quality;
-        if (there == null || stacks) return m_inventory.MoveItemToThis(fromInventory, item, amount, pos.x, pos.y);
+        if (there == null || Inventory.Stacks(there, item)) return m_inventory.MoveItemToThis(fromInventory, item, amount, pos.x, pos.y);
         if (amount != item.m_stack) return false;
         Vector2i from = item.m_gridPos;
         fromInventory.m_inventory.Remove(item);
@@ -158,9 +155,8 @@ public class InventoryGui : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        if (!m_animator) m_animator = GetComponent<Animator>() ?? gameObject.AddComponent<Animator>();
-        if (m_container) return;
-        // No screen given: a bare one (chest frame with its grid, name and weight; the player's grid, armour and weight badges).
+        // A bare screen: the chest frame with its grid, name and weight; the player's grid, armour and weight badges.
+        m_animator = gameObject.AddComponent<Animator>();
         m_container = Box("Container", transform);
         m_containerName = Text("Name", m_container);
         m_containerWeight = Text("Weight", m_container);

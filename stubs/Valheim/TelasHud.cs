@@ -38,20 +38,17 @@ public class Hud : MonoBehaviour
     public RadialBase m_radialMenu;
     public OpenRadialConfig m_config;
 
-    // What the host did not give is made here: the root, the radial menu, its opening config and its element templates.
+    // Its parts are made here: the root, the radial menu, its opening config and its element templates.
     private void Awake()
     {
         instance = this;
-        if (!m_rootObject) m_rootObject = gameObject;
-        if (!m_radialMenu) m_radialMenu = gameObject.AddComponent<RadialBase>();
-        if (!m_config) m_config = ScriptableObject.CreateInstance<OpenRadialConfig>();
-        if (GetComponentInChildren<RadialDataInitializer>(true) == null)
-        {
-            var data = ScriptableObject.CreateInstance<RadialDataSO>();
-            data.GroupElement = ScriptableObject.CreateInstance<GroupElement>();
-            data.EmoteElement = ScriptableObject.CreateInstance<EmoteElement>();
-            gameObject.AddComponent<RadialDataInitializer>()._dataObject = data;
-        }
+        m_rootObject = gameObject;
+        m_radialMenu = gameObject.AddComponent<RadialBase>();
+        m_config = ScriptableObject.CreateInstance<OpenRadialConfig>();
+        var data = ScriptableObject.CreateInstance<RadialDataSO>();
+        data.GroupElement = ScriptableObject.CreateInstance<GroupElement>();
+        data.EmoteElement = ScriptableObject.CreateInstance<EmoteElement>();
+        gameObject.AddComponent<RadialDataInitializer>()._dataObject = data;
     }
 
     private void OnDestroy()
@@ -69,7 +66,6 @@ public class Minimap : MonoBehaviour
     public class PinData
     {
         public string m_name;
-        public PinType m_type;
         public Vector3 m_pos;
     }
 
@@ -91,7 +87,7 @@ public class Minimap : MonoBehaviour
 
     public PinData AddPin(Vector3 pos, PinType type, string name, bool save, bool isChecked, long ownerID = 0L, Splatform.PlatformUserID author = default)
     {
-        var pin = new PinData { m_name = name, m_type = type, m_pos = pos };
+        var pin = new PinData { m_name = name, m_pos = pos };
         m_pins.Add(pin);
         m_pinUpdateRequired = true;
         return pin;
@@ -123,12 +119,12 @@ public class MessageHud : MonoBehaviour
     }
 }
 
-// Health bars over characters; a bar's timer counts the time since its character was last hovered.
+// Health bars over characters; a bar's timer counts the time since its character was last hovered. Nothing hovered
+// gets a bar here, so m_huds stays as the mod leaves it.
 public class EnemyHud : MonoBehaviour
 {
     public class HudData
     {
-        public Character m_character;
         public float m_hoverTimer = 99999f;
     }
 
@@ -139,29 +135,14 @@ public class EnemyHud : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void UpdateHuds(Player player, float dt)
     {
-        var gone = new List<Character>();
-        foreach (KeyValuePair<Character, HudData> kv in m_huds)
-        {
-            if (!kv.Key) gone.Add(kv.Key);
-            else kv.Value.m_hoverTimer += dt;
-        }
-        foreach (Character c in gone) m_huds.Remove(c);
+        foreach (HudData h in m_huds.Values) h.m_hoverTimer += dt;
     }
 }
 
-// The pause menu: visible while its object is active.
+// The pause menu, never opened here.
 public class Menu : MonoBehaviour
 {
-    private static Menu s_instance;
-
-    private void Awake() => s_instance = this;
-
-    private void OnDestroy()
-    {
-        if (s_instance == this) s_instance = null;
-    }
-
-    public static bool IsVisible() => s_instance && s_instance.gameObject.activeInHierarchy;
+    public static bool IsVisible() => false;
 }
 
 // A saved character as the select screen knows it: here, its custom data.
@@ -190,7 +171,6 @@ public class FejdStartup : MonoBehaviour
 
     private void Awake()
     {
-        if (m_characterPreviewPoint) return;
         m_characterPreviewPoint = new GameObject("CharacterPreviewPoint").transform;
         m_characterPreviewPoint.SetParent(transform, false);
     }
@@ -229,38 +209,23 @@ public class Terminal : MonoBehaviour
     public class ConsoleEventArgs
     {
         public string[] Args;
-        public string FullLine;
         public Terminal Context;
 
         public ConsoleEventArgs(string line, Terminal context)
         {
-            FullLine = line;
             Args = line.Split(' ');
             Context = context;
         }
     }
 
+    // Creating a command registers its action (by its lowercase name).
     public class ConsoleCommand
     {
-        public string Command;
-        public string Description;
-        public bool IsCheat;
-        private readonly ConsoleEvent m_action;
-
-        // Creating a command registers it (by its lowercase name).
-        public ConsoleCommand(string command, string description, ConsoleEvent action, bool isCheat = false)
-        {
-            Command = command;
-            Description = description;
-            IsCheat = isCheat;
-            m_action = action;
-            commands[command.ToLowerInvariant()] = this;
-        }
-
-        public void RunAction(ConsoleEventArgs args) => m_action?.Invoke(args);
+        public ConsoleCommand(string command, string description, ConsoleEvent action, bool isCheat = false) =>
+            s_commands[command.ToLowerInvariant()] = action;
     }
 
-    public static Dictionary<string, ConsoleCommand> commands = new Dictionary<string, ConsoleCommand>();
+    private static readonly Dictionary<string, ConsoleEvent> s_commands = new Dictionary<string, ConsoleEvent>();
 
     protected virtual void Awake() => InitTerminal();
 
@@ -274,27 +239,17 @@ public class Terminal : MonoBehaviour
         text = (text ?? "").Trim();
         if (text.Length == 0) return;
         string name = text.Split(' ')[0].ToLowerInvariant();
-        if (commands.TryGetValue(name, out ConsoleCommand cmd)) cmd.RunAction(new ConsoleEventArgs(text, this));
+        if (s_commands.TryGetValue(name, out ConsoleEvent action)) action?.Invoke(new ConsoleEventArgs(text, this));
         else if (!silentFail) AddString("Unknown command: " + name);
     }
 
     public void AddString(string text) => System.Console.Out.WriteLine(text);
 }
 
+// The console (F5) is never opened here.
 public class Console : Terminal
 {
     public static Console instance;
-
-    protected override void Awake()
-    {
-        instance = this;
-        base.Awake();
-    }
-
-    private void OnDestroy()
-    {
-        if (instance == this) instance = null;
-    }
 }
 
 public class Chat : Terminal
