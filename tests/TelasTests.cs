@@ -69,8 +69,10 @@ namespace JarvisCompanion.Tests
         [Fact]
         public void BotDeOutroJogadorFalaPorRpcEDizDeQuemE()
         {
-            string saida = Rodar("other Bjorn 3 3", "look Bjorn", "screen", "other say Olá!", "key E");
-            BotBody outro = BotBody.Todos.Single();
+            string saida = Rodar("/bot", "wait 3", "other Bjorn 3 3", "look Bjorn", "screen", "other say Olá!", "key E");
+            BotBody outro = BotBody.Todos.Single(b => b != Bot);
+            Assert.Contains("[map] Ragnar (bot)", saida);
+            Assert.Contains("[map] Bjorn (bot) (3, 3)", saida);
             Assert.Contains("[hover] Bjorn / <color=#aaaaaa>Bot de Bjorn</color>", saida);
             Assert.Contains("[balloon] Olá!", saida);
             Assert.Contains(outro.GetComponentsInChildren<AudioSource>(), a => a.isPlaying);
