@@ -170,7 +170,7 @@ namespace JarvisCompanion.Exemplo
             var g = new GameObject(nome);
             g.transform.SetParent(_guarda.transform, false);
             g.layer = LayerMask.NameToLayer(camada);
-            g.AddComponent<ZNetView>();
+            g.AddComponent<ZNetView>().m_persistent = nome != "Player";   // the world's pieces, trees, items and creatures stay saved
             foreach (Type t in componentes) g.AddComponent(t);
             _prefabs[nome] = g;
             return g;

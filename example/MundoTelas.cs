@@ -31,7 +31,8 @@ namespace JarvisCompanion.Exemplo
             Partes("hud", Hud.instance.m_rootObject.transform);
             if (InventoryGui.IsVisible()) Partes("inventory", InventoryGui.instance.transform);
             GameObject olhado = Jogador.m_hovering;
-            if (olhado) Escrever("hover", olhado.GetComponentInParent<Character>()?.GetHoverText() ?? olhado.GetComponentInParent<Container>()?.GetHoverText());
+            string dica = olhado ? olhado.GetComponentInParent<Character>()?.GetHoverText() ?? olhado.GetComponentInParent<Container>()?.GetHoverText() : null;
+            if (dica != null) Escrever("hover", dica);
             if (Hud.InRadial()) Escrever("radial", string.Join(" | ", Hud.instance.m_radialMenu.Elements.Select((e, i) => i + " " + e.Name)));
             foreach (Minimap.PinData pino in Object.FindAnyObjectByType<Minimap>().m_pins)
                 Escrever("map", $"{pino.m_name} ({pino.m_pos.x:0.#}, {pino.m_pos.z:0.#})");

@@ -9,7 +9,8 @@ namespace JarvisCompanion.Exemplo
         {
             TextReader entrada = args.Length > 0 ? File.OpenText(args[0]) : System.Console.In;
             string pasta = System.Environment.GetEnvironmentVariable("JARVIS_DADOS") ?? Path.Combine(Path.GetTempPath(), "jarvis-exemplo");
-            Mundo mundo = Mundo.Criar(pasta);
+            string lingua = System.Environment.GetEnvironmentVariable("JARVIS_LINGUA") ?? "Portuguese_Brazilian";   // the game's language, as picked in Settings
+            Mundo mundo = Mundo.Criar(pasta, lingua: lingua);
             string linha;
             while ((linha = entrada.ReadLine()) != null)
                 mundo.Linha(linha);

@@ -62,11 +62,12 @@ namespace JarvisCompanion.Tests
         [Fact]
         public void CacandoPegaOBichoMasNuncaODomadoNemODono()
         {
-            Chamar("Club");
+            Chamar();   // with bare hands
             Character bravo = Por<Character>("Boar", 12f, 0f), manso = Por<Character>("Boar", -12f, 0f);
             manso.SetTamed(true);
             Rodar("/bot modo caçar", "wait 20");
             Assert.True(bravo.IsDead());
+            Assert.Contains("Bichos derrotados: 1", Rodar("/bot status"));
             Assert.Equal(manso.GetMaxHealth(), manso.GetHealth());
             Assert.Equal(M.Jogador.GetMaxHealth(), M.Jogador.GetHealth());
         }
@@ -223,10 +224,10 @@ namespace JarvisCompanion.Tests
         public void PortalEEntradaDeMasmorraTrazemOBot()
         {
             Chamar();
-            Rodar("spawn portal_wood 5 5", "spawn portal_wood 100 0", "go 5 5", "wait 4");
+            Rodar("spawn portal_wood 5 5", "spawn portal_wood 200 0", "go 5 5", "wait 4");
             Assert.Contains("Bot passou pelo portal junto com o dono.", Tudo);
             Assert.True(Dist(Bot, M.Jogador) < 6f);
-            Rodar("spawn Crypt 105 5", "look Crypt", "key E", "wait 4");
+            Rodar("spawn Crypt 205 5", "look Crypt", "key E", "wait 4");
             Assert.Contains("Bot passou pela porta junto com o dono.", Tudo);
             Assert.True(Bot.transform.position.y > 4000f);
         }

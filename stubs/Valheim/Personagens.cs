@@ -288,10 +288,11 @@ public class Humanoid : Character
 
     private ItemDrop.ItemData.ItemType? LeftType => m_leftItem?.m_shared.m_itemType;
 
-    // Bare hands when nothing is held, as the game's unarmed weapon.
+    // Bare hands when nothing is held, as the game's unarmed weapon: fists deal a small blunt damage.
     private static readonly ItemDrop.ItemData s_unarmed = new ItemDrop.ItemData
     {
-        m_shared = { m_name = "Unarmed", m_itemType = ItemDrop.ItemData.ItemType.OneHandedWeapon, m_skillType = Skills.SkillType.Unarmed, m_useDurability = false },
+        m_shared = { m_name = "Unarmed", m_itemType = ItemDrop.ItemData.ItemType.OneHandedWeapon, m_skillType = Skills.SkillType.Unarmed, m_useDurability = false,
+            m_damages = { m_blunt = 5f } },
     };
 
     public ItemDrop.ItemData GetCurrentWeapon() =>
