@@ -96,6 +96,8 @@ namespace JarvisCompanion.Exemplo
                 case "screen": case "choose": case "drag": case "select": case "other": Telas(p, resto); break;
                 case "gemini": Gemini(resto); break;
                 case "kill": Matar(resto); break;
+                case "weather": case "biome": case "raid": Evento(p); break;
+                case "tame": Domar(resto); break;
                 default: System.Console.Out.WriteLine("? " + linha); break;
             }
         }
@@ -197,6 +199,7 @@ namespace JarvisCompanion.Exemplo
             Item("Stone", "$item_stone", ItemDrop.ItemData.ItemType.Material, 2f, 50);
             Item("Resin", "$item_resin", ItemDrop.ItemData.ItemType.Material, 0.3f, 100);
             CriarCoisas();
+            CriarCoisasDeEventos();
             Item("HelmetLeather", "$item_helmet_leather", ItemDrop.ItemData.ItemType.Helmet, 1f, 1).m_armor = 2f;
         }
 

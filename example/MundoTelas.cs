@@ -25,7 +25,7 @@ namespace JarvisCompanion.Exemplo
         }
 
         /// <summary>What the screens show: each part of the HUD and of the open inventory screen with its texts and the items
-        /// of its grids (* worn), the crosshair's hover text, the open wheel, the map's pins and the sounds playing.</summary>
+        /// of its grids (* worn), the crosshair's hover text, the open wheel, the map's pins, the sounds playing and who emotes or crouches.</summary>
         private void Tela()
         {
             Partes("hud", Hud.instance.m_rootObject.transform);
@@ -38,6 +38,7 @@ namespace JarvisCompanion.Exemplo
                 Escrever("map", $"{pino.m_name} ({pino.m_pos.x:0.#}, {pino.m_pos.z:0.#})");
             foreach (AudioSource som in Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None))
                 if (som.isPlaying) Escrever("sound", som.clip.name + " from " + (som.GetComponentInParent<Character>()?.GetHoverName() ?? som.transform.root.name));
+            Jeitos();
         }
 
         private static void Partes(string tela, Transform raiz)

@@ -94,7 +94,7 @@ namespace UnityEngine
     }
 
     // The keys the game and the jobs press, with Unity's values.
-    public enum KeyCode { None = 0, Tab = 9, Escape = 27, E = 101, J = 106, U = 117 }
+    public enum KeyCode { None = 0, Tab = 9, Escape = 27, E = 101, J = 106, U = 117, LeftControl = 306, Mouse0 = 323 }
 
     public static class Application
     {

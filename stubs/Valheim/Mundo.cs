@@ -245,7 +245,10 @@ public class ZoneSystem : MonoBehaviour
         if (instance == this) instance = null;
     }
 
-    public bool GetGlobalKey(string name) => false;   // no boss is beaten in the stand-in world
+    // The world's global keys (a boss's defeat sets one).
+    private readonly HashSet<string> m_globalKeys = new HashSet<string>();
+    public void SetGlobalKey(string name) => m_globalKeys.Add(name);
+    public bool GetGlobalKey(string name) => m_globalKeys.Contains(name);
 
     public bool IsZoneLoaded(Vector3 point)
     {
@@ -281,7 +284,10 @@ public class EnvMan : MonoBehaviour
         return f < 0.25f || f > 0.75f;
     }
 
-    public static bool IsWet() => false;   // the weather is always dry here
+    // Host hook (the game's name): the weather forced on the world; "Rain" is wet, anything else dry.
+    private string m_forceEnv = "";
+    public void SetForceEnvironment(string env) => m_forceEnv = env ?? "";
+    public static bool IsWet() => instance != null && instance.m_forceEnv == "Rain";
 }
 
 [Serializable]
@@ -302,12 +308,16 @@ public class RandEventSystem : MonoBehaviour
         if (instance == this) instance = null;
     }
 
-    public RandomEvent GetActiveEvent() => null;   // no raids here
+    // Host hooks (the game's names): an event starts at a spot, or ends.
+    private RandomEvent m_activeEvent;
+    public void SetRandomEventByName(string name, Vector3 pos) => m_activeEvent = new RandomEvent { m_name = name, m_pos = pos };
+    public void ResetRandomEvent() => m_activeEvent = null;
+    public RandomEvent GetActiveEvent() => m_activeEvent;
 }
 
 public class Heightmap : MonoBehaviour
 {
-    public enum Biome { None, Meadows }   // the whole stand-in world is meadows
+    public enum Biome { None, Meadows, Swamp, Mountain, BlackForest, Plains, AshLands, DeepNorth, Ocean, Mistlands }   // the biomes the mod has lines for
 }
 
 public class AudioMan : MonoBehaviour

@@ -245,7 +245,7 @@ public class Vagon : MonoBehaviour
     }
 }
 
-public class Chair : MonoBehaviour
+public class Chair : MonoBehaviour, Interactable
 {
     public string m_attachAnimation = "attach_chair";
     public Transform m_attachPoint;
@@ -259,6 +259,16 @@ public class Chair : MonoBehaviour
             if (p && p.IsAttached() && Vector3.Distance(p.transform.position, m_attachPoint.position) < 0.5f) return true;
         return false;
     }
+
+    // A player using a free seat sits on it.
+    public bool Interact(Humanoid human, bool hold, bool alt)
+    {
+        if (hold || !m_attachPoint || IsInUse() || !(human is Player p)) return false;
+        p.AttachStart(m_attachPoint, m_attachAnimation);
+        return true;
+    }
+
+    public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
 }
 
 public class Door : MonoBehaviour, Interactable

@@ -11,7 +11,7 @@ using UnityEngine;
 public class Character : MonoBehaviour, IDestructible
 {
     // Players must stay first (a Character's default); the others name the sides the host gives its creatures.
-    public enum Faction { Players, AnimalsVeg, ForestMonsters }
+    public enum Faction { Players, AnimalsVeg, ForestMonsters, Boss }
 
     private static readonly List<Character> s_characters = new List<Character>();
 
@@ -19,6 +19,8 @@ public class Character : MonoBehaviour, IDestructible
     public string m_group = "";
     public Faction m_faction;
     public bool m_boss;
+    public string m_defeatSetGlobalKey = "";   // the world's key its death sets
+    protected Transform m_attachPoint;          // the seat it sat on (Player.AttachStart)
     public Transform m_eye;
     public Rigidbody m_body;
     public ZNetView m_nview;
@@ -34,6 +36,7 @@ public class Character : MonoBehaviour, IDestructible
     private BaseAI m_baseAI;
     private float m_health = 100f, m_maxHealth = 100f;
     private bool m_dead, m_tamed;
+    protected bool m_crouchToggled;   // the player's crouch key toggles it
     private Vector3 m_velocity;
     private readonly Dictionary<Skills.SkillType, float> m_skillLevels = new Dictionary<Skills.SkillType, float>();
 
@@ -75,7 +78,7 @@ public class Character : MonoBehaviour, IDestructible
     public virtual bool InAttack() => false;
     public virtual bool IsBlocking() => false;
 
-    // No water, flight, seats, ships underfoot, dodges or staggers in the stand-in world.
+    // No water, flight, ships underfoot, dodges or staggers in the stand-in world.
     public bool IsFlying() => false;
     public bool IsSwimming() => false;
     public bool IsOnGround() => true;
@@ -83,8 +86,9 @@ public class Character : MonoBehaviour, IDestructible
     public bool InDodge() => false;
     public bool IsStaggering() => false;
     public Ship GetStandingOnShip() => null;
-    [MethodImpl(MethodImplOptions.NoInlining)] public bool IsAttached() => false;
-    [MethodImpl(MethodImplOptions.NoInlining)] public bool IsCrouching() => false;
+    // Seated while still on the seat's attach point: moving off it stands up.
+    [MethodImpl(MethodImplOptions.NoInlining)] public bool IsAttached() => m_attachPoint && Vector3.Distance(transform.position, m_attachPoint.position) < 0.5f;
+    [MethodImpl(MethodImplOptions.NoInlining)] public bool IsCrouching() => m_crouchToggled;
 
     // Dungeons sit high above the world.
     public bool InInterior() => transform.position.y > 3000f;
@@ -172,6 +176,7 @@ public class Character : MonoBehaviour, IDestructible
     public virtual void OnDeath()
     {
         m_dead = true;
+        if (!string.IsNullOrEmpty(m_defeatSetGlobalKey) && ZoneSystem.instance) ZoneSystem.instance.SetGlobalKey(m_defeatSetGlobalKey);
         ZNetScene.Sumir(gameObject);
     }
 
@@ -472,6 +477,8 @@ public class Player : Humanoid
     public bool m_isLoading;
     // Host hook (the game's field): the object the player looks at.
     public GameObject m_hovering;
+    // Host hook (the game's field): the biome where the player stands.
+    public Heightmap.Biome m_currentBiome = Heightmap.Biome.Meadows;
 
     private long m_playerID;
     private string m_playerName = "";
@@ -483,6 +490,14 @@ public class Player : Humanoid
     private Quaternion m_teleportRot;
     private Skills m_skills;
     private readonly List<Food> m_foods = new List<Food>();
+    private Vector3? m_emotePos;   // where the running emote began
+
+    // The game's emotes the mod knows, by their chat name: true for the one-shots, false for those held until the player moves.
+    public static readonly Dictionary<string, bool> s_emotes = new Dictionary<string, bool>
+    {
+        ["wave"] = true, ["cheer"] = true, ["point"] = true, ["thumbsup"] = true, ["blowkiss"] = true, ["flex"] = true, ["challenge"] = true,
+        ["toast"] = true, ["sit"] = false, ["dance"] = false, ["headbang"] = false, ["kneel"] = false, ["rest"] = false,
+    };
 
     protected override void Awake()
     {
@@ -501,10 +516,11 @@ public class Player : Humanoid
         if (m_localPlayer == this) m_localPlayer = null;
     }
 
-    // Stamina comes back after the delay; a teleport lands after two seconds.
+    // Stamina comes back after the delay; a teleport lands after two seconds; moving ends an emote.
     protected override void FixedUpdate()
     {
         base.FixedUpdate();
+        if (m_emotePos.HasValue && transform.position != m_emotePos.Value) StopEmote();
         float dt = Time.deltaTime;
         if (m_staminaRegenTimer > 0f) m_staminaRegenTimer -= dt;
         else m_stamina = Mathf.Min(GetMaxStamina(), m_stamina + m_staminaRegen * dt);
@@ -516,10 +532,14 @@ public class Player : Humanoid
         }
     }
 
-    // The use key (E) on what the local player looks at: a press interacts, holding it keeps interacting (hold).
+    // The local player's keys: crouch (a press toggles it), attack (a swing), and the use key (E) on what it looks at:
+    // a press interacts, holding it keeps interacting (hold).
     private void Update()
     {
-        if (this != m_localPlayer || !m_hovering || !TakeInput()) return;
+        if (this != m_localPlayer || !TakeInput()) return;
+        if (Input.GetKeyDown(KeyCode.LeftControl)) m_crouchToggled = !m_crouchToggled;
+        if (Input.GetKeyDown(KeyCode.Mouse0)) StartAttack(null, false);
+        if (!m_hovering) return;
         bool down = Input.GetKeyDown(KeyCode.E);
         if (down || Input.GetKey(KeyCode.E)) m_hovering.GetComponentInParent<Interactable>()?.Interact(this, !down, false);
     }
@@ -532,6 +552,30 @@ public class Player : Humanoid
     }
 
     public void SetLocalPlayer() => m_localPlayer = this;
+
+    // A seat's use: the player sits on its attach point.
+    public void AttachStart(Transform attachPoint, string attachAnimation)
+    {
+        m_attachPoint = attachPoint;
+        transform.position = attachPoint.position;
+        transform.rotation = attachPoint.rotation;
+    }
+
+    // The emote goes to the player's ZDO, where others read it, with a new id each time.
+    public void StartEmote(string emote, bool oneshot = true)
+    {
+        ZDO zdo = m_nview.GetZDO();
+        zdo.Set(ZDOVars.s_emote, emote);
+        zdo.Set(ZDOVars.s_emoteID, zdo.GetInt(ZDOVars.s_emoteID) + 1);
+        zdo.Set(ZDOVars.s_emoteOneshot, oneshot);
+        m_emotePos = transform.position;
+    }
+
+    public void StopEmote()
+    {
+        m_emotePos = null;
+        m_nview.GetZDO().Set(ZDOVars.s_emote, "");
+    }
 
     // What portals and dungeon doors call: the player is teleporting until it lands at the spot.
     public bool TeleportTo(Vector3 pos, Quaternion rot, bool distantTeleport)
@@ -552,7 +596,7 @@ public class Player : Humanoid
     public Skills GetSkills() => m_skills;
     public List<Food> GetFoods() => m_foods;
     public GameObject GetHoverObject() => m_hovering;
-    public Heightmap.Biome GetCurrentBiome() => Heightmap.Biome.Meadows;
+    public Heightmap.Biome GetCurrentBiome() => m_currentBiome;
     public bool InIntro() => false;
     public bool InBed() => false;
     public override bool IsPlayer() => true;

@@ -229,9 +229,14 @@ public class Terminal : MonoBehaviour
 
     protected virtual void Awake() => InitTerminal();
 
-    // The game's own commands are not stood in for; mods add theirs after this.
+    // Of the game's own commands only the chat's emotes (/wave ...) are stood in for: the local player starts one.
+    // Mods add theirs after this.
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void InitTerminal() { }
+    public void InitTerminal()
+    {
+        foreach (var e in Player.s_emotes)
+            new ConsoleCommand(e.Key, "", args => { if (Player.m_localPlayer) Player.m_localPlayer.StartEmote(e.Key, e.Value); });
+    }
 
     // Runs a typed line (without the chat's "/"): the first word names the command.
     public void TryRunCommand(string text, bool silentFail = false, bool skipAllowedCheck = false)
