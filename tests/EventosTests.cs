@@ -34,6 +34,7 @@ namespace JarvisCompanion.Tests
             Rodar("/bot", "wait 8");
             Falas("[chuva]\nchuva!\n[bioma_Swamp]\npântano!\n[coisa_boa]\nachei {item}!\n[perigo_chefe]\ncuidado, {bicho}!\n[chefe_morto]\nchefe morto!\n");
             Plugin.Dicas.Value = false;   // the biome's own line, not its once-per-save hint
+            Plugin.CuidarDoDono.Value = false;   // no care line in the quiet moment each reaction waits for
             Rodar("wait 15", "weather rain", "wait 15", "biome Swamp", "wait 25", "spawn Ruby 1 -2", "wait 20", "spawn Eikthyr 20 0", "wait 2", "kill Eikthyr", "wait 1");
             foreach (string fala in new[] { "chuva!", "pântano!", "achei $item_ruby!", "cuidado, $enemy_eikthyr!", "chefe morto!" })
                 Assert.Contains("[balloon] " + fala, Tudo);
