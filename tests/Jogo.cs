@@ -19,6 +19,9 @@ namespace JarvisCompanion.Tests
         protected Jogo(bool criar = true)
         {
             System.Console.SetOut(_saida);
+            // The world loads at least 400 s after the last test's, at a whole 500 s of the clock: the mod's timers from before
+            // have run out, and each test finds the clock alike wherever it runs in the order.
+            StandInLoop.Run((Mathf.Floor((Time.time + 400f) / 500f) + 1f) * 500f - Time.time, 1f);
             if (criar) M = Mundo.Criar(Pasta);
         }
 
