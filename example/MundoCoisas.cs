@@ -2,6 +2,7 @@
 // portals, a door, a dungeon entrance), the recipes that repair the gear, and where the camera looks.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace JarvisCompanion.Exemplo
@@ -128,12 +129,15 @@ namespace JarvisCompanion.Exemplo
         /// <summary>"kill <name>": the nearest creature of that name takes a deadly blow from the world (no attacker).</summary>
         private void Matar(string nome)
         {
-            Character alvo = null;
-            foreach (Character c in Character.GetAllCharacters())
-                if (c.name.StartsWith(nome, StringComparison.OrdinalIgnoreCase) && (!alvo || Dist(c) < Dist(alvo))) alvo = c;
+            Character alvo = MaisPerto(nome);
             if (alvo) alvo.Damage(new HitData { m_damage = { m_blunt = 1e6f } });
             StandInLoop.Step(Passo);
         }
+
+        // The creature nearest the player whose name begins so (and that passes the filter), or null.
+        private Character MaisPerto(string nome, Func<Character, bool> filtro = null) =>
+            Character.GetAllCharacters().Where(c => c.name.StartsWith(nome, StringComparison.OrdinalIgnoreCase) && (filtro == null || filtro(c)))
+                .OrderBy(Dist).FirstOrDefault();
 
         private float Dist(Component c) => Vector3.Distance(c.transform.position, Jogador.transform.position);
 

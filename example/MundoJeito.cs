@@ -1,6 +1,5 @@
 // The host's part in the bot's manners: a tamed animal (tame), and what the screen shows of each character's emote and crouch.
 // The player's chat emotes (/wave ...) and keys (LeftControl crouches, Mouse0 attacks) are the game's, in the stand-ins.
-using System;
 using System.Linq;
 using UnityEngine;
 
@@ -11,8 +10,7 @@ namespace JarvisCompanion.Exemplo
         /// <summary>"tame <name>": the nearest creature of that name that can be tamed becomes tamed, as feeding it does.</summary>
         private void Domar(string nome)
         {
-            Character bicho = Character.GetAllCharacters().Where(c => c.name.StartsWith(nome, StringComparison.OrdinalIgnoreCase) && c.GetComponent<Tameable>())
-                .OrderBy(Dist).FirstOrDefault();
+            Character bicho = MaisPerto(nome, c => c.GetComponent<Tameable>());
             if (bicho) bicho.SetTamed(true);
             StandInLoop.Step(Passo);
         }
