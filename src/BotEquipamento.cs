@@ -426,7 +426,11 @@ internal static class BotEquipamento
             }
             if (!guardado)
             {
-                // Sem lugar nenhum: volta pro painel onde estava, pra não sumir.
+                // Sem lugar nenhum: volta pro painel onde estava, pra não sumir; se outro já tomou
+                // aquela caixa, vai pra primeira caixa vazia da grade.
+                if (painel.GetItemAt(item.m_gridPos.x, item.m_gridPos.y) != null)
+                    for (int i = 0; i < 25; i++)
+                        if (painel.GetItemAt(i % 5, i / 5) == null) { item.m_gridPos = new Vector2i(i % 5, i / 5); break; }
                 painel.m_inventory.Add(item);
                 Plugin.Log.LogWarning($"Painel do bot: sem lugar pra {item.m_shared.m_name}.");
             }

@@ -205,6 +205,12 @@ internal static class BotManager
                 _corpo.Status.Salvar(_estado);
             }
             VidaBot.AoSalvar();
+            // Saved data that could not be read or loaded is not written over, in the character's
+            // data nor in the backup file.
+            if (_erroAoCarregar != null)
+            {
+                return;
+            }
             _estado.EscreverEm(p.m_customData);
             BackupFile.Gravar(CaminhoBackup(p), _estado.ParaTexto());
         }
@@ -1636,8 +1642,9 @@ internal static class BotManager
         }
         catch (Exception e)
         {
-            // A load failure leaves that inventory as Load left it. The backup file on disk is not
-            // touched here.
+            // A load failure leaves that inventory as Load left it. _erroAoCarregar keeps AoSalvar
+            // from writing over the saved data and the backup file.
+            _erroAoCarregar = "não abriu " + nome;
             Plugin.Log.LogError("Não consegui abrir " + nome + " salva do bot (o backup continua guardado): " + e);
         }
     }

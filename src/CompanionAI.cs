@@ -323,6 +323,8 @@ namespace JarvisCompanion
             _donoInscrito = null;
             if (_botInscrito && _h) _h.m_onDamaged -= AoBotApanhar;
             _botInscrito = false;
+            Agachados.Remove(_h);
+            _agachado = false;
         }
 
         private void AoDonoApanhar(float dano, Character quem) { MarcarAgressor(quem); }
@@ -778,7 +780,7 @@ namespace JarvisCompanion
                         break;
                     }
                 if (!ocupado) return lugar;
-                lugar += lado * (i % 2 == 0 ? 0.9f : -1.8f);
+                lugar += lado * (i % 2 == 0 ? 0.9f : -0.9f) * (i + 1);
             }
             return lugar;
         }

@@ -189,6 +189,7 @@ namespace JarvisCompanion
                 // No retry here: the next Atualizar moves on once the current source is gone or
                 // has ended.
                 s_ruins.Add(arquivo);
+                if (clip) UnityEngine.Object.Destroy(clip);
                 Plugin.Log.LogWarning("Música: não abriu " + System.IO.Path.GetFileName(arquivo) + ": " + (falha ?? "arquivo vazio"));
                 yield break;
             }
@@ -308,6 +309,7 @@ namespace JarvisCompanion
         private AudioSource _fonte;
         private AudioClip _clip;
         private bool _carregando;
+        private int _vez; // cada Parar vira a vez: a carga de antes termina, solta o pedido e não toca
         private float _proximaOlhada;
         private string _faltando; // o que eu ja reclamei que não tinha, sem ficar falando a cada 0,5 s
 
@@ -386,12 +388,13 @@ namespace JarvisCompanion
             }
             _carregando = true;
             AudioClip clip = null;
+            int vez = _vez;
             yield return MusicaBot.CarregarClip(caminho, (AudioClip c, string e) => clip = c);
-            _carregando = false;
+            if (vez == _vez) _carregando = false;
             // this == null is Unity's check for a component destroyed during the load.
-            if (clip == null || clip.length <= 0f || nome != _nome || inicio != _inicio || !Plugin.MusicaDosOutros.Value || this == null)
+            if (clip == null || clip.length <= 0f || vez != _vez || nome != _nome || inicio != _inicio || !Plugin.MusicaDosOutros.Value || this == null)
             {
-                // Não abriu, a música mudou enquanto carregava, ou desligaram a opção
+                // Não abriu, parou ou a música mudou enquanto carregava, ou desligaram a opção
                 if (clip) UnityEngine.Object.Destroy(clip);
                 yield break;
             }
@@ -429,7 +432,7 @@ namespace JarvisCompanion
         /// <summary>Para e solta o que estiver tocando ou carregando aqui.</summary>
         private void Parar()
         {
-            StopAllCoroutines(); // senão uma coroutine antiga volta a por música que já foi embora
+            _vez++; // senão uma carga antiga volta a por música que já foi embora
             _carregando = false;
             if (_fonte)
             {

@@ -142,11 +142,12 @@ internal static class TreinoBot
             {
                 return true; // o outro impacto do mesmo golpe, só absorve
             }
-            _ultimaDefesaDono = Time.time;
-            // Stamina is checked only when BlockAttack succeeded, and only after it has run.
+            // Stamina is checked only when BlockAttack succeeded, and only after it has run. A failed
+            // block does not open the window, so the next impact is blocked again or lands.
             bool defendeu = alvo.BlockAttack(hit, quemBate) && alvo.HaveStamina(0f);
             if (defendeu)
             {
+                _ultimaDefesaDono = Time.time;
                 dono.Message(MessageHud.MessageType.TopLeft, JarvisCompanion.Core.Tr.T("Defendeu!"));
             }
             return defendeu;

@@ -118,7 +118,8 @@ namespace JarvisCompanion.Tests
             madeira.m_stack = 7;
             Bot.MochilaInv.AddItem(madeira);
             M.Fim();
-            Assert.True(File.Exists(Path.Combine(Pasta, "BepInEx", "config", "JarvisCompanion", "backups", "Ragnar_1001.txt")));
+            string backup = Path.Combine(Pasta, "BepInEx", "config", "JarvisCompanion", "backups", "Ragnar_1001.txt");
+            string salvo = File.ReadAllText(backup);
 
             M = Mundo.Criar(Pasta);
             Rodar("wait 5");
@@ -126,6 +127,20 @@ namespace JarvisCompanion.Tests
             Assert.Equal(Core.ModoLuta.Cacar, BotManager.Modo);
             Assert.Equal(7, Bot.MochilaInv.GetAllItems().Where(i => i.m_shared.m_name == "$item_wood").Sum(i => i.m_stack));
             Assert.Contains("$skill_unarmed:", Rodar("/bot habilidades"));
+
+            // A saved backpack that doesn't read (bad base64) or doesn't load (cut short): the next save keeps the
+            // character's data and the backup as they were.
+            string ficha = Path.Combine(Pasta, "characters", "Ragnar.txt");
+            foreach (string ruim in new[] { "%%", "AAAA" })
+            {
+                string linha = "JarvisCompanion.inventario\t" + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(ruim));
+                File.WriteAllLines(ficha, File.ReadAllLines(ficha).Select(l => l.StartsWith("JarvisCompanion.inventario\t") ? linha : l));
+                M = Mundo.Criar(Pasta);
+                Rodar("wait 5");
+                M.Fim();
+                Assert.Equal(salvo, File.ReadAllText(backup));
+                Assert.Contains(linha, File.ReadAllLines(ficha));
+            }
         }
     }
 }

@@ -24,6 +24,20 @@ namespace JarvisCompanion.Tests
             Assert.Equal(5, M.Jogador.GetInventory().GetAllItems().Single().m_stack);
             Assert.Contains("JarvisCompanion_PainelEquipamento: Equipamento | $item_helmet_leather* @0,0", Rodar("screen"));
             Assert.DoesNotContain("[inventory]", Rodar("key Escape", "screen"));
+
+            // Panel and backpack full of clubs out of their boxes: put back, no two share a box.
+            Bot.Inventario.m_inventory.Clear();
+            for (int i = 0; i < 25; i++) Bot.Inventario.m_inventory.Add(Porrete(new Vector2i(i % 5, i / 5)));
+            while (Bot.MochilaInv.HaveEmptySlot()) Bot.MochilaInv.AddItem(Porrete(default));
+            Rodar("wait 2");
+            Assert.DoesNotContain(Bot.Inventario.GetAllItems().GroupBy(i => i.m_gridPos), g => g.Count() > 1);
+        }
+
+        private static ItemDrop.ItemData Porrete(Vector2i onde)
+        {
+            ItemDrop.ItemData item = ObjectDB.instance.GetItemPrefab("Club").GetComponent<ItemDrop>().m_itemData.Clone();
+            item.m_gridPos = onde;
+            return item;
         }
 
         [Fact]
