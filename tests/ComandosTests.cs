@@ -114,9 +114,7 @@ namespace JarvisCompanion.Tests
         public void SalvaECarregaOBotNoProximoJogo()
         {
             Rodar("/bot", "wait 3", "/bot modo caçar", "/bot treinar", "wait 40");
-            ItemDrop.ItemData madeira = ObjectDB.instance.GetItemPrefab("Wood").GetComponent<ItemDrop>().m_itemData.Clone();
-            madeira.m_stack = 7;
-            Bot.MochilaInv.AddItem(madeira);
+            Bot.MochilaInv.AddItem(Item("Wood", 7));
             M.Fim();
             string backup = Path.Combine(Pasta, "BepInEx", "config", "JarvisCompanion", "backups", "Ragnar_1001.txt");
             string salvo = File.ReadAllText(backup);

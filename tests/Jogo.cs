@@ -37,6 +37,16 @@ namespace JarvisCompanion.Tests
 
         protected static float Dist(Component a, Component b) => Vector3.Distance(a.transform.position, b.transform.position);
 
+        /// <summary>n of that item, as the game makes one from its prefab.</summary>
+        protected static ItemDrop.ItemData Item(string prefab, int n = 1)
+        {
+            GameObject go = ObjectDB.instance.GetItemPrefab(prefab);
+            ItemDrop.ItemData dado = go.GetComponent<ItemDrop>().m_itemData.Clone();
+            dado.m_dropPrefab = go;
+            dado.m_stack = n;
+            return dado;
+        }
+
         public void Dispose()
         {
             System.Console.SetOut(_antes);

@@ -17,10 +17,7 @@ namespace JarvisCompanion.Tests
         // Into the bot's backpack, as the owner puts it there.
         private ItemDrop.ItemData NaMochila(string item, int n = 1)
         {
-            GameObject prefab = ObjectDB.instance.GetItemPrefab(item);
-            ItemDrop.ItemData dado = prefab.GetComponent<ItemDrop>().m_itemData.Clone();
-            dado.m_dropPrefab = prefab;
-            dado.m_stack = n;
+            ItemDrop.ItemData dado = Item(item, n);
             Bot.MochilaInv.AddItem(dado);
             return dado;
         }
@@ -104,7 +101,7 @@ namespace JarvisCompanion.Tests
             Por<Container>("piece_chest_wood", 3f, 3f);
             Container outro = Por<Container>("piece_chest_wood", -4f, 4f);
             Rodar("look piece_chest_wood", "/bot bau");
-            outro.GetInventory().AddItem(ObjectDB.instance.GetItemPrefab("Stone").GetComponent<ItemDrop>().m_itemData.Clone());
+            outro.GetInventory().AddItem(Item("Stone"));
             Plugin.GuardarEm.Value = Plugin.OndeGuardar.BausComItem;
             NaMochila("Stone", 5);
             NaMochila("Wood", 5);

@@ -27,17 +27,15 @@ namespace JarvisCompanion.Tests
 
             // Panel and backpack full of clubs out of their boxes: put back, no two share a box.
             Bot.Inventario.m_inventory.Clear();
-            for (int i = 0; i < 25; i++) Bot.Inventario.m_inventory.Add(Porrete(new Vector2i(i % 5, i / 5)));
-            while (Bot.MochilaInv.HaveEmptySlot()) Bot.MochilaInv.AddItem(Porrete(default));
+            for (int i = 0; i < 25; i++)
+            {
+                ItemDrop.ItemData porrete = Item("Club");
+                porrete.m_gridPos = new Vector2i(i % 5, i / 5);
+                Bot.Inventario.m_inventory.Add(porrete);
+            }
+            while (Bot.MochilaInv.HaveEmptySlot()) Bot.MochilaInv.AddItem(Item("Club"));
             Rodar("wait 2");
             Assert.DoesNotContain(Bot.Inventario.GetAllItems().GroupBy(i => i.m_gridPos), g => g.Count() > 1);
-        }
-
-        private static ItemDrop.ItemData Porrete(Vector2i onde)
-        {
-            ItemDrop.ItemData item = ObjectDB.instance.GetItemPrefab("Club").GetComponent<ItemDrop>().m_itemData.Clone();
-            item.m_gridPos = onde;
-            return item;
         }
 
         [Fact]
