@@ -38,11 +38,11 @@ public class BotStatus : MonoBehaviour
     public float ApanhouEm { get; private set; } = -999f;
 
     /// <summary>Último marco de durabilidade já falado. Grava em item.m_customData só a
-    /// faixa que ainda não falou (AvisoDurabilidadePlan.md).</summary>
+    /// faixa que ainda não falou.</summary>
     public const string ChaveAvisoDurabilidade = "JarvisCompanion.avisoDurabilidade";
 
     /// <summary>O item quebrou: durabilidade zerou e o jogo não desequipa sozinho.
-    /// Tirado do equipamento e da mão e guardado na mochila (AvisoDurabilidadePlan.md).</summary>
+    /// Tirado do equipamento e da mão e guardado na mochila.</summary>
     public const string ChaveQuebrado = "JarvisCompanion.quebrado";
 
     private readonly AvisoComida _avisoComida = new AvisoComida();
@@ -432,7 +432,7 @@ public class BotStatus : MonoBehaviour
     /// <summary>
     /// Peso da mochila na forma que o bot usa: o redutor do equipamento do bot
     /// vale só nas linhas pesadas (acima da janela leve do config), item a
-    /// item — o jogo aplica o fator na mochila inteira (STATS_PLAN.md).
+    /// item — o jogo aplica o fator na mochila inteira.
     /// </summary>
     public static float PesoDaMochila(Inventory mochila)
     {
@@ -639,7 +639,7 @@ public class BotStatus : MonoBehaviour
         => i.m_shared.m_food + i.m_shared.m_foodStamina;
 
     /// <summary>
-    /// Durabilidade no painel: falas nos marcos (AvisoDurabilidadePlan.md) e quebra de
+    /// Durabilidade no painel: falas nos marcos e quebra de
     /// verdade — o item zerado sai do equipamento e vai para a mochila.
     /// O marco fica no item (m_customData), não na memória.
     /// </summary>
@@ -692,7 +692,7 @@ public class BotStatus : MonoBehaviour
 
         foreach (var item in zerados) TirarQuebrado(item);
 
-        // Pede conserto no máximo uma vez a cada 5 minutos (AvisoDurabilidadePlan.md).
+        // Pede conserto no máximo uma vez a cada 5 minutos.
         if (ferido && Time.time - _pediuConsertoEm > 300f)
         {
             _pediuConsertoEm = Time.time;
@@ -703,7 +703,7 @@ public class BotStatus : MonoBehaviour
 
     /// <summary>
     /// Item de durabilidade zerado: desequipa se estiver vestindo e guarda na
-    /// mochila, com o marco de quebrado no m_customData (AvisoDurabilidadePlan.md).
+    /// mochila, com o marco de quebrado no m_customData.
     /// Ferramenta na mão fica onde está.
     /// </summary>
     private void TirarQuebrado(ItemDrop.ItemData item)
@@ -724,7 +724,7 @@ public class BotStatus : MonoBehaviour
     }
 
     /// <summary>Avisa o dono quando uma comida do painel chega na metade, está acabando
-    /// ou acaba de vez, contando o painel e a mochila (CompanionAvisoComidaPlan.md).</summary>
+    /// ou acaba de vez, contando o painel e a mochila.</summary>
     private void AvisarComida()
     {
         var inv = _corpo.Inventario;
@@ -940,8 +940,7 @@ public class BotStatus : MonoBehaviour
         }
     }
 
-    /// <summary>Duração do jeito do jogo: "Xm" a partir de um minuto, "Xs" até lá
-    /// (STATUS_HUD_PLAN.md).</summary>
+    /// <summary>Duração do jeito do jogo: "Xm" a partir de um minuto, "Xs" até lá.</summary>
     private static string Tempo(float segundos)
     {
         if (segundos < 0f) segundos = 0f;

@@ -11,9 +11,9 @@ using UnityEngine.Networking;
 namespace JarvisCompanion
 {
     /// <summary>
-    /// A parte da IA do bot (GUIA.md, seção 11): IA grátis do Google por chave, o bot conversa de
+    /// A parte da IA do bot: IA grátis do Google por chave, o bot conversa de
     /// verdade, e pode AGIR (AcoesIA). Tudo aqui é opcional: IA desligada, o bot segue normal.
-    /// Assíncrono e nunca derruba o jogo (regra da raiz).
+    /// Assíncrono e nunca derruba o jogo.
     /// </summary>
     internal static class IABot
     {
@@ -38,7 +38,7 @@ namespace JarvisCompanion
         private static int s_falaAtual;
 
         /// <summary>Chefes base na ordem da progressão (GlobalKeys do jogo): os que o dono
-        /// derrotou viram contexto pra IA na hora de responder (GUIA.md, seção 11).</summary>
+        /// derrotou viram contexto pra IA na hora de responder.</summary>
         private static readonly (string key, string nome)[] s_chefes =
         {
             ("defeated_eikthyr", "Eikthyr"), ("defeated_gdking", "The Elder"),
@@ -47,7 +47,7 @@ namespace JarvisCompanion
             ("defeated_fader", "Fader"),
         };
 
-        // ---- /bot ia (comando do JOGO, não do proxy): ligar a IA (GUIA.md, seção 11) --------
+        // ---- /bot ia: ligar a IA ------------------------------------------------------------
 
         /// <summary>/bot ia: guia curto pra conseguir a chave grátis do Google (abre a página
         /// dele no navegador no primeiro uso: a chave é de graça na conta Google).</summary>
@@ -167,10 +167,10 @@ namespace JarvisCompanion
             }));
         }
 
-        // ---- fluxo do /bot por texto com IA ligada (BotManager chama primeiro) ---------------
+        // ---- fluxo do /bot por texto (BotManager chama pra subcomando desconhecido) ----------
 
-        /// <summary>O jogador falou com o bot sem ser um comando conhecido e a IA está ligada:
-        /// manda pro Gemini e o bot responde, falando no jogo e no console (GUIA.md, seção 11).</summary>
+        /// <summary>O jogador falou com o bot sem ser um comando conhecido: com a IA ligada,
+        /// manda pro Gemini e o bot responde, falando no jogo e no console.</summary>
         public static void Perguntar(Terminal terminal, string pergunta)
         {
             var corpo = BotManager.Corpo;
@@ -227,7 +227,7 @@ namespace JarvisCompanion
                 else
                 {
                     // A resposta pode vir com dois tipos de marcação de sistema (ConversaIA):
-                    // [MEMORIA:] (fica no cérebro do bot) e [ACAO:] (GUIA.md seção 11):
+                    // [MEMORIA:] (fica no cérebro do bot) e [ACAO:]:
                     // extrai as duas e a fala vai limpa.
                     var novasMemorias = new List<string>();
                     var acoesPedidas = new List<string>();
@@ -238,7 +238,7 @@ namespace JarvisCompanion
                     // An empty answer becomes "..." so the bubble and the console still show a
                     // reply.
                     if (texto.Length == 0) texto = "...";
-                    // Faz os comandos que o Gemini pediu (GUIA.md, seção 11), antes de falar.
+                    // Faz os comandos que o Gemini pediu, antes de falar.
                     foreach (var comando in acoesPedidas)
                     {
                         try
@@ -460,7 +460,7 @@ namespace JarvisCompanion
         }
 
         // ======================================================================================
-        // Receitas do jogo (GUIA.md, seção 11): o que o bot SABE CRAFTAR, lido do próprio jogo
+        // Receitas do jogo: o que o bot SABE CRAFTAR, lido do próprio jogo
         // na hora (ObjectDB) e na língua da interface, pra não chutar com nome inglês nem
         // confundir construção com ferramentas. Pode mudar com mod que adicione receitas.
         // ======================================================================================

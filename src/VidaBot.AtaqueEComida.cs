@@ -14,7 +14,7 @@ internal static partial class VidaBot
     {
         RandEventSystem sys = RandEventSystem.instance;
         RandomEvent ev = sys != null ? sys.GetActiveEvent() : null;
-        /// evento "boss_*" NÃO é ataque à base
+        // evento "boss_*" NÃO é ataque à base
         if (ev != null && ev.m_name != null && ev.m_name.StartsWith("boss_", StringComparison.OrdinalIgnoreCase))
         {
             ev = null;

@@ -119,7 +119,7 @@ internal static partial class VidaBot
             return;
         }
 
-        /// so reclama se ACABOU de apanhar
+        // so reclama se ACABOU de apanhar
         if (corpo.Status == null || !corpo.Status.ApanhouAgora)
         {
             return;
@@ -162,7 +162,7 @@ internal static partial class VidaBot
                 // time or only at once.
                 if (!cura || (soHidromel && it.m_shared.m_food > 0f))
                 {
-                    continue; /// comida enchendo a barriga ≠ cura
+                    continue; // comida enchendo a barriga ≠ cura
                 }
 
                 return it;
@@ -205,8 +205,8 @@ internal static partial class VidaBot
             _semComidaDesde = -1f;
         }
 
-        /// equipo quebrando: o bot avisa uma vez por item quando a
-        /// durabilidade cai a 10%.
+        // equipo quebrando: o bot avisa uma vez por item quando a
+        // durabilidade cai a 10%.
         foreach (ItemDrop.ItemData it in dono.GetInventory().GetEquippedItems())
         {
             if (it == null || !it.m_shared.m_useDurability || it.GetMaxDurability() <= 0f

@@ -129,7 +129,7 @@ namespace JarvisCompanion.Core
         /// Regra de spoiler:
         /// - "Livre": nunca bloqueia.
         /// - "Nunca": nao revela nada do que esta A FRENTE, de forma alguma.
-        /// - qualquer outro (PedirPermissaoAntes): o bot pergunta se voce quer o spoiler
+        /// - qualquer outro (Perguntar): o bot pergunta se voce quer o spoiler
         ///   e espera um "/bot sim"; so depois revela.
         /// </summary>
         public static string RegraDeSpoiler(string modo, string chefesMortos)
@@ -159,7 +159,7 @@ namespace JarvisCompanion.Core
             {
                 sb.Append("Never reveal spoilers, even if they insist; just say it is a surprise for later.");
             }
-            else // PedirPermissaoAntes
+            else // Perguntar
             {
                 sb.Append("Then ask if they really want the spoiler and tell them to reply \"/bot sim\" or \"/bot não\". ")
                   .Append("If in this conversation they already said yes for that, or your memories say they finished the game or ")

@@ -27,8 +27,8 @@ namespace JarvisCompanion.Core
             var n = (nomeDoJogo ?? "").ToLowerInvariant();
             // A prefix match rather than equality, so regional variants all count as Portuguese.
             // Examples are "Portuguese_Brazilian" (the default that NomeDaLinguaDoJogo returns),
-            // "Portuguese_European" and a native "Português". Any name beginning with "portugu"
-            // also passes the "portuguese" test, so the second test decides alone.
+            // "Portuguese_European" and a native "Português". Any name beginning with "portuguese"
+            // also passes the "portugu" test, so the second test decides alone.
             if (n.StartsWith("portuguese") || n.StartsWith("portugu")) return Lingua.Pt;
             // Accepts the English internal name and the native spelling with or without the tilde.
             // For example, "Español" lowers to "español" and matches. Anything not caught by this
@@ -367,7 +367,7 @@ namespace JarvisCompanion.Core
             ["Consertei o que deu! Pra {0} não achei a estação certa perto."] = new[] { "I repaired what I could! For {0} I couldn't find the right station nearby.", "¡Reparé lo que pude! Para {0} no encontré la estación correcta cerca." },
             ["Tudo consertado!"] = new[] { "All repaired!", "¡Todo reparado!" },
 
-            // --- ia.cs: tem quebrado, falta, cozinha ---
+            // --- Tem quebrado, falta, cozinha ---
             ["No barco ele não sai pra trabalhar. /bot sair primeiro."] = new[] { "He won't leave the boat to work. /bot leave first.", "En el barco no sale a trabajar. /bot leave primero." },
             ["Seu bot está caído."] = new[] { "Your bot is down.", "Tu bot está caído." },
             ["Isso aí eu não consigo quebrar."] = new[] { "I can't break that.", "Eso no lo puedo romper." },
@@ -389,20 +389,20 @@ namespace JarvisCompanion.Core
             ["Cadê minha picareta?"] = new[] { "Where's my pickaxe?", "¿Dónde está mi pico?" },
             ["Não tô conseguindo quebrar isso."] = new[] { "I can't seem to break this.", "No consigo romper esto." },
 
-            // --- ia.cs: treino e show de habilidade ---
+            // --- Treino e show de habilidade ---
             ["Treino: você {0} x {1} bot"] = new[] { "Training: you {0} x {1} bot", "Entrenamiento: tú {0} x {1} bot" },
             ["Defendeu!"] = new[] { "Blocked!", "¡Bloqueado!" },
             ["O bot defendeu!"] = new[] { "The bot blocked!", "¡El bot bloqueó!" },
             ["Treino: você {0} x {1} bot (até {2})"] = new[] { "Training: you {0} x {1} bot (first to {2})", "Entrenamiento: tú {0} x {1} bot (hasta {2})" },
 
-            // --- ia.cs: musica, barco ---
+            // --- Musica, barco ---
             ["Cadê o barco? Chega perto de um e me chama."] = new[] { "Where's the boat? Get close to one and call me.", "¿Dónde está el barco? Acércate a uno y llámame." },
             ["Bora navegar!"] = new[] { "Let's sail!", "¡A navegar!" },
             ["Sem banco, vou em pé mesmo!"] = new[] { "No seat, I'll stand then!", "¡Sin asiento, voy de pie!" },
             ["Terra firme!"] = new[] { "Solid ground!", "¡Tierra firme!" },
             ["Tô machucado, vou no escudo!"] = new[] { "I'm hurt, shield up!", "¡Estoy herido, voy con el escudo!" },
 
-            // --- Equipment.cs: rótulos dos painéis ---
+            // --- Rótulos dos painéis ---
             ["Capacete"] = new[] { "Helmet", "Casco" },
             ["Peitoral"] = new[] { "Chest", "Peto" },
             ["Calça"] = new[] { "Legs", "Piernas" },
@@ -419,7 +419,7 @@ namespace JarvisCompanion.Core
             ["Flechas"] = new[] { "Arrows", "Flechas" },
             ["Tocha"] = new[] { "Torch", "Antorcha" },
 
-            // --- Bot.cs / Musica.cs / Coletor.cs: sufixos e fragmentos ---
+            // --- Sufixos e fragmentos ---
             ["chefe"] = new[] { "boss", "jefe" },
             ["isso"] = new[] { "that", "eso" },
             [" <color=#ff6060>(caído)</color>"] = new[] { " <color=#ff6060>(down)</color>", " <color=#ff6060>(caído)</color>" },
@@ -430,14 +430,14 @@ namespace JarvisCompanion.Core
             ["Slot reduzido"] = new[] { "Lightened slot", "Espacio aligerado" },
             ["Peso do item reduzido em {0}"] = new[] { "Item weight reduced by {0}", "Peso del objeto reducido en {0}" },
 
-            // --- Inventory.cs / Equipment.cs: mensagens de inventário ---
+            // --- Mensagens de inventário ---
             ["Isso não vai no espaço \"{0}\""] = new[] { "That doesn't go in the \"{0}\" slot", "Eso no va en el espacio \"{0}\"" },
             ["Não dá pra trocar: o outro item não vai nesse espaço do painel"] = new[] { "Can't swap: the other item doesn't go in that panel slot", "No se puede cambiar: el otro objeto no va en ese espacio del panel" },
 
             // --- Config descriptions (texto mostrado no F1 do jogo) ---
             ["chama o seu bot | bot help: lista todos os comandos | bot modo tranquilo/proteger/caçar | bot estilo agressivo/equilibrado/defensivo | bot habilidades | bot ficar | bot seguir | bot casa | bot barco | bot sair | bot coletar | bot bau | bot guardar | bot consertar | bot status | bot diario | bot pose | bot perto/longe/normal | bot treinar | bot carroca | bot solta | tecla U: roda de comandos | tecla J: cortar/minerar o que você olha (J olhando pra nada ou bot para: para) | bot toca musica | bot proxima | bot para musica"] = new[] { "calls your bot | bot help: lists all commands | bot mode calm/protect/hunt | bot style aggressive/balanced/defensive | bot skills | bot stay | bot follow | bot home | bot boat | bot leave | bot collect | bot chest | bot store | bot repair | bot status | bot journal | bot pose | bot close/far/normal | bot train | bot cart | bot release | key U: command wheel | key J: chop/mine what you look at (J at nothing or bot stop: stops) | bot play music | bot next | bot stop music", "llama a tu bot | bot help: lista todos los comandos | bot mode calm/protect/hunt | bot style aggressive/balanced/defensive | bot skills | bot stay | bot follow | bot home | bot boat | bot leave | bot collect | bot chest | bot store | bot repair | bot status | bot journal | bot pose | bot close/far/normal | bot train | bot cart | bot release | tecla U: rueda de comandos | tecla J: talar/minar lo que miras (J a la nada o bot stop: para) | bot play music | bot next | bot stop music" },
 
-            // --- Bot.cs más: placa, UI, nível ---
+            // --- Placa, UI, nível ---
             [" <color=#ff6060>(caído {0})</color>"] = new[] { " <color=#ff6060>(down {0})</color>", " <color=#ff6060>(caído {0})</color>" },
             ["\n<color=#FFD24A>Baú do bot</color> (/bot bau desmarca)"] = new[] { "\n<color=#FFD24A>Bot chest</color> (/bot chest unmarks)", "\n<color=#FFD24A>Cofre del bot</color> (/bot chest lo desmarca)" },
             ["Barco"] = new[] { "Boat", "Barco" },
@@ -474,7 +474,7 @@ namespace JarvisCompanion.Core
             ["Cuidar da casa"] = new[] { "Guard the house", "Cuidar la casa" },
             ["(fiz: /bot {0})"] = new[] { "(done: /bot {0})", "(hecho: /bot {0})" },
 
-            // --- Ia.cs: conversa com IA ---
+            // --- Conversa com IA ---
             ["Peraí, tô pensando mais um pouco..."] = new[] { "Hold on, thinking a bit more...", "Espera, estoy pensando un poco más..." },
             ["A IA demorou demais pra responder (o Google está lento agora). Tenta de novo daqui a pouco."] = new[] { "The AI took too long to answer (Google is slow right now). Try again in a bit.", "La IA tardó demasiado en responder (Google está lento ahora). Intenta de nuevo en un rato." },
             ["O Google está sobrecarregado agora (muita gente usando). Tenta de novo daqui a pouco."] = new[] { "Google is overloaded right now (lots of people using it). Try again in a bit.", "Google está sobrecargado ahora (mucha gente usándolo). Intenta de nuevo en un rato." },
