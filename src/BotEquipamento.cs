@@ -444,7 +444,6 @@ internal static class BotEquipamento
     /// <summary>Se ele acabou de pegar o item, já põe na caixa dele.</summary>
     public static bool TentarVestirDaMochila(Humanoid h, Inventory mochila, ItemDrop.ItemData item)
     {
-        Inventory painel = h.m_inventory;
         // Broken items are never placed automatically.
         if (item == null || !mochila.ContainsItem(item) || Quebrado(item)) return false;
 

@@ -177,7 +177,7 @@ public class BotStatus : MonoBehaviour
         if (dono == null) return;
         string nome = Localization.instance.Localize("$skill_" + tipo.ToString().ToLowerInvariant());
         dono.Message(MessageHud.MessageType.TopLeft,
-            JarvisCompanion.Core.Tr.T("Seu bot subiu {0}: {1:0}", nome, Habilidades.Nivel((int)tipo)),
+            Tr.T("Seu bot subiu {0}: {1:0}", nome, Habilidades.Nivel((int)tipo)),
             0, def != null ? def.m_icon : null);
     }
 
@@ -265,7 +265,7 @@ public class BotStatus : MonoBehaviour
             if (!Stamina.Tem() && !_avisouTravado)
             {
                 _avisouTravado = true;
-                _corpo.Falar(JarvisCompanion.Core.Tr.T("Não aguento mais andar, {0}! Tira peso de mim.", NomeDono()), 6f);
+                _corpo.Falar(Tr.T("Não aguento mais andar, {0}! Tira peso de mim.", NomeDono()), 6f);
             }
         }
         else
@@ -401,7 +401,7 @@ public class BotStatus : MonoBehaviour
             if (novo)
             {
                 _h.m_seman.AddStatusEffect(SEMan.s_statusEffectEncumbered, false);
-                _corpo.Falar(JarvisCompanion.Core.Tr.T("Tô pesado, {0}!", NomeDono()), 6f);
+                _corpo.Falar(Tr.T("Tô pesado, {0}!", NomeDono()), 6f);
             }
             else _h.m_seman.RemoveStatusEffect(SEMan.s_statusEffectEncumbered, true);
         }
@@ -457,7 +457,7 @@ public class BotStatus : MonoBehaviour
         // A missing backpack counts as not full.
         bool cheia = inv != null && !inv.HaveEmptySlot();
         if (cheia && !_mochilaCheia)
-            _corpo.Falar(JarvisCompanion.Core.Tr.T("Tô cheio, {0}!", NomeDono()), 6f);
+            _corpo.Falar(Tr.T("Tô cheio, {0}!", NomeDono()), 6f);
         // The full warning only fires on the step from not full to full.
         _mochilaCheia = cheia;
     }
@@ -488,7 +488,7 @@ public class BotStatus : MonoBehaviour
             {
                 _corpo.Inventario.RemoveOneItem(item);
                 AtualizarMaximos(Dono());
-                _corpo.Falar(JarvisCompanion.Core.Tr.T("Comi {0}.", Localization.instance.Localize(item.m_shared.m_name)), 6f);
+                _corpo.Falar(Tr.T("Comi {0}.", Localization.instance.Localize(item.m_shared.m_name)), 6f);
                 VidaBot.AoComer(nome);
                 return;
             }
@@ -500,8 +500,8 @@ public class BotStatus : MonoBehaviour
         {
             _proximoAvisoFome = Time.time + 300f;
             _corpo.Falar(Comidas.Quantidade == 0
-                ? JarvisCompanion.Core.Tr.T("Tô com fome, {0}!", NomeDono())
-                : JarvisCompanion.Core.Tr.T("{0}, acabou a comida do meu painel.", NomeDono()), 6f);
+                ? Tr.T("Tô com fome, {0}!", NomeDono())
+                : Tr.T("{0}, acabou a comida do meu painel.", NomeDono()), 6f);
         }
     }
 
@@ -684,8 +684,8 @@ public class BotStatus : MonoBehaviour
 
             string nome = Localization.instance.Localize(item.m_shared.m_name);
             _falasComida.Enqueue(marco == 0
-                ? JarvisCompanion.Core.Tr.T("Meu item {0} quebrou!", nome)
-                : JarvisCompanion.Core.Tr.T("Meu item {0} tá com {1}%.", nome, marco));
+                ? Tr.T("Meu item {0} quebrou!", nome)
+                : Tr.T("Meu item {0} tá com {1}%.", nome, marco));
 
             if (AvisoDurabilidade.PedeConserto(marco)) ferido = true;
         }
@@ -696,7 +696,7 @@ public class BotStatus : MonoBehaviour
         if (ferido && Time.time - _pediuConsertoEm > 300f)
         {
             _pediuConsertoEm = Time.time;
-            _falasComida.Enqueue(JarvisCompanion.Core.Tr.T(
+            _falasComida.Enqueue(Tr.T(
                 "Posso consertar minhas coisas, {0}? Manda /bot consertar.", NomeDono()));
         }
     }
@@ -753,13 +753,13 @@ public class BotStatus : MonoBehaviour
             switch (falta.Value)
             {
                 case NivelComida.Metade:
-                    _falasComida.Enqueue(JarvisCompanion.Core.Tr.T("Tô na metade da comida {0}, depois me dá mais!", nome));
+                    _falasComida.Enqueue(Tr.T("Tô na metade da comida {0}, depois me dá mais!", nome));
                     break;
                 case NivelComida.Acabando:
-                    _falasComida.Enqueue(JarvisCompanion.Core.Tr.T("Já vai acabar minha comida {0}, tem mais aí?", nome));
+                    _falasComida.Enqueue(Tr.T("Já vai acabar minha comida {0}, tem mais aí?", nome));
                     break;
                 case NivelComida.Acabou:
-                    _falasComida.Enqueue(JarvisCompanion.Core.Tr.T("Minha comida {0} acabou!", nome));
+                    _falasComida.Enqueue(Tr.T("Minha comida {0} acabou!", nome));
                     break;
             }
         }
@@ -816,7 +816,7 @@ public class BotStatus : MonoBehaviour
 
             _h.m_seman.AddStatusEffect(se, true);
             _corpo.Inventario.RemoveOneItem(item);
-            _corpo.Falar(JarvisCompanion.Core.Tr.T("Tomei {0}.", Localization.instance.Localize(item.m_shared.m_name)), 6f);
+            _corpo.Falar(Tr.T("Tomei {0}.", Localization.instance.Localize(item.m_shared.m_name)), 6f);
             return true;
         }
         return false;
@@ -863,13 +863,13 @@ public class BotStatus : MonoBehaviour
 
         // Vida e stamina como barra curta no canto.
         float vida = _h.GetHealth(), vidaMax = Mathf.Max(1f, _h.GetMaxHealth());
-        saida.Add(new LinhaStatus { Texto = JarvisCompanion.Core.Tr.T("Vida {0:0}/{1:0}", vida, vidaMax), CorTexto = Branco, Principal = true,
+        saida.Add(new LinhaStatus { Texto = Tr.T("Vida {0:0}/{1:0}", vida, vidaMax), CorTexto = Branco, Principal = true,
             Barra = vida / vidaMax, CorBarra = new Color(0.75f, 0.12f, 0.12f, 0.95f) });
         float sMax = Mathf.Max(1f, Stamina.Max);
-        saida.Add(new LinhaStatus { Texto = JarvisCompanion.Core.Tr.T("Stamina {0:0}/{1:0}", Stamina.Atual, sMax), CorTexto = Branco, Principal = true,
+        saida.Add(new LinhaStatus { Texto = Tr.T("Stamina {0:0}/{1:0}", Stamina.Atual, sMax), CorTexto = Branco, Principal = true,
             Barra = Stamina.Atual / sMax, CorBarra = new Color(0.85f, 0.65f, 0.05f, 0.95f) });
         if (_corpo && _corpo.Caido)
-            saida.Add(new LinhaStatus { Texto = JarvisCompanion.Core.Tr.T("CAÍDO  levanta em {0}", Tempo(TempoCaidoRestante)), CorTexto = Vermelho, Barra = -1f, Principal = true });
+            saida.Add(new LinhaStatus { Texto = Tr.T("CAÍDO  levanta em {0}", Tempo(TempoCaidoRestante)), CorTexto = Vermelho, Barra = -1f, Principal = true });
 
         // Modo e estilo de luta: aparecem sempre, para o dono ver que o /bot mudou
         // sem precisar de resposta no chat.
@@ -877,7 +877,7 @@ public class BotStatus : MonoBehaviour
         bool cauteloso = companhia && companhia.Cauteloso;
         saida.Add(new LinhaStatus
         {
-            Texto = JarvisCompanion.Core.Tr.T("Luta: {0} / {1}", Luta.NaTela(BotManager.Modo), Luta.NaTela(BotManager.Estilo)) + (cauteloso ? "  (cauteloso)" : ""),
+            Texto = Tr.T("Luta: {0} / {1}", Luta.NaTela(BotManager.Modo), Luta.NaTela(BotManager.Estilo)) + (cauteloso ? "  (cauteloso)" : ""),
             CorTexto = cauteloso ? Vermelho : Branco,
             Barra = -1f,
         });
@@ -900,7 +900,7 @@ public class BotStatus : MonoBehaviour
         }
 
         if (Comidas.Lista.Count == 0)
-            saida.Add(new LinhaStatus { Texto = JarvisCompanion.Core.Tr.T("Sem comida", System.Array.Empty<object>()), CorTexto = Cinza, Barra = -1f });
+            saida.Add(new LinhaStatus { Texto = Tr.T("Sem comida"), CorTexto = Cinza, Barra = -1f });
         foreach (var c in Comidas.Lista)
         {
             var prefab = ObjectDB.instance ? ObjectDB.instance.GetItemPrefab(c.Nome) : null;
@@ -910,7 +910,7 @@ public class BotStatus : MonoBehaviour
             saida.Add(new LinhaStatus
             {
                 Icone = item?.GetIcon(),
-                Texto = JarvisCompanion.Core.Tr.T("{0}  {1}", nomeLoc, Tempo(c.Tempo / Mathf.Max(0.01f, Game.m_foodRate))),
+                Texto = Tr.T("{0}  {1}", nomeLoc, Tempo(c.Tempo / Mathf.Max(0.01f, Game.m_foodRate))),
                 CorTexto = Branco, Barra = -1f,
             });
         }
@@ -987,7 +987,7 @@ public class BotStatus : MonoBehaviour
         _corpo.NView.GetZDO().Set(BotBody.ChaveCaidoAte,
             ZNet.instance.GetTime().Ticks + (long)(Mathf.Max(1f, Plugin.TempoCaido.Value) * TimeSpan.TicksPerSecond));
         _h.SetMoveDir(Vector3.zero);
-        _corpo.Falar(JarvisCompanion.Core.Tr.T("Caí! Me ajuda, {0}!", NomeDono()), 6f);
+        _corpo.Falar(Tr.T("Caí! Me ajuda, {0}!", NomeDono()), 6f);
         Plugin.Log.LogInfo("Bot caiu.");
     }
 
@@ -997,7 +997,7 @@ public class BotStatus : MonoBehaviour
         _corpo.NView.GetZDO().Set(BotBody.ChaveCaido, false);
         // Levanta com a fração de vida do config.
         _h.SetHealth(Mathf.Max(1f, _h.GetMaxHealth() * Mathf.Clamp01(Plugin.VidaAoLevantar.Value)));
-        _corpo.Falar(revivido ? JarvisCompanion.Core.Tr.T("Valeu, {0}!", NomeDono()) : JarvisCompanion.Core.Tr.T("Levantei.", System.Array.Empty<object>()), 6f);
+        _corpo.Falar(revivido ? Tr.T("Valeu, {0}!", NomeDono()) : Tr.T("Levantei."), 6f);
         Plugin.Log.LogInfo(revivido ? "Bot foi revivido." : "Bot levantou sozinho.");
     }
 

@@ -444,9 +444,7 @@ namespace JarvisCompanion
             }
             ctx.Bichos = string.Join(", ", bichos);
 
-            var (equipadoDono, mochilaDono) = CoisasDoDono(dono);
-            ctx.EquipadoDono = equipadoDono;
-            ctx.MochilaDono = mochilaDono;
+            (ctx.EquipadoDono, ctx.MochilaDono) = CoisasDoDono(dono);
 
             // This is false when there is no body or it has no CompanionAI.
             bool trabalhando = BotManager.Corpo && (BotManager.Corpo.GetComponent<CompanionAI>()?.Trabalhando ?? false);

@@ -60,7 +60,7 @@ namespace JarvisCompanion
                 }
             }
             for (int i = usados; i < _icones.Count; i++)
-                if (_icones[i] && ((Component)_icones[i]).gameObject.activeSelf) ((Component)_icones[i]).gameObject.SetActive(false);
+                if (_icones[i] && _icones[i].gameObject.activeSelf) _icones[i].gameObject.SetActive(false);
         }
 
         /// <summary>O alto do baú: o topo do colisor, senão um metro acima dele.</summary>
@@ -115,13 +115,13 @@ namespace JarvisCompanion
             typeof (Image)
                 });
                 RectTransform component = go.GetComponent<RectTransform>();
-                ((Transform)component).SetParent((Transform)_raiz, false);
+                component.SetParent(_raiz, false);
                 component.sizeDelta = new Vector2(Tamanho, Tamanho);
                 Image image = go.GetComponent<Image>();
                 image.sprite = PegarSprite();
                 image.preserveAspect = true;
-                ((Graphic)image).raycastTarget = false;
-                ((Graphic)image).color = (UnityEngine.Object)image.sprite != (UnityEngine.Object)null ? Color.white : new Color(1f, 0.82f, 0.29f, 0.9f);
+                image.raycastTarget = false;
+                image.color = image.sprite != null ? Color.white : new Color(1f, 0.82f, 0.29f, 0.9f);
                 _icones.Add(image);
             }
             return _icones[i];

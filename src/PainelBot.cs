@@ -314,7 +314,7 @@ namespace JarvisCompanion
                 RectTransform rt = visiveis[i].rectTransform;
                 // The rect centre is used, not the pivot, so that the centred pivot set below puts
                 // the graphic back on the same spot.
-                centros[i] = rt.TransformPoint((Vector3)rt.rect.center);
+                centros[i] = rt.TransformPoint(rt.rect.center);
                 tamanhos[i] = rt.rect.size;
                 giros[i] = rt.rotation;
                 escalas[i] = rt.lossyScale;
@@ -426,7 +426,7 @@ namespace JarvisCompanion
             float melhorDistancia = float.MaxValue;
             // Distances are measured in the parent's space, from the number's rect centre.
             Vector3 alvo = raiz.InverseTransformPoint(
-                texto.rectTransform.TransformPoint((Vector3)texto.rectTransform.rect.center));
+                texto.rectTransform.TransformPoint(texto.rectTransform.rect.center));
 
             foreach (Image img in raiz.GetComponentsInChildren<Image>(true))
             {
@@ -448,7 +448,7 @@ namespace JarvisCompanion
                 }
 
                 float distancia = Vector2.Distance(
-                    raiz.InverseTransformPoint(img.rectTransform.TransformPoint((Vector3)r.center)), alvo);
+                    raiz.InverseTransformPoint(img.rectTransform.TransformPoint(r.center)), alvo);
                 // Only images within 120 units of the number count; the closest one wins.
                 if (distancia < 120f && distancia < melhorDistancia)
                 {

@@ -124,19 +124,17 @@ namespace JarvisCompanion
                     // Bot não fere o dono nem os animais domados.
                     if (__instance.IsPlayer() || __instance.IsTamed())
                     {
-                        var doBot = hit?.GetAttacker();
-                        if (doBot != null && BotBody.EhBot(doBot)) return false;
+                        if (attacker != null && BotBody.EhBot(attacker)) return false;
                     }
                     return true;
                 }
                 // Caído não leva nada: vida de NPC não conta, só o corpo que fica no chão.
                 if (BotBody.EstaCaido(__instance)) return false;
-                var fonte = hit?.GetAttacker();
 
                 // BOT NÃO MORRE DE FOGO AMIGO
-                if (fonte != null && (fonte.IsPlayer() || BotBody.EhBot(fonte))) return false;
+                if (attacker != null && (attacker.IsPlayer() || BotBody.EhBot(attacker))) return false;
                 // Fogo sem atacante (queimadura, fogueira) não fere o bot.
-                if (fonte == null && hit != null
+                if (attacker == null && hit != null
                     && (hit.m_damage.m_fire > 0f || hit.m_hitType == HitData.HitType.Burning
                         || hit.m_statusEffectHash == SEMan.s_statusEffectBurning))
                     return false;

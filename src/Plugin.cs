@@ -39,8 +39,8 @@ namespace JarvisCompanion
 
         internal static ConfigEntry<string> ModeloIA;
         internal static ConfigEntry<bool> LembrarDaIA;
-        internal static ConfigEntry<JarvisCompanion.Core.PersonalidadeIA> PersonalidadeDaIA;
-        internal static ConfigEntry<JarvisCompanion.Core.SpoilerIA> SpoilerDaIA;
+        internal static ConfigEntry<PersonalidadeIA> PersonalidadeDaIA;
+        internal static ConfigEntry<SpoilerIA> SpoilerDaIA;
 
         // Música com calma.
         internal static ConfigEntry<float> MusicaEmCasaMinutos;
@@ -109,7 +109,7 @@ namespace JarvisCompanion
             Log = Logger;
             // Assigned before the first Tr.T call below. Moving it after the Bind calls would
             // leave the delegate unset while those descriptions are built.
-            JarvisCompanion.Core.Tr.NomeDaLinguaDoJogo = () => LinguaDoJogo();
+            Tr.NomeDaLinguaDoJogo = () => LinguaDoJogo();
 
             // The section and key strings are what is stored in the .cfg. Some differ from the
             // field names (DistanciaRecriar is "DistanciaParaBuscar", TeleportarSePreso is

@@ -106,44 +106,44 @@ namespace JarvisCompanion
 
         private static RodaBotGrupo CriarPrincipal()
         {
-            RodaBotGrupo barco = Grupo(Tr.T("Barco", new object[0]), () => IconePeca("Karve"), () => new List<Opcao>
+            RodaBotGrupo barco = Grupo(Tr.T("Barco"), () => IconePeca("Karve"), () => new List<Opcao>
             {
-                new Opcao { Nome = Tr.T("Subir no barco", new object[0]), Comando = "barco", Icone = () => IconePeca("Karve") },
-                new Opcao { Nome = Tr.T("Descer do barco", new object[0]), Comando = "sair", Icone = () => IconePeca("Raft") }
+                new Opcao { Nome = Tr.T("Subir no barco"), Comando = "barco", Icone = () => IconePeca("Karve") },
+                new Opcao { Nome = Tr.T("Descer do barco"), Comando = "sair", Icone = () => IconePeca("Raft") }
             });
-            RodaBotGrupo trabalho = Grupo(Tr.T("Trabalho", new object[0]), () => IconeItem("PickaxeAntler"), () => new List<Opcao>
+            RodaBotGrupo trabalho = Grupo(Tr.T("Trabalho"), () => IconeItem("PickaxeAntler"), () => new List<Opcao>
             {
-                new Opcao { Nome = Tr.T("Guardar nos baús", new object[0]), Comando = "guardar", Icone = () => IconePeca("piece_chest") },
-                new Opcao { Nome = Tr.T("Marcar/desmarcar baú (olhando)", new object[0]), Comando = "bau", Icone = () => IconePeca("piece_chest_wood") },
-                new Opcao { Nome = Plugin.ColetaLigada.Value ? Tr.T("Parar de coletar", new object[0]) : Tr.T("Coletar do chão", new object[0]), Comando = "coletar", Icone = () => IconeItem("Wood") },
-                new Opcao { Nome = Tr.T("Consertar", new object[0]), Comando = "consertar", Icone = () => IconeItem("Hammer") },
-                new Opcao { Nome = Tr.T("Parar o trabalho", new object[0]), Comando = "paratrabalho", Icone = () => IconeItem("AxeStone") }
+                new Opcao { Nome = Tr.T("Guardar nos baús"), Comando = "guardar", Icone = () => IconePeca("piece_chest") },
+                new Opcao { Nome = Tr.T("Marcar/desmarcar baú (olhando)"), Comando = "bau", Icone = () => IconePeca("piece_chest_wood") },
+                new Opcao { Nome = Plugin.ColetaLigada.Value ? Tr.T("Parar de coletar") : Tr.T("Coletar do chão"), Comando = "coletar", Icone = () => IconeItem("Wood") },
+                new Opcao { Nome = Tr.T("Consertar"), Comando = "consertar", Icone = () => IconeItem("Hammer") },
+                new Opcao { Nome = Tr.T("Parar o trabalho"), Comando = "paratrabalho", Icone = () => IconeItem("AxeStone") }
             });
-            RodaBotGrupo luta = Grupo(Tr.T("Luta", new object[0]), () => IconeItem("SwordBronze"), () => new List<Opcao>
+            RodaBotGrupo luta = Grupo(Tr.T("Luta"), () => IconeItem("SwordBronze"), () => new List<Opcao>
             {
-                new Opcao { Nome = Tr.T("Modo tranquilo (só se defende)", new object[0]), Comando = "modo tranquilo", Icone = () => IconeItem("ShieldWood") },
-                new Opcao { Nome = Tr.T("Modo proteger (te protege)", new object[0]), Comando = "modo proteger", Icone = () => IconeItem("ShieldBronzeBuckler") },
-                new Opcao { Nome = Tr.T("Modo caçar (ataca tudo)", new object[0]), Comando = "modo cacar", Icone = () => IconeItem("Bow") },
-                new Opcao { Nome = Tr.T("Estilo agressivo", new object[0]), Comando = "estilo agressivo", Icone = () => IconeItem("AxeBronze") },
-                new Opcao { Nome = Tr.T("Estilo equilibrado", new object[0]), Comando = "estilo equilibrado", Icone = () => IconeItem("SwordBronze") },
-                new Opcao { Nome = Tr.T("Estilo defensivo", new object[0]), Comando = "estilo defensivo", Icone = () => IconeItem("ShieldBanded") }
+                new Opcao { Nome = Tr.T("Modo tranquilo (só se defende)"), Comando = "modo tranquilo", Icone = () => IconeItem("ShieldWood") },
+                new Opcao { Nome = Tr.T("Modo proteger (te protege)"), Comando = "modo proteger", Icone = () => IconeItem("ShieldBronzeBuckler") },
+                new Opcao { Nome = Tr.T("Modo caçar (ataca tudo)"), Comando = "modo cacar", Icone = () => IconeItem("Bow") },
+                new Opcao { Nome = Tr.T("Estilo agressivo"), Comando = "estilo agressivo", Icone = () => IconeItem("AxeBronze") },
+                new Opcao { Nome = Tr.T("Estilo equilibrado"), Comando = "estilo equilibrado", Icone = () => IconeItem("SwordBronze") },
+                new Opcao { Nome = Tr.T("Estilo defensivo"), Comando = "estilo defensivo", Icone = () => IconeItem("ShieldBanded") }
             });
-            RodaBotGrupo musica = Grupo(Tr.T("Música", new object[0]), () => IconeItem("Tankard"), () => new List<Opcao>
+            RodaBotGrupo musica = Grupo(Tr.T("Música"), () => IconeItem("Tankard"), () => new List<Opcao>
             {
-                new Opcao { Nome = Tr.T("Tocar música", new object[0]), Comando = "toca musica", Icone = () => IconeItem("Tankard") },
-                new Opcao { Nome = Tr.T("Próxima música", new object[0]), Comando = "proxima", Icone = () => IconeItem("TankardAnniversary") ?? IconeItem("Tankard") },
-                new Opcao { Nome = Tr.T("Parar música", new object[0]), Comando = "para musica", Icone = () => IconeItem("TankardOdin") ?? IconeItem("Tankard") }
+                new Opcao { Nome = Tr.T("Tocar música"), Comando = "toca musica", Icone = () => IconeItem("Tankard") },
+                new Opcao { Nome = Tr.T("Próxima música"), Comando = "proxima", Icone = () => IconeItem("TankardAnniversary") ?? IconeItem("Tankard") },
+                new Opcao { Nome = Tr.T("Parar música"), Comando = "para musica", Icone = () => IconeItem("TankardOdin") ?? IconeItem("Tankard") }
             });
-            RodaBotGrupo vida = Grupo(Tr.T("Jeito", new object[0]), () => IconeItem("Feathers") ?? IconeItem("HelmetBronze"), () => new List<Opcao>
+            RodaBotGrupo vida = Grupo(Tr.T("Jeito"), () => IconeItem("Feathers") ?? IconeItem("HelmetBronze"), () => new List<Opcao>
             {
-                new Opcao { Nome = Tr.T("Pose pra foto", new object[0]), Comando = "pose", Icone = () => IconeItem("Feathers") ?? IconeItem("HelmetBronze") },
-                new Opcao { Nome = Tr.T("Treinar luta", new object[0]), Comando = "treinar", Icone = () => IconeItem("SwordIron") ?? IconeItem("SwordBronze") },
-                new Opcao { Nome = Tr.T("Puxar/soltar carroça", new object[0]), Comando = "carroca", Icone = () => IconePeca("Cart") },
-                new Opcao { Nome = Tr.T("Seguir colado", new object[0]), Comando = "perto", Icone = () => IconeItem("ArmorLeatherChest") },
-                new Opcao { Nome = Tr.T("Seguir de longe", new object[0]), Comando = "longe", Icone = () => IconeItem("Bow") },
-                new Opcao { Nome = Tr.T("Distância normal", new object[0]), Comando = "normal", Icone = () => IconeItem("HelmetBronze") },
+                new Opcao { Nome = Tr.T("Pose pra foto"), Comando = "pose", Icone = () => IconeItem("Feathers") ?? IconeItem("HelmetBronze") },
+                new Opcao { Nome = Tr.T("Treinar luta"), Comando = "treinar", Icone = () => IconeItem("SwordIron") ?? IconeItem("SwordBronze") },
+                new Opcao { Nome = Tr.T("Puxar/soltar carroça"), Comando = "carroca", Icone = () => IconePeca("Cart") },
+                new Opcao { Nome = Tr.T("Seguir colado"), Comando = "perto", Icone = () => IconeItem("ArmorLeatherChest") },
+                new Opcao { Nome = Tr.T("Seguir de longe"), Comando = "longe", Icone = () => IconeItem("Bow") },
+                new Opcao { Nome = Tr.T("Distância normal"), Comando = "normal", Icone = () => IconeItem("HelmetBronze") },
                 new Opcao { Nome = "Status",           Comando = "status",           Icone = () => IconeItem("Coins") },
-                new Opcao { Nome = Tr.T("Diário do dia", new object[0]), Comando = "diario", Icone = () => IconeItem("Raspberry") }
+                new Opcao { Nome = Tr.T("Diário do dia"), Comando = "diario", Icone = () => IconeItem("Raspberry") }
             });
 
             // The subpages above are created once and shared. Only their option lists are rebuilt
@@ -151,14 +151,14 @@ namespace JarvisCompanion
             RodaBotGrupo raiz = Grupo("Bot", () => IconeItem("HelmetBronze"), null);
             raiz.OpcoesFunc = () => new List<Opcao>
             {
-                new Opcao { Nome = Tr.T("Seguir", new object[0]), Comando = "seguir", Icone = () => IconeItem("HelmetBronze") },
-                new Opcao { Nome = Tr.T("Ficar aqui", new object[0]), Comando = "ficar", Icone = () => IconeItem("ShieldWood") },
-                new Opcao { Nome = Tr.T("Cuidar da casa", new object[0]), Comando = "casa", Icone = () => IconePeca("piece_workbench") },
-                new Opcao { Nome = Tr.T("Barco", new object[0]), Grupo = barco },
-                new Opcao { Nome = Tr.T("Trabalho", new object[0]), Grupo = trabalho },
-                new Opcao { Nome = Tr.T("Luta", new object[0]), Grupo = luta },
-                new Opcao { Nome = Tr.T("Música", new object[0]), Grupo = musica },
-                new Opcao { Nome = Tr.T("Jeito", new object[0]), Grupo = vida },
+                new Opcao { Nome = Tr.T("Seguir"), Comando = "seguir", Icone = () => IconeItem("HelmetBronze") },
+                new Opcao { Nome = Tr.T("Ficar aqui"), Comando = "ficar", Icone = () => IconeItem("ShieldWood") },
+                new Opcao { Nome = Tr.T("Cuidar da casa"), Comando = "casa", Icone = () => IconePeca("piece_workbench") },
+                new Opcao { Nome = Tr.T("Barco"), Grupo = barco },
+                new Opcao { Nome = Tr.T("Trabalho"), Grupo = trabalho },
+                new Opcao { Nome = Tr.T("Luta"), Grupo = luta },
+                new Opcao { Nome = Tr.T("Música"), Grupo = musica },
+                new Opcao { Nome = Tr.T("Jeito"), Grupo = vida },
             };
             return raiz;
         }

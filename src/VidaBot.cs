@@ -41,21 +41,20 @@ internal static partial class VidaBot
     /// </summary>
     private static void InscreverDono(Player dono)
     {
-        // Casting to UnityEngine.Object uses Unity's overloaded comparison, so a destroyed Player
-        // compares equal to null.
-        if ((UnityEngine.Object)dono == (UnityEngine.Object)_donoInscrito)
+        // Unity's overloaded comparison makes a destroyed Player compare equal to null.
+        if (dono == _donoInscrito)
         {
             return;
         }
 
         // A destroyed previous owner converts to false, so no unsubscribe is tried on it.
-        if ((bool)(UnityEngine.Object)_donoInscrito)
+        if (_donoInscrito)
         {
             _donoInscrito.m_onDamaged -= AoDonoApanhar;
         }
 
         _donoInscrito = dono;
-        if ((bool)(UnityEngine.Object)dono)
+        if (dono)
         {
             dono.m_onDamaged += AoDonoApanhar;
         }

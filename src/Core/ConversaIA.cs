@@ -139,10 +139,7 @@ namespace JarvisCompanion.Core
             if (m == "livre")
                 return "";
 
-            var lib = Liberado(chefesMortos);
-            string liberados = lib.liberados;
-            string chefeAFrente = lib.proximo;
-            string aFrente = lib.aFrente;
+            var (liberados, chefeAFrente, aFrente) = Liberado(chefesMortos);
 
             var sb = new StringBuilder();
             sb.Append("SPOILER RULE: the owner has unlocked: ").Append(liberados);
@@ -313,8 +310,7 @@ namespace JarvisCompanion.Core
                 object pensamento = JsonMini.Pegar(parte, "thought");
                 // Only a boolean true skips the part. A missing or non-boolean "thought" is kept
                 // as answer text.
-                bool vemdePensamento = pensamento is bool && (bool)pensamento;
-                if (vemdePensamento) continue;
+                if (pensamento is true) continue;
                 // Parts with no string "text" are skipped. The remaining texts are joined with no
                 // separator.
                 if (JsonMini.Pegar(parte, "text") is string t) sb.Append(t);
