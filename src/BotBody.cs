@@ -161,8 +161,8 @@ namespace JarvisCompanion
 
             if (Inventario != null)
             {
-                Inventario.m_width  = 5;                 // cabe no painel de personagem
-                Inventario.m_height = 5;
+                Inventario.m_width  = PainelLayout.Largura; // cabe no painel de personagem
+                Inventario.m_height = PainelLayout.Altura;
                 Inventario.m_name   = Tr.T("Equipamento");
                 // Lets the static hooks find the bot from an inventory. The entry is removed in
                 // OnDestroy.

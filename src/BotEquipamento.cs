@@ -390,7 +390,7 @@ internal static class BotEquipamento
             Vector2i p = item.m_gridPos;
             // Items outside the 5x5 grid, or in a box that does not allow them, are taken out to
             // be placed again.
-            if (p.x < 0 || p.y < 0 || p.x >= 5 || p.y >= 5
+            if (p.x < 0 || p.y < 0 || p.x >= PainelLayout.Largura || p.y >= PainelLayout.Altura
                 || !Permitido(p.x, p.y, item))
             {
                 item.m_equipped = false;
@@ -429,8 +429,8 @@ internal static class BotEquipamento
                 // Sem lugar nenhum: volta pro painel onde estava, pra não sumir; se outro já tomou
                 // aquela caixa, vai pra primeira caixa vazia da grade.
                 if (painel.GetItemAt(item.m_gridPos.x, item.m_gridPos.y) != null)
-                    for (int i = 0; i < 25; i++)
-                        if (painel.GetItemAt(i % 5, i / 5) == null) { item.m_gridPos = new Vector2i(i % 5, i / 5); break; }
+                    for (int i = 0; i < PainelLayout.Largura * PainelLayout.Altura; i++)
+                        if (painel.GetItemAt(i % PainelLayout.Largura, i / PainelLayout.Largura) == null) { item.m_gridPos = new Vector2i(i % PainelLayout.Largura, i / PainelLayout.Largura); break; }
                 painel.m_inventory.Add(item);
                 Plugin.Log.LogWarning($"Painel do bot: sem lugar pra {item.m_shared.m_name}.");
             }

@@ -464,17 +464,17 @@ internal static class BotManager
         string comida = VidaBot.NomeComidaFavorita();
         terminal?.AddString(
             Tr.T("Status do bot:") + nl
-            + Tr.T("  Bichos derrotados: {0} (chefes: {1})", Diario.Total(extras, "mortes"), Diario.Total(extras, "chefes")) + nl
-            + Tr.T("  Árvores derrubadas: {0}", Diario.Total(extras, "arvores")) + nl
-            + Tr.T("  Pedras e minérios quebrados: {0}", Diario.Total(extras, "pedras")) + nl
-            + Tr.T("  Coisas pegas do chão: {0}", Diario.Total(extras, "coletados")) + nl
-            + Tr.T("  Vezes que caiu: {0}", Diario.Total(extras, "quedas")) + nl
-            + Tr.T("  Dias com você: {0}", Mathf.Max(1, Diario.Total(extras, "dias"))) + nl
+            + Tr.T("  Bichos derrotados: {0} (chefes: {1})", Diario.Total(extras, Diario.Mortes), Diario.Total(extras, Diario.Chefes)) + nl
+            + Tr.T("  Árvores derrubadas: {0}", Diario.Total(extras, Diario.Arvores)) + nl
+            + Tr.T("  Pedras e minérios quebrados: {0}", Diario.Total(extras, Diario.Pedras)) + nl
+            + Tr.T("  Coisas pegas do chão: {0}", Diario.Total(extras, Diario.Coletados)) + nl
+            + Tr.T("  Vezes que caiu: {0}", Diario.Total(extras, Diario.Quedas)) + nl
+            + Tr.T("  Dias com você: {0}", Mathf.Max(1, Diario.Total(extras, Diario.Dias))) + nl
             + (comida != null ? Tr.T("  Comida favorita: {0}", comida) + nl : "")
             + Tr.T("  (habilidades: /bot habilidades)"));
         if (_corpo != null)
         {
-            _corpo.Falar(Tr.T("Já derrubei {0} bichos e {1} árvores!", Diario.Total(extras, "mortes"), Diario.Total(extras, "arvores")), 6f, true);
+            _corpo.Falar(Tr.T("Já derrubei {0} bichos e {1} árvores!", Diario.Total(extras, Diario.Mortes), Diario.Total(extras, Diario.Arvores)), 6f, true);
         }
     }
 
@@ -482,8 +482,8 @@ internal static class BotManager
     {
         string Linha(string titulo, Func<string, int> ler)
         {
-            return Tr.T("{0}: {1} bichos, {2} árvores, {3} pedras/minérios, ", titulo, ler("mortes"), ler("arvores"), ler("pedras"))
-                   + Tr.T("{0} coisas pegas, caiu {1} vez(es)", ler("coletados"), ler("quedas"));
+            return Tr.T("{0}: {1} bichos, {2} árvores, {3} pedras/minérios, ", titulo, ler(Diario.Mortes), ler(Diario.Arvores), ler(Diario.Pedras))
+                   + Tr.T("{0} coisas pegas, caiu {1} vez(es)", ler(Diario.Coletados), ler(Diario.Quedas));
         }
 
         if (!PodeMudar(terminal))
@@ -499,9 +499,9 @@ internal static class BotManager
             + "  " + Linha(Tr.T("Ontem"), k => Diario.Ontem(extras, k)));
         if (_corpo != null)
         {
-            int mortes = Diario.Hoje(extras, "mortes");
-            int arvores = Diario.Hoje(extras, "arvores");
-            int pedras = Diario.Hoje(extras, "pedras");
+            int mortes = Diario.Hoje(extras, Diario.Mortes);
+            int arvores = Diario.Hoje(extras, Diario.Arvores);
+            int pedras = Diario.Hoje(extras, Diario.Pedras);
             _corpo.Falar(mortes + arvores + pedras == 0
                 ? Tr.T("Hoje foi tranquilo. Nada pra contar ainda!")
                 : Tr.T("Hoje: {0} bichos, {1} árvores e {2} pedras. Dia bom!", mortes, arvores, pedras), 7f, true);
@@ -551,7 +551,7 @@ internal static class BotManager
         }
         PararTrabalhoSeTiver(null);
         TreinoBot.Comecar(_corpo);
-        terminal?.AddString(Tr.T("Treino! Luta de mentira, ninguém perde vida. Primeiro a acertar {0} golpes ganha. /bot treinar de novo para.", 10));
+        terminal?.AddString(Tr.T("Treino! Luta de mentira, ninguém perde vida. Primeiro a acertar {0} golpes ganha. /bot treinar de novo para.", TreinoBot.Pontos));
     }
 
     private static void ComandoCarroca(Terminal terminal, bool soltar)
@@ -954,7 +954,7 @@ internal static class BotManager
             for (int j = 0; j < perto.Length; j++)
             {
                 Container candidato = perto[j].GetComponentInParent<Container>();
-                if (candidato != null && Vector3.Distance(candidato.transform.position, ponto) <= 0.5f)
+                if (candidato != null && Vector3.Distance(candidato.transform.position, ponto) <= BausBot.Tolerancia)
                 {
                     bau = candidato;
                     break;

@@ -496,7 +496,7 @@ public class BotStatus : MonoBehaviour
 
         // Reached only when nothing was eaten this check. The hunger warning repeats at most every
         // 300 s while fewer than 3 foods are active.
-        if (Comidas.Quantidade < 3 && Time.time >= _proximoAvisoFome)
+        if (Comidas.Quantidade < ComidasBot.Maximo && Time.time >= _proximoAvisoFome)
         {
             _proximoAvisoFome = Time.time + 300f;
             _corpo.Falar(Comidas.Quantidade == 0
@@ -665,18 +665,18 @@ public class BotStatus : MonoBehaviour
             // takes items out of the inventory being iterated.
             if (pct <= 0f) zerados.Add(item);
 
-            // 101 sits above any percentage, so it means no milestone has been spoken yet for this
-            // item.
-            int ultimo = 101;
+            // Nenhuma (101) sits above any percentage, so it means no milestone has been spoken yet
+            // for this item.
+            int ultimo = AvisoDurabilidade.Nenhuma;
             if (item.m_customData.TryGetValue(ChaveAvisoDurabilidade, out var txt))
                 int.TryParse(txt, out ultimo);
 
             int marco = AvisoDurabilidade.Proximo(pct, ultimo, out int novoUltimo);
             if (novoUltimo != ultimo)
             {
-                // When Proximo hands back 101 the stored key is removed rather than saved, so the
+                // When Proximo hands back Nenhuma the stored key is removed rather than saved, so the
                 // item's custom data only holds a milestone that was actually passed.
-                if (novoUltimo == 101) item.m_customData.Remove(ChaveAvisoDurabilidade);
+                if (novoUltimo == AvisoDurabilidade.Nenhuma) item.m_customData.Remove(ChaveAvisoDurabilidade);
                 else item.m_customData[ChaveAvisoDurabilidade] = novoUltimo.ToString();
             }
             // A negative milestone means there is nothing new to say for this item.
@@ -977,7 +977,7 @@ public class BotStatus : MonoBehaviour
         _h.SetHealth(1f);
         if (_corpo.Caido) return;
         // Conta a queda nas estatísticas do bot.
-        VidaBot.Contar("quedas", 1);
+        VidaBot.Contar(Diario.Quedas, 1);
 
         _corpo.NView.GetZDO().Set(BotBody.ChaveCaido, true);
         // The local timer and the network deadline come from the same config value, both with a

@@ -1596,7 +1596,7 @@ namespace JarvisCompanion
             int qtd = item.m_stack;
             if (mochila.AddItem(item))
             {
-                VidaBot.Contar("coletados", qtd);
+                VidaBot.Contar(Diario.Coletados, qtd);
                 VidaBot.AoPegar(item);
                 if (_h && _h.m_pickupEffects != null)
                     _h.m_pickupEffects.Create(transform.position, Quaternion.identity);
@@ -2041,10 +2041,10 @@ namespace JarvisCompanion
                 bool comEle = _h.m_inventory.ContainsItem(item) || (_corpo.MochilaInv != null && _corpo.MochilaInv.ContainsItem(item));
                 if (!comEle) continue;
                 item.m_durability = item.GetMaxDurability();
-                item.m_customData.Remove("JarvisCompanion.avisoDurabilidade");
+                item.m_customData.Remove(BotStatus.ChaveAvisoDurabilidade);
                 _consertados++;
                 // An item flagged broken is put back on if it is in the bag.
-                if (item.m_customData.Remove("JarvisCompanion.quebrado") && _corpo.MochilaInv != null && _corpo.MochilaInv.ContainsItem(item))
+                if (item.m_customData.Remove(BotStatus.ChaveQuebrado) && _corpo.MochilaInv != null && _corpo.MochilaInv.ContainsItem(item))
                     BotEquipamento.TentarVestirDaMochila(_h, _corpo.MochilaInv, item);
             }
             estacao.m_repairItemDoneEffects.Create(pos, Quaternion.identity);
@@ -3483,8 +3483,8 @@ namespace JarvisCompanion
             // A remark every 30–60 s, using today's counts.
             _proximoAssunto = Time.time + UnityEngine.Random.Range(30f, 60f);
             Dictionary<string, string> extras = BotManager.Estado?.Extras;
-            string mortes = extras != null ? Diario.Hoje(extras, "mortes").ToString() : "0";
-            string arvores = extras != null ? Diario.Hoje(extras, "arvores").ToString() : "0";
+            string mortes = extras != null ? Diario.Hoje(extras, Diario.Mortes).ToString() : "0";
+            string arvores = extras != null ? Diario.Hoje(extras, Diario.Arvores).ToString() : "0";
             FalasBot.Falar(_corpo, "papo_sentado", 7f, ("mortes", mortes), ("arvores", arvores));
         }
 

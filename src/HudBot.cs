@@ -18,8 +18,8 @@ internal static class HudBot
 
     // Comidas do bot, abaixo da barra de stamina: cada ícone sobre um fundo cinza,
     // esvaziando conforme a comida se consome — mostra há quanto tempo ele comeu.
-    private static readonly Image[] _comidas = new Image[3];
-    private static readonly Image[] _comidasFundo = new Image[3];
+    private static readonly Image[] _comidas = new Image[Core.ComidasBot.Maximo];
+    private static readonly Image[] _comidasFundo = new Image[Core.ComidasBot.Maximo];
 
     private const float Largura = 190f;
     private const float AlturaBarra = 9f;
@@ -63,7 +63,7 @@ internal static class HudBot
                                  : humanoid.GetHoverName();
 
         // As comidas. Cada ícone se esvazia conforme o tempo da sua comida acaba.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < Core.ComidasBot.Maximo; i++)
         {
             Core.ComidasBot.Ativa c = status != null && i < status.Comidas.Lista.Count
                 ? status.Comidas.Lista[i] : null;
@@ -133,7 +133,7 @@ internal static class HudBot
 
         // Ícones de comida abaixo da stamina, um por slot, cada um com o
         // seu cinza de fundo.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < Core.ComidasBot.Maximo; i++)
         {
             var fundoGo = new GameObject("FundoComida", typeof(RectTransform), typeof(Image));
             var fundo = fundoGo.GetComponent<RectTransform>();

@@ -122,7 +122,7 @@ namespace JarvisCompanion
         /// <summary>Guia de como conseguir a chave (aparece no console) e abre a página.</summary>
         private static void Guia(Terminal terminal, bool abrir)
         {
-            if (abrir) Application.OpenURL("https://aistudio.google.com/apikey");
+            if (abrir) Application.OpenURL(ConversaIA.PaginaDaChave);
             Escrever(terminal, "<color=yellow>" + Tr.T("Ligar a IA do bot (grátis):") + "</color>");
             Escrever(terminal, abrir
                 ? Tr.T("Abri a página do Google no seu navegador. Lá:")
@@ -133,7 +133,7 @@ namespace JarvisCompanion
             Escrever(terminal, Tr.T("  4. Escolha esse projeto e clique em \"Create key\" (Criar chave)"));
             Escrever(terminal, Tr.T("  5. Copie a chave (botão de copiar ou Ctrl+C)"));
             Escrever(terminal, Tr.T("  6. Volte pro jogo e digite /bot ia de novo: eu pego a chave sozinho."));
-            Escrever(terminal, Tr.T("Não abriu? Entre em {0}", "https://aistudio.google.com/apikey"));
+            Escrever(terminal, Tr.T("Não abriu? Entre em {0}", ConversaIA.PaginaDaChave));
             if (!abrir)
                 Escrever(terminal, "<color=#aaaaaa>" + Tr.T("Depois: /bot <pergunta> conversa · /bot ia status · /bot ia esquecer · /bot ia desligar") + "</color>");
         }
@@ -296,7 +296,7 @@ namespace JarvisCompanion
         private static string Modelo()
         {
             // A blank setting falls back to the default model, and any other value is trimmed.
-            return string.IsNullOrWhiteSpace(Plugin.ModeloIA.Value) ? "gemini-3.5-flash-lite" : Plugin.ModeloIA.Value.Trim();
+            return string.IsNullOrWhiteSpace(Plugin.ModeloIA.Value) ? ConversaIA.ModeloPadrao : Plugin.ModeloIA.Value.Trim();
         }
 
         /// <summary>POST assíncrono com a chave. Nunca lança: devolve texto OU erro.</summary>
@@ -313,7 +313,7 @@ namespace JarvisCompanion
             // The configured model goes first and the fixed fallback second. If the two are the
             // same, only one attempt is made.
             var modelos = new List<string> { Modelo() };
-            if (!modelos.Contains("gemini-3.1-flash-lite")) modelos.Add("gemini-3.1-flash-lite");
+            if (!modelos.Contains(ConversaIA.ModeloReserva)) modelos.Add(ConversaIA.ModeloReserva);
             for (int tentativa = 0; tentativa < modelos.Count; tentativa++)
             {
                 using (var req = new UnityWebRequest(ConversaIA.Endereco(modelos[tentativa]), "POST"))

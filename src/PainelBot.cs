@@ -1306,9 +1306,9 @@ namespace JarvisCompanion
             }
             // Only cells 0..4 in each direction are labelled or hidden; PainelLayout.EspacoEm says
             // which of them are slots.
-            for (int x = 0; x < 5; x++)
+            for (int x = 0; x < PainelLayout.Largura; x++)
             {
-                for (int y = 0; y < 5; y++)
+                for (int y = 0; y < PainelLayout.Altura; y++)
                 {
                     InventoryElement el = grade.GetElement(x, y, inventario.GetWidth());
                     if (el == null)

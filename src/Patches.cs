@@ -151,7 +151,7 @@ namespace JarvisCompanion
                 // quem matou?
                 var killer = __instance.m_lastHit != null ? __instance.m_lastHit.GetAttacker() : null;
                 // Only bot kills are counted. Boss deaths are reported whatever the killer.
-                if (killer != null && BotBody.EhBot(killer)) VidaBot.Contar("mortes", 1);
+                if (killer != null && BotBody.EhBot(killer)) VidaBot.Contar(Diario.Mortes, 1);
                 if (__instance.IsBoss()) VidaBot.AoMorrerChefe(__instance);
             }
         }
@@ -164,7 +164,7 @@ namespace JarvisCompanion
                 var a = hit?.GetAttacker();
                 if (a != null && BotBody.EhBot(a))
                     if (__instance == null || !__instance.m_nview || !__instance.m_nview.IsValid())
-                        VidaBot.Contar("arvores", 1);
+                        VidaBot.Contar(Diario.Arvores, 1);
             }
         }
 
@@ -177,7 +177,7 @@ namespace JarvisCompanion
                 var a = hit?.GetAttacker();
                 // Counts every DamageArea call by the bot that returns true, so one rock can add
                 // several.
-                if (__result && a != null && BotBody.EhBot(a)) VidaBot.Contar("pedras", 1);
+                if (__result && a != null && BotBody.EhBot(a)) VidaBot.Contar(Diario.Pedras, 1);
             }
         }
 
@@ -191,7 +191,7 @@ namespace JarvisCompanion
                 // destroyed or invalid.
                 if (a != null && BotBody.EhBot(a))
                     if (__instance == null || !__instance.m_nview || !__instance.m_nview.IsValid())
-                        VidaBot.Contar("pedras", 1);
+                        VidaBot.Contar(Diario.Pedras, 1);
             }
         }
 

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace JarvisCompanion
 {
-    [BepInPlugin(Guid, "Jarvis Companion", Versao)]
+    [BepInPlugin(Guid, Nome, Versao)]
     public class Plugin : BaseUnityPlugin
     {
         /// <summary>
@@ -208,7 +208,7 @@ namespace JarvisCompanion
             ChaveIA = Config.Bind("IA", "ChaveGemini", "",
                 Tr.T("Chave da IA (Gemini) pra conversar com o bot. Mais fácil: digite /bot ia no chat. Não mostre essa chave pra ninguém."));
             // An empty value falls back to the default model.
-            ModeloIA = Config.Bind("IA", "Modelo", "gemini-3.5-flash-lite",
+            ModeloIA = Config.Bind("IA", "Modelo", ConversaIA.ModeloPadrao,
                 Tr.T("Modelo do Gemini. Deixe vazio pra usar o padrão."));
             PersonalidadeDaIA = Config.Bind("IA", "Personalidade", PersonalidadeIA.Zoeiro,
                 Tr.T("Jeito de falar do bot nas respostas da IA: Zoeiro, Serio, Pirata, Rabugento ou PuxaSaco."));
@@ -259,7 +259,7 @@ namespace JarvisCompanion
             }
             Log.LogInfo(string.Format("Patches aplicados: {0}, com falha: {1}.", aplicados, falharam));
 
-            Log.LogInfo("Jarvis Companion " + Versao + " carregado.");
+            Log.LogInfo(Nome + " " + Versao + " carregado.");
         }
 
         /// <summary>O nome da língua que o jogo está usando, igual no nome da pasta de tradução

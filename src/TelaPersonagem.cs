@@ -62,9 +62,9 @@ namespace JarvisCompanion
                     an.updateMode = AnimatorUpdateMode.Normal;
 
                 Player bot = _bot.GetComponent<Player>();
-                bot.SetPlayerModel(0);
-                bot.SetHair("Hair3");
-                bot.SetBeard("Beard3");
+                bot.SetPlayerModel(BotBody.Modelo);
+                bot.SetHair(BotBody.Cabelo);
+                bot.SetBeard(BotBody.Barba);
                 bot.SetHairColor(BotBody.CorCabelo);
                 bot.SetSkinColor(BotBody.CorPele);
 

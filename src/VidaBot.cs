@@ -406,7 +406,7 @@ internal static partial class VidaBot
             return;
         }
 
-        Contar("chefes");
+        Contar(Diario.Chefes);
         FalasBot.Falar(_corpo, "chefe_morto", 9f);
         _falouEm = Time.time;
         Ia(_corpo)?.PedirEmote("cheer", 4f);

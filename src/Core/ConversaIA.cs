@@ -185,8 +185,7 @@ namespace JarvisCompanion.Core
             sb.Append("- Questions about how to do something in Valheim (items, bosses, biomes, crafting, ores): give a helpful, accurate, ");
             sb.Append("concise answer, at most about 6 short steps. If you are not sure, say so instead of inventing.\n");
             sb.Append("- Actions: when the owner clearly asks you (in any words) to do one of these, do it by adding at the very end ");
-            // The two-line action limit is written literally here.
-            sb.Append("a line \"ACAO: <id>\" (at most ").Append(2).Append(" lines, in order) and answer in character ");
+            sb.Append("a line \"ACAO: <id>\" (at most ").Append(AcoesIA.MaxPorMensagem).Append(" lines, in order) and answer in character ");
             sb.Append("as if you are doing it. Allowed ids: ").Append(AcoesIA.ParaIA()).Append(".\n");
             sb.Append("  Only when clearly asked; never for questions or small talk. If you are already doing it (see the situation ");
             sb.Append("below), just say so without the action. Anything not in this list (chopping a tree, building, fetching items) ");

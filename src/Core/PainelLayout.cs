@@ -33,8 +33,8 @@ namespace JarvisCompanion.Core
     /// </summary>
     public static class PainelLayout
     {
-        private const int Largura = 5;
-        private const int Altura = 5;
+        public const int Largura = 5;
+        public const int Altura = 5;
 
         // [linha, coluna]
         private static readonly Espaco[,] s_grade =
