@@ -96,16 +96,16 @@ namespace JarvisCompanion
 
                 /* troca o IsPlayer() logo antes do GetBodyArmor() por "é jogador ou é bot" */
                 int daChamada = lista.FindIndex(c => c.Calls(armadura));
-                int luzDoDono = -1;
+                int doIsPlayer = -1;
                 // Looks back at most 12 instructions from the GetBodyArmor call and takes the
                 // nearest IsPlayer call in that window. If the call isn't found, the index is -1
                 // and the loop never runs.
                 for (int i = daChamada - 1; i >= 0 && i >= daChamada - 12; i--)
-                    if (lista[i].Calls(isPlayer)) { luzDoDono = i; break; }
+                    if (lista[i].Calls(isPlayer)) { doIsPlayer = i; break; }
 
                 // On a miss, the instructions go back untouched, so the game keeps its own
                 // player-only check.
-                if (daChamada < 0 || luzDoDono < 0)
+                if (daChamada < 0 || doIsPlayer < 0)
                 {
                     Plugin.Log.LogError("Armadura do bot: não achei o lugar no RPC_Damage (o jogo mudou?). O bot vai ficar sem armadura.");
                     return lista;
@@ -114,8 +114,8 @@ namespace JarvisCompanion
                 // IsPlayer takes the Character from the stack, and so does the static
                 // ArmaduraVale, so the stack stays the same. The opcode must become Call because
                 // the new target is static.
-                lista[luzDoDono].opcode = OpCodes.Call;
-                lista[luzDoDono].operand = AccessTools.Method(typeof(ArmaduraBot), nameof(ArmaduraVale));
+                lista[doIsPlayer].opcode = OpCodes.Call;
+                lista[doIsPlayer].operand = AccessTools.Method(typeof(ArmaduraBot), nameof(ArmaduraVale));
                 return lista;
             }
         }

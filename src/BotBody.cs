@@ -124,7 +124,7 @@ namespace JarvisCompanion
         public static bool EhPainel(Humanoid h) => h != null && EhInventarioDeBot(h.m_inventory);
 
         /// <summary>Antes de um item sair do painel do bot: tira do corpo e, se era utilitário extra, pede revisão.</summary>
-        public static void AntesDeTirarDaMochila(Inventory de, ItemDrop.ItemData item)
+        public static void AntesDeTirarDoPainel(Inventory de, ItemDrop.ItemData item)
         {
             if (de == null || item == null || !s_porInventario.TryGetValue(de, out var bot) || !bot.Humanoid) return;
 
@@ -138,7 +138,7 @@ namespace JarvisCompanion
         }
 
         /// <summary>Antes de o painel do bot ser esvaziado: tira tudo do corpo.</summary>
-        public static void AntesDeEsvaziarAMochila(Inventory de)
+        public static void AntesDeEsvaziarOPainel(Inventory de)
         {
             if (de == null || !s_porInventario.TryGetValue(de, out var bot) || !bot.Humanoid) return;
 
@@ -418,11 +418,11 @@ namespace JarvisCompanion
                 }
 
                 float agora = Time.time;
-                bool era_o_mesmo = s_revivendo == this && agora - s_ultimoSegurar < 0.5f;
+                bool eraOMesmo = s_revivendo == this && agora - s_ultimoSegurar < 0.5f;
                 // Time between hold calls counts only when the gap is under 0.5 s. For example,
                 // calls 0.02 s apart add 0.02 each, and a longer gap restarts from zero.
-                float passou = era_o_mesmo ? agora - s_ultimoSegurar : 0f;
-                if (!era_o_mesmo) s_progressoReviver = 0f;   // largou e voltou: recomeça
+                float passou = eraOMesmo ? agora - s_ultimoSegurar : 0f;
+                if (!eraOMesmo) s_progressoReviver = 0f;   // largou e voltou: recomeça
                 s_revivendo = this;
                 s_ultimoSegurar = agora;
                 s_progressoReviver += passou;

@@ -104,10 +104,10 @@ internal static class BotEquipamento
         if (ComFerramentaNaMao(h)) return false;
 
         // Peça das caixas de ferramenta ou arco na mão: precisa trocar pela arma.
-        foreach (ItemDrop.ItemData ataque in new[] { h.m_rightItem, h.m_leftItem })
+        foreach (ItemDrop.ItemData naMao in new[] { h.m_rightItem, h.m_leftItem })
         {
-            if (ataque == null) continue;
-            Vector2i p = ataque.m_gridPos;
+            if (naMao == null) continue;
+            Vector2i p = naMao.m_gridPos;
             Espaco e = PainelLayout.EspacoEm(p.x, p.y);
             if (e == Espaco.Picareta || e == Espaco.Machado || e == Espaco.Arco) return true;
         }
@@ -120,10 +120,10 @@ internal static class BotEquipamento
             return true;
 
         // Escudo na caixa, não vestido, e a mão direita livre ou com arma de uma mão.
-        bool mao = h.m_rightItem != null && h.m_rightItem.m_shared.m_itemType != ItemDrop.ItemData.ItemType.OneHandedWeapon;
+        bool maoOcupada = h.m_rightItem != null && h.m_rightItem.m_shared.m_itemType != ItemDrop.ItemData.ItemType.OneHandedWeapon;
         var (lx, ly) = PainelLayout.Posicoes(Espaco.Escudo)[0];
-        ItemDrop.ItemData best = h.m_inventory.GetItemAt(lx, ly);
-        return !mao && best != null && Permitido(lx, ly, best) && !Quebrado(best) && !h.IsItemEquiped(best);
+        ItemDrop.ItemData escudo = h.m_inventory.GetItemAt(lx, ly);
+        return !maoOcupada && escudo != null && Permitido(lx, ly, escudo) && !Quebrado(escudo) && !h.IsItemEquiped(escudo);
     }
 
     /// <summary>Larga as peças das caixas de picareta, machado e arco e volta pras armas das caixas.</summary>
@@ -175,7 +175,7 @@ internal static class BotEquipamento
             // Read the backpack position before RemoveItem, because the swapped-out item is moved
             // into that hole.
             Vector2i daqui = item.m_gridPos;          // o lugar dela na mochila
-            BotBody.AntesDeTirarDaMochila(painel, aqui); // guarda o que estava na mão
+            BotBody.AntesDeTirarDoPainel(painel, aqui); // guarda o que estava na mão
             // This order is needed. The new item leaves the backpack first so its cell is free for
             // the panel occupant, and only then does it move into the emptied box.
             mochila.RemoveItem(item);                 // sai da mochila primeiro…
@@ -486,7 +486,7 @@ internal static class BotEquipamento
         // This is the same order as in PorFerramentaNoPainel. Read the position, remove from the
         // backpack, move the old item into the hole, then move the new one in.
         Vector2i daqui = item.m_gridPos; // o lugar dele na mochila
-        BotBody.AntesDeTirarDaMochila(painel, atual); // guarda o que estava na mão antes de trocar
+        BotBody.AntesDeTirarDoPainel(painel, atual); // guarda o que estava na mão antes de trocar
         mochila.RemoveItem(item);                                              // sai da mochila primeiro…
         mochila.MoveItemToThis(painel, atual, atual.m_stack, daqui.x, daqui.y); // …aí o outro cabe nesse buraco…
         painel.MoveItemToThis(mochila, item, item.m_stack, px, py);              // …e vai vestido

@@ -871,10 +871,10 @@ internal static class BotManager
     private static Container BauOlhado(Player p)
     {
         GameObject olhando = p.GetHoverObject();
-        Container baixo = olhando ? olhando.GetComponentInParent<Container>() : null;
-        if (baixo != null)
+        Container bauNaMira = olhando ? olhando.GetComponentInParent<Container>() : null;
+        if (bauNaMira != null)
         {
-            return baixo;
+            return bauNaMira;
         }
 
         Camera cam = GameCamera.instance ? GameCamera.instance.m_camera : Camera.main;
@@ -889,11 +889,11 @@ internal static class BotManager
         Ray raio = new Ray(cam.transform.position, cam.transform.forward);
         // The camera sits behind the player, so the ray must cover the camera-to-player distance
         // plus the interact reach plus 1 m. Example: 4 m + 3 m + 1 m = 8 m.
-        float maior = Vector3.Distance(cam.transform.position, p.transform.position)
+        float alcance = Vector3.Distance(cam.transform.position, p.transform.position)
                       + p.m_maxInteractDistance + 1.0f;
         // RaycastAll returns hits in no set order, so they are sorted nearest first. Triggers are
         // included because some chest colliders are triggers.
-        RaycastHit[] acertos = Physics.RaycastAll(raio, maior, _mascaraBau, QueryTriggerInteraction.Collide);
+        RaycastHit[] acertos = Physics.RaycastAll(raio, alcance, _mascaraBau, QueryTriggerInteraction.Collide);
         System.Array.Sort(acertos, static (a, b) => a.distance.CompareTo(b.distance));
         foreach (RaycastHit acerto in acertos)
         {
@@ -977,9 +977,9 @@ internal static class BotManager
             if (Vector3.Distance(ponto, p.transform.position) < 30f && ZoneSystem.instance != null
                 && ZoneSystem.instance.IsZoneLoaded(ponto))
             {
-                _bausSumidos.TryGetValue(chave, out int sumidoEm);
-                sumidoEm++;
-                if (sumidoEm >= 5)
+                _bausSumidos.TryGetValue(chave, out int vezesSumido);
+                vezesSumido++;
+                if (vezesSumido >= 5)
                 {
                     marcados.Tirar(mundo, coordenada[0], coordenada[1], coordenada[2]);
                     _bausSumidos.Remove(chave);
@@ -988,7 +988,7 @@ internal static class BotManager
                 }
                 else
                 {
-                    _bausSumidos[chave] = sumidoEm;
+                    _bausSumidos[chave] = vezesSumido;
                 }
             }
         }

@@ -82,11 +82,11 @@ namespace JarvisCompanion
             Player origem = molde.GetComponent<Player>();
             // Copying must happen before the removal loop below, because that loop destroys the
             // Player it reads from.
-            Humanoid juiz = molde.AddComponent<Humanoid>();
+            Humanoid humanoide = molde.AddComponent<Humanoid>();
             // DeclaredOnly in CopiarCampos means each call copies only the fields of one type, so
             // both levels need a call.
-            CopiarCampos(typeof(Character), origem, juiz);
-            CopiarCampos(typeof(Humanoid), origem, juiz);
+            CopiarCampos(typeof(Character), origem, humanoide);
+            CopiarCampos(typeof(Humanoid), origem, humanoide);
 
             // Remove os componentes próprios do jogador.
             foreach (string nome in Remover)
@@ -97,18 +97,18 @@ namespace JarvisCompanion
                 if (c != null) UnityEngine.Object.DestroyImmediate(c);
             }
 
-            juiz.m_name = "Bot";
-            juiz.m_faction = Character.Faction.Players;
-            juiz.m_group = NomePrefab;
-            juiz.m_boss = false;
+            humanoide.m_name = "Bot";
+            humanoide.m_faction = Character.Faction.Players;
+            humanoide.m_group = NomePrefab;
+            humanoide.m_boss = false;
 
             // Sem itens iniciais nem aleatórios
-            juiz.m_defaultItems = new GameObject[0];
-            juiz.m_randomWeapon = new GameObject[0];
-            juiz.m_randomArmor = new GameObject[0];
-            juiz.m_randomShield = new GameObject[0];
-            juiz.m_randomSets = new Humanoid.ItemSet[0];
-            juiz.m_randomItems = new Humanoid.RandomItem[0];
+            humanoide.m_defaultItems = new GameObject[0];
+            humanoide.m_randomWeapon = new GameObject[0];
+            humanoide.m_randomArmor = new GameObject[0];
+            humanoide.m_randomShield = new GameObject[0];
+            humanoide.m_randomSets = new Humanoid.ItemSet[0];
+            humanoide.m_randomItems = new Humanoid.RandomItem[0];
 
             molde.layer = LayerMask.NameToLayer("character");
 
@@ -118,9 +118,9 @@ namespace JarvisCompanion
             netview.m_distant = false;
 
             // A mochila é um container filho cuja raiz é o próprio bot.
-            GameObject invDono = new GameObject("Inventario");
-            invDono.transform.SetParent(molde.transform, false);
-            Container mochila = invDono.AddComponent<Container>();
+            GameObject objMochila = new GameObject("Inventario");
+            objMochila.transform.SetParent(molde.transform, false);
+            Container mochila = objMochila.AddComponent<Container>();
             mochila.m_name = Tr.T("Mochila do bot");
             // 8 x 4 gives 32 slots.
             mochila.m_width = 8;

@@ -46,10 +46,10 @@ public class BotStatus : MonoBehaviour
     public const string ChaveQuebrado = "JarvisCompanion.quebrado";
 
     private readonly AvisoComida _avisoComida = new AvisoComida();
-    private readonly Queue<string> _falasComida = new Queue<string>();
+    private readonly Queue<string> _falasAviso = new Queue<string>();
     private float _proximaChecagem;
     private float _proximoAvisoFome;
-    private float _proximaFalaComida;
+    private float _proximaFalaAviso;
     private float _pediuConsertoEm = -999f;
 
     /// <summary>Peso da mochila que o bot carrega, calculado igualzinho ao do
@@ -248,8 +248,8 @@ public class BotStatus : MonoBehaviour
         regenStamina *= _descansadoMultStamina * Game.m_staminaRegenRate;
         // Stamina only regenerates when the bot is not encumbered and is not swimming off the
         // ground.
-        bool semMover = !Pesado && (!_h.IsSwimming() || _h.IsOnGround());
-        Stamina.Passar(dt, regenStamina, semMover);
+        bool podeRegenerar = !Pesado && (!_h.IsSwimming() || _h.IsOnGround());
+        Stamina.Passar(dt, regenStamina, podeRegenerar);
 
         // "Não aguento mais andar": com a stamina zerada e pesado, o bot anda uns
         // passinhos e para (EvitarMovimento trava o movimento quando as duas coisas
@@ -647,7 +647,7 @@ public class BotStatus : MonoBehaviour
     {
         var inv = _corpo.Inventario;
         if (inv == null) return;
-        bool ferido = false;
+        bool pedeConserto = false;
         var zerados = new List<ItemDrop.ItemData>();
 
         foreach (var item in inv.GetAllItems())
@@ -683,20 +683,20 @@ public class BotStatus : MonoBehaviour
             if (marco < 0) continue;
 
             string nome = Localization.instance.Localize(item.m_shared.m_name);
-            _falasComida.Enqueue(marco == 0
+            _falasAviso.Enqueue(marco == 0
                 ? Tr.T("Meu item {0} quebrou!", nome)
                 : Tr.T("Meu item {0} tá com {1}%.", nome, marco));
 
-            if (AvisoDurabilidade.PedeConserto(marco)) ferido = true;
+            if (AvisoDurabilidade.PedeConserto(marco)) pedeConserto = true;
         }
 
         foreach (var item in zerados) TirarQuebrado(item);
 
         // Pede conserto no máximo uma vez a cada 5 minutos.
-        if (ferido && Time.time - _pediuConsertoEm > 300f)
+        if (pedeConserto && Time.time - _pediuConsertoEm > 300f)
         {
             _pediuConsertoEm = Time.time;
-            _falasComida.Enqueue(Tr.T(
+            _falasAviso.Enqueue(Tr.T(
                 "Posso consertar minhas coisas, {0}? Manda /bot consertar.", NomeDono()));
         }
     }
@@ -753,23 +753,23 @@ public class BotStatus : MonoBehaviour
             switch (falta.Value)
             {
                 case NivelComida.Metade:
-                    _falasComida.Enqueue(Tr.T("Tô na metade da comida {0}, depois me dá mais!", nome));
+                    _falasAviso.Enqueue(Tr.T("Tô na metade da comida {0}, depois me dá mais!", nome));
                     break;
                 case NivelComida.Acabando:
-                    _falasComida.Enqueue(Tr.T("Já vai acabar minha comida {0}, tem mais aí?", nome));
+                    _falasAviso.Enqueue(Tr.T("Já vai acabar minha comida {0}, tem mais aí?", nome));
                     break;
                 case NivelComida.Acabou:
-                    _falasComida.Enqueue(Tr.T("Minha comida {0} acabou!", nome));
+                    _falasAviso.Enqueue(Tr.T("Minha comida {0} acabou!", nome));
                     break;
             }
         }
 
         // Food and durability lines share one queue. At most one line is spoken every 6 s, and
         // each stays for 10 s.
-        if (_falasComida.Count > 0 && Time.time >= _proximaFalaComida)
+        if (_falasAviso.Count > 0 && Time.time >= _proximaFalaAviso)
         {
-            _proximaFalaComida = Time.time + 6f;
-            _corpo.Falar(_falasComida.Dequeue(), 10f);
+            _proximaFalaAviso = Time.time + 6f;
+            _corpo.Falar(_falasAviso.Dequeue(), 10f);
         }
     }
 

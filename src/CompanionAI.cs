@@ -579,14 +579,14 @@ namespace JarvisCompanion
             if (_h.InAttack() || _h.InDodge()) return;          // soltar arma em golpe deixa o humanoide no ar
 
             // arma quebrada sai da mão
-            foreach (ItemDrop.ItemData desta in new[] { _h.m_rightItem, _h.m_leftItem })
-                if (desta != null && !BotEquipamento.FerramentasNaMao.Contains(desta)
-                    && desta.m_shared.m_useDurability && desta.m_durability <= 0f)
+            foreach (ItemDrop.ItemData naMao in new[] { _h.m_rightItem, _h.m_leftItem })
+                if (naMao != null && !BotEquipamento.FerramentasNaMao.Contains(naMao)
+                    && naMao.m_shared.m_useDurability && naMao.m_durability <= 0f)
                 {
                     // Broken weapons leave the hands. Items listed in FerramentasNaMao (tool, bow,
                     // torch) are skipped.
-                    _h.UnequipItem(desta, false);
-                    desta.m_equipped = false;
+                    _h.UnequipItem(naMao, false);
+                    naMao.m_equipped = false;
                 }
 
             // When the hands lack a weapon, BotEquipamento puts them back.
@@ -979,10 +979,10 @@ namespace JarvisCompanion
         private void SeguirCaminho(Vector3 ponto, bool correr)
         {
             Vector3 aqui = transform.position;
-            float chegou = correr ? 0.6f : 0.4f;
+            float raioChegada = correr ? 0.6f : 0.4f;
             // Pops nodes already reached. The 1.5 m height limit keeps a node on another floor
             // from counting as reached.
-            while (_caminho.Count > 0 && Utils.DistanceXZ(_caminho[0], aqui) < chegou && Mathf.Abs(_caminho[0].y - aqui.y) < 1.5f)
+            while (_caminho.Count > 0 && Utils.DistanceXZ(_caminho[0], aqui) < raioChegada && Mathf.Abs(_caminho[0].y - aqui.y) < 1.5f)
                 _caminho.RemoveAt(0);
 
             // Every 0.2 s, if the node after next can be walked to in a straight line, the next
@@ -2214,10 +2214,10 @@ namespace JarvisCompanion
             Vector3 frente = Vector3.ProjectOnPlane(_barco.transform.forward, Vector3.up);
             if (frente.sqrMagnitude > 0.01f)
                 transform.rotation = Quaternion.LookRotation(frente.normalized);
-            Congelar();
+            TravarCorpo();
         }
 
-        private void Congelar()
+        private void TravarCorpo()
         {
             Rigidbody corpo = _h ? _h.m_body : null;
             if (corpo == null || corpo.isKinematic) return;
@@ -2365,7 +2365,7 @@ namespace JarvisCompanion
             Transform ponto = _cadeira.m_attachPoint;
             transform.position = ponto.position;
             transform.rotation = ponto.rotation;
-            Congelar();
+            TravarCorpo();
         }
 
         private void Levantar(bool moverPraFrente = true)
@@ -3047,21 +3047,21 @@ namespace JarvisCompanion
             bool voando = inimigo.IsFlying();
             bool caca = BotManager.ModoAgora == ModoLuta.Cacar;
 
-            bool encalhouNoMesmoAlvo = _usandoArco && inimigo == _arcoAlvo;
+            bool jaNoMesmoAlvo = _usandoArco && inimigo == _arcoAlvo;
             // On the same target, the limits follow whether it flew when picked, so a flyer that
             // lands keeps the longer limits.
-            bool alvoVoando = encalhouNoMesmoAlvo ? _arcoAlvoVoava : voando;
+            bool alvoVoando = jaNoMesmoAlvo ? _arcoAlvoVoava : voando;
             float teto = alvoVoando ? ArcoMaximoVoando : ArcoMaximo;
             bool viu = BaseAI.CanSeeTarget(transform, _h.m_eye.position, teto + ArcoDe, 360f,
                 true, false, inimigo);
             if (viu) _arcoViuEm = Time.time;
 
-            if (encalhouNoMesmoAlvo)
+            if (jaNoMesmoAlvo)
             {
                 // Too close means a flying target that landed within 3 m, or a ground one within 5
                 // m.
-                bool atropelou = alvoVoando ? (dist < 3f && !voando) : dist < ArcoAte;
-                if (atropelou)
+                bool pertoDemais = alvoVoando ? (dist < 3f && !voando) : dist < ArcoAte;
+                if (pertoDemais)
                 {
                     if (_arcoPertoDesde < 0f) _arcoPertoDesde = Time.time;
                 }
@@ -3074,7 +3074,7 @@ namespace JarvisCompanion
                     || (!alvoVoando && !caca);
                 if (desistiu)
                 {
-                    LogArco($"guardou o arco (perto={atropelou}, vendo={viu}, dist={dist:0})");
+                    LogArco($"guardou o arco (perto={pertoDemais}, vendo={viu}, dist={dist:0})");
                     SoltarArco();
                     return false;
                 }

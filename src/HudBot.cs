@@ -92,8 +92,8 @@ internal static class HudBot
     private static Sprite IconeDe(string prefab)
     {
         var go = ObjectDB.instance ? ObjectDB.instance.GetItemPrefab(prefab) : null;
-        ItemDrop id = go ? go.GetComponent<ItemDrop>() : null;
-        Sprite[] icons = id ? id.m_itemData.m_shared.m_icons : null;
+        ItemDrop drop = go ? go.GetComponent<ItemDrop>() : null;
+        Sprite[] icons = drop ? drop.m_itemData.m_shared.m_icons : null;
         return icons != null && icons.Length > 0 ? icons[0] : null;
     }
 

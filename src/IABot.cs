@@ -27,7 +27,7 @@ namespace JarvisCompanion
         /// This holds recent question and answer turns for this session only. It is never saved and
         /// is cleared whenever the key changes.
         /// </summary>
-        private static readonly List<(bool fala, string texto)> s_memoria = new List<(bool, string)>();
+        private static readonly List<(bool dono, string texto)> s_memoria = new List<(bool, string)>();
         private static bool s_pensando;
         /// <summary>
         /// Starting far below zero means the 3 s throttle never blocks the very first question,
@@ -56,10 +56,10 @@ namespace JarvisCompanion
             // Only the third token is read, and anything after it is ignored. The same trimmed
             // text serves both as a possible key and, lowercased, as the subcommand word.
             string chave = a.Length >= 3 ? a[2].Trim() : "";
-            string botao = chave.ToLowerInvariant();
+            string sub = chave.ToLowerInvariant();
 
             // Desligar / esquecer a memória: dono sempre manda.
-            if (botao == "desligar" || botao == "off" || botao == "apagar" || botao == "desliga")
+            if (sub == "desligar" || sub == "off" || sub == "apagar" || sub == "desliga")
             {
                 // This clears the key and this session's exchange, but the saved memories stay.
                 // Only "esquecer" removes those.
@@ -69,7 +69,7 @@ namespace JarvisCompanion
                 return;
             }
 
-            if (botao == "esquecer" || botao == "forget" || botao == "olvidar")
+            if (sub == "esquecer" || sub == "forget" || sub == "olvidar")
             {
                 EsquecerTudo();
                 Escrever(terminal, Tr.T("Pronto, esqueci tudo o que você tinha me contado."));
@@ -77,13 +77,13 @@ namespace JarvisCompanion
             }
 
             // Status: diz se já está ligada.
-            if (botao == "status")
+            if (sub == "status")
             {
                 Escrever(terminal, Ligada ? Tr.T("IA ligada (Gemini, modelo {0}). Fale comigo com /bot e a sua pergunta. /bot ia esquecer apaga o que eu lembro de você; /bot ia desligar desliga.", Modelo()) : Tr.T("IA desligada. Use /bot ia pra ligar (é grátis, com a sua conta Google)."));
                 return;
             }
 
-            if (botao == "help" || botao == "ajuda" || botao == "?" || botao == "como" || botao == "ayuda")
+            if (sub == "help" || sub == "ajuda" || sub == "?" || sub == "como" || sub == "ayuda")
             {
                 Guia(terminal, abrir: false);
                 return;
@@ -110,7 +110,7 @@ namespace JarvisCompanion
             }
 
             // IA já ligada e veio sem argumento: só diz que está ligada.
-            if (Ligada && botao.Length == 0)
+            if (Ligada && sub.Length == 0)
             {
                 Escrever(terminal, Tr.T("IA ligada (Gemini, modelo {0}). Fale comigo com /bot e a sua pergunta. /bot ia esquecer apaga o que eu lembro de você; /bot ia desligar desliga.", Modelo()));
                 return;
@@ -658,13 +658,13 @@ namespace JarvisCompanion
             int vezes = extras.TryGetValue(ChaveVezes, out string sv) && int.TryParse(sv, out int v) ? v : 0;
             // The first check only records today and returns false, so the earliest reminder comes
             // on a later day. Note that this write happens even though the method answers no.
-            if (!extras.TryGetValue(ChaveDia, out string sd) || !int.TryParse(sd, out int outroDia))
+            if (!extras.TryGetValue(ChaveDia, out string sd) || !int.TryParse(sd, out int ultimoDia))
             {
-                // Ainda não rastreado: carimba hoje (desde agora). No dia seguinte lembra.
+                // Ainda não rastreado: carimba hoje (desde agora).
                 extras[ChaveDia] = dia.ToString();
                 return false;
             }
-            return ConversaIA.DeveLembrar(vezes, dia, outroDia);
+            return ConversaIA.DeveLembrar(vezes, dia, ultimoDia);
         }
 
         /// <summary>Registra que o dono acabou de ser lembrado hoje.</summary>

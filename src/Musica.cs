@@ -253,7 +253,7 @@ namespace JarvisCompanion
             string ext = System.IO.Path.GetExtension(arquivo).ToLowerInvariant();
             // Any extension other than .wav or .ogg is read as MPEG.
             AudioType tipo = ext == ".wav" ? AudioType.WAV : (ext == ".ogg" ? AudioType.OGGVORBIS : AudioType.MPEG);
-            AudioClip melhor = null;
+            AudioClip clip = null;
             string falha = null;
             string url = "file:///" + arquivo.Replace('\\', '/');
             using (UnityEngine.Networking.UnityWebRequest req = UnityEngine.Networking.UnityWebRequestMultimedia.GetAudioClip(url, tipo))
@@ -265,15 +265,15 @@ namespace JarvisCompanion
                 if (req.result != UnityEngine.Networking.UnityWebRequest.Result.Success) { falha = req.error; }
                 else
                 {
-                    melhor = UnityEngine.Networking.DownloadHandlerAudioClip.GetContent(req);
+                    clip = UnityEngine.Networking.DownloadHandlerAudioClip.GetContent(req);
                 }
             }
-            if (melhor != null && melhor.loadState == AudioDataLoadState.Unloaded) { melhor.LoadAudioData(); }
+            if (clip != null && clip.loadState == AudioDataLoadState.Unloaded) { clip.LoadAudioData(); }
             // The caller checks for a Failed state; this only waits out Loading.
-            while (melhor != null && melhor.loadState == AudioDataLoadState.Loading) { yield return null; }
+            while (clip != null && clip.loadState == AudioDataLoadState.Loading) { yield return null; }
             // Called exactly once; on failure the clip is null and falha holds the request error,
             // or null when the request succeeded.
-            pronto(melhor, falha);
+            pronto(clip, falha);
         }
 
         private static void LiberarClip()

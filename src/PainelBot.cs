@@ -212,26 +212,26 @@ namespace JarvisCompanion
                 }
             }
 
-            GameObject sequeleto;
+            GameObject copia;
             if (modelo)
             {
-                sequeleto = UnityEngine.Object.Instantiate(modelo, _painel.parent, false);
-                sequeleto.name = nome;
+                copia = UnityEngine.Object.Instantiate(modelo, _painel.parent, false);
+                copia.name = nome;
             }
             else
             {
-                sequeleto = new GameObject(nome, typeof(RectTransform));
-                sequeleto.transform.SetParent(_painel.parent, false);
-                sequeleto.transform.position = origem.transform.position;
+                copia = new GameObject(nome, typeof(RectTransform));
+                copia.transform.SetParent(_painel.parent, false);
+                copia.transform.position = origem.transform.position;
 
                 Image icone = IconePerto(origem, outro);
                 if (icone)
                 {
                     // Keeping world position holds the icon and the number at their on-screen
                     // places relative to each other under the new holder.
-                    UnityEngine.Object.Instantiate(icone.gameObject, sequeleto.transform, true);
+                    UnityEngine.Object.Instantiate(icone.gameObject, copia.transform, true);
                 }
-                UnityEngine.Object.Instantiate(origem.gameObject, sequeleto.transform, true);
+                UnityEngine.Object.Instantiate(origem.gameObject, copia.transform, true);
                 if (!icone)
                 {
                     Plugin.Log.LogWarning("[Painel] Não achei o ícone de " + nome + "; vai só o número.");
@@ -239,7 +239,7 @@ namespace JarvisCompanion
             }
 
             // Só a aparência importa: tudo que é lógica sai da cópia.
-            foreach (MonoBehaviour componente in sequeleto.GetComponentsInChildren<MonoBehaviour>(true))
+            foreach (MonoBehaviour componente in copia.GetComponentsInChildren<MonoBehaviour>(true))
             {
                 if (!(componente is Graphic) && !(componente is TMP_Text))
                 {
@@ -247,7 +247,7 @@ namespace JarvisCompanion
                 }
             }
 
-            GameObject raiz = Achatar(sequeleto, nome);
+            GameObject raiz = Achatar(copia, nome);
 
             // Badges only display; clicks go to whatever lies beneath them.
             foreach (Graphic g in raiz.GetComponentsInChildren<Graphic>(true))
@@ -1489,18 +1489,18 @@ namespace JarvisCompanion
                     return false;
                 }
 
-                ItemDrop.ItemData neloNosso = painel.GetItemAt(pos.x, pos.y);
+                ItemDrop.ItemData noDestino = painel.GetItemAt(pos.x, pos.y);
                 // A drop counts as a swap when the target holds a different item that would not
                 // stack with it (another name, another quality for items with quality levels, or
                 // an unstackable item) and the whole stack moves. The check treats the target's
                 // item as landing in the dragged item's old cell, so when that cell is a bot cell,
                 // the slot rule is applied to it too.
-                bool troca = neloNosso != null && neloNosso != item
-                    && (neloNosso.m_shared.m_name != item.m_shared.m_name
-                        || (item.m_shared.m_maxQuality > 1 && neloNosso.m_quality != item.m_quality)
-                        || neloNosso.m_shared.m_maxStackSize == 1)
+                bool troca = noDestino != null && noDestino != item
+                    && (noDestino.m_shared.m_name != item.m_shared.m_name
+                        || (item.m_shared.m_maxQuality > 1 && noDestino.m_quality != item.m_quality)
+                        || noDestino.m_shared.m_maxStackSize == 1)
                     && item.m_stack == amount;
-                if (troca && eDaGradeDoPainel && !BotEquipamento.Permitido(item.m_gridPos.x, item.m_gridPos.y, neloNosso))
+                if (troca && eDaGradeDoPainel && !BotEquipamento.Permitido(item.m_gridPos.x, item.m_gridPos.y, noDestino))
                 {
                     Avisar(Tr.T("Não dá pra trocar: o outro item não vai nesse espaço do painel"));
                     __result = false;
@@ -1533,7 +1533,7 @@ namespace JarvisCompanion
                 }
                 Inventory painel = grid.GetInventory();
                 // Called before the item leaves the bot inventory.
-                BotBody.AntesDeTirarDaMochila(painel, item);
+                BotBody.AntesDeTirarDoPainel(painel, item);
                 jogador.GetInventory().MoveItemToThis(painel, item);
                 __instance.m_moveItemEffects.Create(__instance.transform.position, Quaternion.identity, null, 1f);
                 return false;
@@ -1548,7 +1548,7 @@ namespace JarvisCompanion
             {
                 // The same hook runs before any humanoid drops an item, whichever inventory it
                 // comes from.
-                BotBody.AntesDeTirarDaMochila(inventory, item);
+                BotBody.AntesDeTirarDoPainel(inventory, item);
             }
         }
 

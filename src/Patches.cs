@@ -335,7 +335,7 @@ namespace JarvisCompanion
                 // The flag is true only while an item leaves a bot inventory. The finalizer clears
                 // it even if the move throws.
                 BotBody.MovendoDoPainel = BotBody.EhInventarioDeBot(fromInventory);
-                BotBody.AntesDeTirarDaMochila(fromInventory, item);
+                BotBody.AntesDeTirarDoPainel(fromInventory, item);
             }
             private static void Finalizer() { BotBody.MovendoDoPainel = false; }
         }
@@ -348,7 +348,7 @@ namespace JarvisCompanion
             private static void Prefix(Inventory fromInventory, ItemDrop.ItemData item)
             {
                 BotBody.MovendoDoPainel = BotBody.EhInventarioDeBot(fromInventory);
-                BotBody.AntesDeTirarDaMochila(fromInventory, item);
+                BotBody.AntesDeTirarDoPainel(fromInventory, item);
             }
             private static void Finalizer() { BotBody.MovendoDoPainel = false; }
         }
@@ -357,7 +357,7 @@ namespace JarvisCompanion
         [HarmonyPatch(typeof(Inventory), nameof(Inventory.MoveAll))]
         private static class Inventory_MoveAll
         {
-            private static void Prefix(Inventory fromInventory) { BotBody.AntesDeEsvaziarAMochila(fromInventory); }
+            private static void Prefix(Inventory fromInventory) { BotBody.AntesDeEsvaziarOPainel(fromInventory); }
         }
 
         [HarmonyPatch(typeof(Character), nameof(Character.RaiseSkill))]

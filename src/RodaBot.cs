@@ -134,7 +134,7 @@ namespace JarvisCompanion
                 new Opcao { Nome = Tr.T("Próxima música"), Comando = "proxima", Icone = () => IconeItem("TankardAnniversary") ?? IconeItem("Tankard") },
                 new Opcao { Nome = Tr.T("Parar música"), Comando = "para musica", Icone = () => IconeItem("TankardOdin") ?? IconeItem("Tankard") }
             });
-            RodaBotGrupo vida = Grupo(Tr.T("Jeito"), () => IconeItem("Feathers") ?? IconeItem("HelmetBronze"), () => new List<Opcao>
+            RodaBotGrupo jeito = Grupo(Tr.T("Jeito"), () => IconeItem("Feathers") ?? IconeItem("HelmetBronze"), () => new List<Opcao>
             {
                 new Opcao { Nome = Tr.T("Pose pra foto"), Comando = "pose", Icone = () => IconeItem("Feathers") ?? IconeItem("HelmetBronze") },
                 new Opcao { Nome = Tr.T("Treinar luta"), Comando = "treinar", Icone = () => IconeItem("SwordIron") ?? IconeItem("SwordBronze") },
@@ -158,7 +158,7 @@ namespace JarvisCompanion
                 new Opcao { Nome = Tr.T("Trabalho"), Grupo = trabalho },
                 new Opcao { Nome = Tr.T("Luta"), Grupo = luta },
                 new Opcao { Nome = Tr.T("Música"), Grupo = musica },
-                new Opcao { Nome = Tr.T("Jeito"), Grupo = vida },
+                new Opcao { Nome = Tr.T("Jeito"), Grupo = jeito },
             };
             return raiz;
         }

@@ -90,11 +90,11 @@ namespace JarvisCompanion
             s_ultimo = i;
 
             AudioClip clip = s_sons[i];
-            GameObject porta = new GameObject("JarvisCompanion_Resmungo");
-            porta.transform.SetParent(boca, false);
+            GameObject alto = new GameObject("JarvisCompanion_Resmungo");
+            alto.transform.SetParent(boca, false);
             // Parented to the speaker, so the sound follows it, 1.6 units above its origin.
-            porta.transform.localPosition = Vector3.up * 1.6f;
-            AudioSource fala = porta.AddComponent<AudioSource>();
+            alto.transform.localPosition = Vector3.up * 1.6f;
+            AudioSource fala = alto.AddComponent<AudioSource>();
             fala.clip = clip;
             fala.volume = Mathf.Clamp01(Plugin.SonsVolume.Value);
             fala.pitch = UnityEngine.Random.Range(0.94f, 1.06f);
@@ -106,7 +106,7 @@ namespace JarvisCompanion
             fala.Play();
             // Playback time is scaled by pitch, for example a 2 s clip at pitch 0.95 gives about
             // 2.11 s, plus 0.2 s of margin.
-            UnityEngine.Object.Destroy(porta, clip.length / fala.pitch + 0.2f);
+            UnityEngine.Object.Destroy(alto, clip.length / fala.pitch + 0.2f);
         }
 
         private static AudioMixerGroup s_grupoSfx;

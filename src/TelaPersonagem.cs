@@ -30,9 +30,9 @@ namespace JarvisCompanion
             Esconder();
             try
             {
-                GameObject prefab = tela.m_playerInstance;
-                if (!prefab || !Plugin.MostrarNaTelaDePersonagem.Value) return;
-                Player p = prefab.GetComponent<Player>();
+                GameObject instancia = tela.m_playerInstance;
+                if (!instancia || !Plugin.MostrarNaTelaDePersonagem.Value) return;
+                Player p = instancia.GetComponent<Player>();
                 if (!p) return;
 
                 // The state is read from the previewed character's custom data.
@@ -40,11 +40,11 @@ namespace JarvisCompanion
                 if (!estado.Ativo) return;
 
                 // Ao lado do ponto de pré-visualização do personagem.
-                Transform orelha = tela.m_characterPreviewPoint;
+                Transform ponto = tela.m_characterPreviewPoint;
                 // With TelaLado 1 and TelaAtras 0.5, the bot stands 1 unit to the left of the
                 // preview point and 0.5 units behind it.
-                Vector3 onde = orelha.position - orelha.right * Plugin.TelaLado.Value - orelha.forward * Plugin.TelaAtras.Value;
-                Quaternion vira = orelha.rotation * Quaternion.Euler(0f, Plugin.TelaGiro.Value, 0f);
+                Vector3 onde = ponto.position - ponto.right * Plugin.TelaLado.Value - ponto.forward * Plugin.TelaAtras.Value;
+                Quaternion vira = ponto.rotation * Quaternion.Euler(0f, Plugin.TelaGiro.Value, 0f);
                 // The copy's ZNetView skips its initialisation. The finally restores the flag even
                 // if Instantiate throws.
                 ZNetView.m_forceDisableInit = true;

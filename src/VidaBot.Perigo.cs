@@ -141,8 +141,7 @@ internal static partial class VidaBot
     /// soHidromel descarta o que também é comida.
     private static ItemDrop.ItemData AcharCura(BotBody corpo, bool soHidromel, Inventory[] onde = null)
     {
-        Inventory[] where = onde ?? new[] { corpo.Inventario, corpo.MochilaInv };
-        foreach (Inventory inv in where)
+        foreach (Inventory inv in onde ?? new[] { corpo.Inventario, corpo.MochilaInv })
         {
             if (inv == null)
             {

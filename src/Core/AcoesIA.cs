@@ -70,7 +70,7 @@ public static class AcoesIA
             return "";
         }
 
-        StringBuilder usuario = new();
+        StringBuilder restante = new();
         foreach (string linha in texto.Replace("\r", "").Split('\n'))
         {
             // Strips list markers such as "- " or "* " so a bulleted action line is still
@@ -92,7 +92,7 @@ public static class AcoesIA
             if (acoesTxt == null)
             {
                 // Lines that are not actions keep their original text, indentation included.
-                usuario.Append(linha).Append('\n');
+                restante.Append(linha).Append('\n');
                 continue;
             }
 
@@ -118,6 +118,6 @@ public static class AcoesIA
             }
         }
 
-        return usuario.ToString().Trim();
+        return restante.ToString().Trim();
     }
 }

@@ -468,12 +468,12 @@ namespace JarvisCompanion.Core
                 while (frase.Length > max)
                 {
                     if (buf.Length > 0) { pedacos.Add(buf.ToString()); buf.Clear(); }
-                    int limpo = frase.LastIndexOf(' ', max - 1);
+                    int corte = frase.LastIndexOf(' ', max - 1);
                     // The last space counts only if it sits at or past half of max; otherwise the
                     // cut is hard at max.
-                    if (limpo < max / 2) limpo = max; // sem espaco bom: corta no limite
-                    pedacos.Add(frase.Substring(0, limpo).TrimEnd() + "...");
-                    frase = frase.Substring(limpo).TrimStart();
+                    if (corte < max / 2) corte = max; // sem espaco bom: corta no limite
+                    pedacos.Add(frase.Substring(0, corte).TrimEnd() + "...");
+                    frase = frase.Substring(corte).TrimStart();
                 }
 
                 if (frase.Length == 0) continue;

@@ -92,7 +92,7 @@ namespace JarvisCompanion.Core
 
             // Examples: 1 phrase gives 0, so it is never blocked; 2 phrases give 1, so they
             // alternate; 4 or more give 3.
-            int freq = Math.Min(3, falas.Count - 1);
+            int maxUltimas = Math.Min(3, falas.Count - 1);
             int escolhida = 0;
             // sortear receives the count and should return 0 to count-1. Out-of-range values
             // become 0. At most 20 draws are tried.
@@ -110,7 +110,7 @@ namespace JarvisCompanion.Core
             }
 
             ultimas.Enqueue(escolhida);
-            while (ultimas.Count > freq) ultimas.Dequeue();
+            while (ultimas.Count > maxUltimas) ultimas.Dequeue();
 
             string fala = falas[escolhida];
             // Placeholders are written as "{palavra}", and a null value becomes empty. History

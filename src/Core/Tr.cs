@@ -118,14 +118,14 @@ namespace JarvisCompanion.Core
             // derrubadas: 12" never matches and comes back unchanged. The table is built with
             // indexer assignments, so a key written twice keeps the later value instead of
             // throwing at startup.
-            if (s_textos.TryGetValue(pt, out var linhas))
+            if (s_textos.TryGetValue(pt, out var traducoes))
             {
                 // Slot 0 is English and slot 1 is Spanish. Portuguese has already returned above,
                 // so any language other than En that reaches here reads slot 1. Every entry
                 // therefore needs at least two elements. An array of length one would throw
                 // IndexOutOfRangeException the first time a Spanish lookup hits it, and that
                 // exception is not caught here or in T.
-                var traduzido = l == Lingua.En ? linhas[0] : linhas[1];
+                var traduzido = l == Lingua.En ? traducoes[0] : traducoes[1];
                 // An empty or null slot counts as not translated. The Portuguese text is used for
                 // that language while the other language still gets its translation, so a blank
                 // slot is a valid placeholder.
