@@ -36,7 +36,7 @@ namespace JarvisCompanion
         private const string RpcLevantar = "JarvisCompanion_Levantar";
         private const string RpcFalar    = "JarvisCompanion_Falar";
 
-        // Qual bot está sendo reanimado agora (só pra mostrar a barrinha)
+        // Qual bot está sendo reanimado agora (a barrinha e o tempo segurado)
         private static BotBody s_revivendo;
         private static float   s_progressoReviver;
         private static float   s_ultimoSegurar;

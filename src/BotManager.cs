@@ -32,7 +32,7 @@ internal static class BotManager
     /// <summary>Lista dos bauzinhos do bot carregados aqui (atualizada de tempos em tempos).</summary>
     private static readonly List<Container> _bausCarregados = new List<Container>();
 
-    /// <summary>De quanto em quanto tempo vasculha os bauzinhos perto.</summary>
+    /// <summary>Quando vasculha de novo os bauzinhos perto.</summary>
     private static float _proximaBuscaBaus;
 
     /// <summary>Camadas onde um baú pode estar (para achar com o raio na mira).</summary>

@@ -34,7 +34,7 @@ public class BotStatus : MonoBehaviour
     private static readonly Color Cinza = new Color(0.6f, 0.6f, 0.6f, 1f);
     private static readonly Color Vermelho = new Color(1f, 0.38f, 0.38f, 1f);
 
-    /// <summary>Último dano recebido.</summary>
+    /// <summary>Quando recebeu o último dano.</summary>
     public float ApanhouEm { get; private set; } = -999f;
 
     /// <summary>Último marco de durabilidade já falado. Grava em item.m_customData só a
@@ -52,8 +52,8 @@ public class BotStatus : MonoBehaviour
     private float _proximaFalaAviso;
     private float _pediuConsertoEm = -999f;
 
-    /// <summary>Peso da mochila que o bot carrega, calculado igualzinho ao do
-    /// jogador — com a redução por equipamento das linhas pesadas.</summary>
+    /// <summary>Peso que o bot aguenta carregar, calculado igualzinho ao do
+    /// jogador.</summary>
     public float PesoMax { get; private set; } = 300f;
     private bool _mochilaCheia;
     private bool _avisouTravado;

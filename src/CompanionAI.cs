@@ -3964,8 +3964,7 @@ namespace JarvisCompanion
         {
             ItemDrop.ItemData ferramenta = _ferramentaDaObra;
             if (ferramenta == null || _h == null) return;
-            // `|` rather than `||`, so Remove always runs.
-            bool mudou = BotEquipamento.FerramentasNaMao.Remove(ferramenta) | _h.m_rightItem == ferramenta;
+            bool mudou = BotEquipamento.FerramentasNaMao.Remove(ferramenta) || _h.m_rightItem == ferramenta;
             if (_h.m_rightItem == ferramenta) _h.UnequipItem(ferramenta, false);
             ferramenta.m_equipped = false;
             if (mudou) BotEquipamento.Sincronizar(_h);

@@ -365,7 +365,7 @@ namespace JarvisCompanion
         private static string MotivoDoErro(string erro, long codigo, bool testandoChave)
         {
             // The checks run in order and the first match wins. For example, a 5xx whose text
-            // mentions "quota" is reported as overload, and any code 0 is reported as no internet.
+            // mentions "quota" is reported as overload, and any other code 0 is reported as no internet.
             string e = (erro ?? "").ToLowerInvariant();
             if (e == "tempo") return Tr.T("A IA demorou demais pra responder (o Google está lento agora). Tenta de novo daqui a pouco.");
             if (e == "rede" || codigo == 0) return Tr.T("Sem internet (ou o Google não respondeu). Tenta de novo daqui a pouco.");

@@ -284,8 +284,7 @@ namespace JarvisCompanion
 
         private void Update()
         {
-            // Runs once per frame. All bot logic is driven from here rather than from the bot's
-            // own objects.
+            // Runs once per frame.
             BotManager.Tick();
         }
 

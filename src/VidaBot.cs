@@ -247,7 +247,7 @@ internal static partial class VidaBot
         if (_ausenciaHoras >= 48d)
         {
             secao = "saudacao_sumiu";
-            // Integer division truncates: 71 hours gives "2".
+            // The cast to int truncates: 71 hours gives "2".
             trocas.Add(("dias", ((int)(_ausenciaHoras / 24d)).ToString()));
         }
         else if (_ausenciaHoras >= 0d && _ausenciaHoras < 0.25d)
