@@ -1407,16 +1407,16 @@ namespace JarvisCompanion
             [HarmonyPostfix]
             private static void Postfix(InventoryGui __instance)
             {
-                Container recolhido = __instance.m_currentContainer;
+                Container aberto = __instance.m_currentContainer;
                 // Hides the chest's weight badge while a bot backpack is open and restores it
                 // otherwise. Then, only for an active bot status, the game's text is replaced with
                 // the bot's load, rounded up.
-                EsconderPesoDoBau(__instance, recolhido && BotBody.EhMochilaDeBot(recolhido));
-                if (!recolhido || !BotBody.EhMochilaDeBot(recolhido) || !__instance.m_containerWeight)
+                EsconderPesoDoBau(__instance, aberto && BotBody.EhMochilaDeBot(aberto));
+                if (!aberto || !BotBody.EhMochilaDeBot(aberto) || !__instance.m_containerWeight)
                 {
                     return;
                 }
-                BotBody corpo = recolhido.GetComponentInParent<BotBody>();
+                BotBody corpo = aberto.GetComponentInParent<BotBody>();
                 BotStatus status = corpo ? corpo.Status : null;
                 if (status == null || !status.Ativo)
                 {
