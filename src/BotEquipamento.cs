@@ -430,7 +430,10 @@ internal static class BotEquipamento
                 // aquela caixa, vai pra primeira caixa vazia da grade.
                 if (painel.GetItemAt(item.m_gridPos.x, item.m_gridPos.y) != null)
                     for (int i = 0; i < PainelLayout.Largura * PainelLayout.Altura; i++)
-                        if (painel.GetItemAt(i % PainelLayout.Largura, i / PainelLayout.Largura) == null) { item.m_gridPos = new Vector2i(i % PainelLayout.Largura, i / PainelLayout.Largura); break; }
+                    {
+                        var livre = new Vector2i(i % PainelLayout.Largura, i / PainelLayout.Largura);
+                        if (painel.GetItemAt(livre.x, livre.y) == null) { item.m_gridPos = livre; break; }
+                    }
                 painel.m_inventory.Add(item);
                 Plugin.Log.LogWarning($"Painel do bot: sem lugar pra {item.m_shared.m_name}.");
             }
